@@ -1,0 +1,5 @@
+namespace EVMEMEX.USBHid
+{
+    public delegate void DataRecievedEventHandler(object sender, DataRecievedEventArgs args);
+    public delegate void DataSendEventHandler(object sender, DataSendEventArgs args);
+}
