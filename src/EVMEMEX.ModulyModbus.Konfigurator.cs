@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using EVMEMEX.ModulyModbus.Konfigurator.Protocol;
 using Timer = System.Threading.Timer;
 
 namespace EVMEMEX.ModulyModbus.Konfigurator

@@ -1,4 +1,5 @@
 using System;
+using EVMEMEX.Proprietary.Taskbar;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -118,27 +119,27 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             }
             for (int i = 0; i < 4; i++)
             {
-                groupBox4DI.Controls["tlpi"].Controls["MOD4DIif" + i.ToString("X")].Invoke(new Action(() => { if (args.InputsFilterState == DataState.Received) (groupBox4DI.Controls["tlpi"].Controls["MOD4DIif" + i.ToString("X")] as CheckBox).Checked = Convert.ToBoolean(args.InputsFilter & (1 << i)); }));
+                groupBox4DI.Controls["tlpi"].Controls["MOD4DIif" + i.ToString("X")].Invoke(new Action(() => { if (args.InputsFilterState == FieldStatus.Unblocked) (groupBox4DI.Controls["tlpi"].Controls["MOD4DIif" + i.ToString("X")] as CheckBox).Checked = Convert.ToBoolean(args.InputsFilter & (1 << i)); }));
             }
             for (int i = 0; i < 4; i++)
             {
-                groupBox4DI.Controls["tlp"].Controls["MOD4DIcnt" + i.ToString("X")].Invoke(new Action(() => { if (args.CounterState[i] == DataState.Received) groupBox4DI.Controls["tlp"].Controls["MOD4DIcnt" + i.ToString("X")].Text = args.Counter[i].ToString(); }));
+                groupBox4DI.Controls["tlp"].Controls["MOD4DIcnt" + i.ToString("X")].Invoke(new Action(() => { if (args.CounterState[i] == FieldStatus.Unblocked) groupBox4DI.Controls["tlp"].Controls["MOD4DIcnt" + i.ToString("X")].Text = args.Counter[i].ToString(); }));
             }
             for (int i = 0; i < 4; i++)
             {
-                groupBox4DI.Controls["tlp"].Controls["MOD4DIccnt" + i.ToString("X")].Invoke(new Action(() => { if (args.CCounterState[i] == DataState.Received) groupBox4DI.Controls["tlp"].Controls["MOD4DIccnt" + i.ToString("X")].Text = args.CCounter[i].ToString(); }));
+                groupBox4DI.Controls["tlp"].Controls["MOD4DIccnt" + i.ToString("X")].Invoke(new Action(() => { if (args.CCounterState[i] == FieldStatus.Unblocked) groupBox4DI.Controls["tlp"].Controls["MOD4DIccnt" + i.ToString("X")].Text = args.CCounter[i].ToString(); }));
             }
             for (int i = 0; i < 4; i++)
             {
-                groupBox4DI.Controls["tlp"].Controls["MOD4DIcc" + i.ToString("X")].Invoke(new Action(() => { if (args.CaptureState == DataState.Received) (groupBox4DI.Controls["tlp"].Controls["MOD4DIcc" + i.ToString("X")] as CheckBox).Checked = Convert.ToBoolean(args.Capture & (1 << i)); }));
+                groupBox4DI.Controls["tlp"].Controls["MOD4DIcc" + i.ToString("X")].Invoke(new Action(() => { if (args.CaptureState == FieldStatus.Unblocked) (groupBox4DI.Controls["tlp"].Controls["MOD4DIcc" + i.ToString("X")] as CheckBox).Checked = Convert.ToBoolean(args.Capture & (1 << i)); }));
             }
             for (int i = 0; i < 4; i++)
             {
-                groupBox4DI.Controls["tlp"].Controls["MOD4DIcs" + i.ToString("X")].Invoke(new Action(() => { if (args.StatusState == DataState.Received) (groupBox4DI.Controls["tlp"].Controls["MOD4DIcs" + i.ToString("X")] as CheckBox).Checked = Convert.ToBoolean(args.Status & (1 << i)); }));
+                groupBox4DI.Controls["tlp"].Controls["MOD4DIcs" + i.ToString("X")].Invoke(new Action(() => { if (args.StatusState == FieldStatus.Unblocked) (groupBox4DI.Controls["tlp"].Controls["MOD4DIcs" + i.ToString("X")] as CheckBox).Checked = Convert.ToBoolean(args.Status & (1 << i)); }));
             }
             for (int i = 0; i < 4; i++)
             {
-                if (args.CounterCfgState[i] == DataState.Received) MOD4DI.Data.CounterCfg[i] = args.CounterCfg[i];
+                if (args.CounterCfgState[i] == FieldStatus.Unblocked) MOD4DI.Data.CounterCfg[i] = args.CounterCfg[i];
             }
         }
 

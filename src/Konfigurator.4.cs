@@ -298,7 +298,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             }));
 
             //ADDR_DIP_SWITCH
-            if (ModbusModule.modbusHeader.ADDR_DIP_SWITCHState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.ADDR_DIP_SWITCHState == FieldStatus.Unblocked)
             {
                 modbusAddressTxt.Invoke(new Action(() =>
                 {
@@ -325,7 +325,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // An exception thrown inside Invoke reaches this catch. An out-of-range code therefore
             // falls back to the stored code 0, with combo index 3 (19200), and is marked Changed
             // so the value gets written back.
-            if (ModbusModule.modbusHeader.BAUD_RATEState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.BAUD_RATEState == FieldStatus.Unblocked)
             {
                 try
                 {
@@ -347,7 +347,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             // An unknown parity code falls back to index 0 and stored value 0, and is marked
             // Changed.
-            if (ModbusModule.modbusHeader.PARITY_BITSState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.PARITY_BITSState == FieldStatus.Unblocked)
             {
                 try
                 {
@@ -369,7 +369,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
             }
 
-            if (ModbusModule.modbusHeader.DATA_BITSState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.DATA_BITSState == FieldStatus.Unblocked)
             {
                 try
                 {
@@ -392,7 +392,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
             }
 
-            if (ModbusModule.modbusHeader.STOP_BITSState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.STOP_BITSState == FieldStatus.Unblocked)
             {
                 try
                 {
@@ -414,7 +414,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
             }
 
-            if (ModbusModule.modbusHeader.MODBUS_CFGState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.MODBUS_CFGState == FieldStatus.Unblocked)
             {
                 modbusTypeCmb.Invoke(new Action(() =>
                 {
@@ -424,7 +424,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
             }
 
-            if (ModbusModule.modbusHeader.REPLY_DELAYState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.REPLY_DELAYState == FieldStatus.Unblocked)
             {
                 responseDelayTxt.Invoke(new Action(() =>
                 {
@@ -432,7 +432,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
             }
 
-            if (ModbusModule.modbusHeader.RECEIVED_FRAMESState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.RECEIVED_FRAMESState == FieldStatus.Unblocked)
             {
                 receivedFramesTxt.Invoke(new Action(() =>
                 {
@@ -440,7 +440,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
             }
 
-            if (ModbusModule.modbusHeader.ERROR_FRAMESState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.ERROR_FRAMESState == FieldStatus.Unblocked)
             {
                 receiverErrorFramesTxt.Invoke(new Action(() =>
                 {
@@ -448,7 +448,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
             }
 
-            if (ModbusModule.modbusHeader.TRANSMITTED_FRAMESState == FieldStatus.Normal)
+            if (ModbusModule.modbusHeader.TRANSMITTED_FRAMESState == FieldStatus.Unblocked)
             {
                 transmittedFramesTxt.Invoke(new Action(() =>
                 {

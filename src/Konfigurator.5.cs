@@ -7,8 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 
-using ST_GNU_Linux.EVMEMEX.Common.Module;
-using ST_GNU_Linux.EVMEMEX.Common.Parameter.Module;
 
 using static EVMEMEX.ModulyModbus.Konfigurator.Modules.ModbusModule;
 using EVMEMEX.ModulyModbus.Konfigurator;
@@ -23,51 +21,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
     /// one tab that matches module.ModuleType can be selected, and the transmission controls are
     /// kept in step with modbusHeader.
     /// </summary>
-    public class Konfigurator : Form
+    public partial class Konfigurator : Form
     {
-        public ModbusModule module;
-
-        /// <summary>
-        /// Text of a combo box taken before the edit. Cmb_Leave compares it with the current item,
-        /// so a combo left on the same value is not marked Changed.
-        /// </summary>
-        private string oldValue;
-
-        
-        private TabPage tabPageMOD16DI;
-        private TabPage tabPageMOD6RO;
-        private TabPage tabPageInfo;
-        private TabPage tabPageTransmisja;
-        private ComboBox modbusTypeCmb;
-        private TextBox responseDelayTxt;
-        private ComboBox stopBitsCmb;
-        private ComboBox parityCmb;
-        private ComboBox baudrateCmb;
-        private TextBox modbusAddressTxt;
-        private RadioButton radioButton2;
-        private RadioButton radioButton1;
-        private ComboBox dataBitsCmb;
-        private TabPage tabPageMOD6TI;
-        private TabPage tabPageMOD8AI2DO;
-        private TabPage tabPageMOD8AO;
-        private TabPage tabPageMOD8TO;
-        private Button button1;
-        private TabPage tabPageMOD4DI;
-        private TabPage tabPageMOD4DO;
-        private TabPage tabPageMOD1TI1DO;
-        private TabPage tabPageMOD1AI;
-        private TabPage tabPageMOD16DO;
-        private Button button2;
-        private TabPage tabPageMOD2I2O;
-        private TabPage tabPageMOD16RO;
-        private TabPage tabPageMOD1AO;
-        private ComboBox currentDeviceCombo;
-        private TabPage tabPageMOD8DI8DO;
-        private TabPage tabPageMODETH;
-        private ProgressBar progressBar1;
-        private Label label1;
-        private TabPage tabPageMOD8DI8RO;
-        private BackgroundWorker firmwareChecker;
 
         /// <summary>
         /// Shared Leave handler for the transmission combo boxes. The Name prefix of the sender

@@ -7,7 +7,6 @@ using System.Drawing;
 
 using System.Windows.Forms;
 
-using EVMEMEX.ModulyModbus.Konfigurator.FTDI;
 using EVMEMEX.ModulyModbus.Konfigurator.Modules;
 
 namespace EVMEMEX.ModulyModbus.Konfigurator {

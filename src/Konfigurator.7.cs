@@ -32,7 +32,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     // One state covers the whole filter bitmask, so an unsent edit to any single
                     // bit holds back all sixteen checkboxes.
-                    if (e.InputsFilterState == FieldStatus.Steady)
+                    if (e.InputsFilterState == FieldStatus.Unblocked)
                     {
                         (groupBox16DI.Controls["tlpi"].Controls[String.Format("MOD16DIif{0:X}", i)] as CheckBox).Checked = Convert.ToBoolean(e.InputsFilter & (1 << i));
                     }
@@ -44,7 +44,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     // Counters have one state per channel, so an edit to one channel does not stop
                     // the others from refreshing.
-                    if (e.CounterState[i] == FieldStatus.Steady)
+                    if (e.CounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIcnt{0:X}", i)].Text = e.Counter[i].ToString();
                     }
@@ -54,7 +54,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIccnt{0:X}", i)].Invoke(new System.Action(() =>
                 {
-                    if (e.CCounterState[i] == FieldStatus.Steady)
+                    if (e.CCounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIccnt{0:X}", i)].Text = e.CCounter[i].ToString();
                     }
@@ -64,7 +64,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIcc{0:X}", i)].Invoke(new System.Action(() =>
                 {
-                    if (e.CaptureState == FieldStatus.Steady)
+                    if (e.CaptureState == FieldStatus.Unblocked)
                     {
                         (groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIcc{0:X}", i)] as CheckBox).Checked = Convert.ToBoolean(e.Capture & (1 << i));
                     }
@@ -74,7 +74,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIcs{0:X}", i)].Invoke(new System.Action(() =>
                 {
-                    if (e.StatusState == FieldStatus.Steady)
+                    if (e.StatusState == FieldStatus.Unblocked)
                     {
                         (groupBox16DI.Controls["tlp"].Controls[String.Format("MOD16DIcs{0:X}", i)] as CheckBox).Checked = Convert.ToBoolean(e.Status & (1 << i));
                     }
@@ -84,7 +84,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // Invoke.
             for (int i = 0; i < 16; i++)
             {
-                if (e.CounterCfgState[i] == FieldStatus.Steady) //Don't update if for selected client was already set new value, but still wasn't sent to device!
+                if (e.CounterCfgState[i] == FieldStatus.Unblocked) //Don't update if for selected client was already set new value, but still wasn't sent to device!
                     MOD16DI.Data.CounterCfg[i] = e.CounterCfg[i];
             }
         }
@@ -107,7 +107,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox6RO.Controls["tlpOutputs"].Controls["MOD6ROcbDOdef" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.DefaultOutputsState == FieldStatus.Steady)
+                    if (e.DefaultOutputsState == FieldStatus.Unblocked)
                     {
                         (groupBox6RO.Controls["tlpOutputs"].Controls["MOD6ROcbDOdef" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean(e.DefaultOutputs & (1 << i));
                     }
@@ -117,7 +117,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // visible.
             groupBox6RO.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(new System.Action(() =>
             {
-                if (e.WatchdogState == FieldStatus.Steady)
+                if (e.WatchdogState == FieldStatus.Unblocked)
                 {
                     groupBox6RO.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = e.Watchdog.ToString();
                 }
@@ -135,7 +135,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["MOD6TIcbI" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.Inputs_State == FieldStatus.Steady)
+                        if (e.Inputs_State == FieldStatus.Unblocked)
                         {
                             (groupBox6TI.Controls["tlp"].Controls["MOD6TIcbI" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean(e.Inputs & (1 << i));
                         }
@@ -145,7 +145,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_CFG" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.ALARM_CFG_State[i] == FieldStatus.Steady)
+                        if (e.ALARM_CFG_State[i] == FieldStatus.Unblocked)
                         {
                             if (e.ALARM_CFG[i] == 1)
                             {
@@ -162,7 +162,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["MOD6TI_OUTPUT_ALARM" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.OutputAlarm_State == FieldStatus.Steady)
+                        if (e.OutputAlarm_State == FieldStatus.Unblocked)
                         {
                             (groupBox6TI.Controls["tlp"].Controls["MOD6TI_OUTPUT_ALARM" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean(e.OutputAlarm & (1 << i));
                         }
@@ -175,7 +175,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_OUTPUT_ALARM" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.OutputAlarm_State == FieldStatus.Steady)
+                        if (e.OutputAlarm_State == FieldStatus.Unblocked)
                         {
                             (groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_OUTPUT_ALARM" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean(e.OutputAlarm & (1 << i));
                         }
@@ -185,7 +185,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["MOD6TIAIN" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.Temp_AIN_State[i] == FieldStatus.Steady)
+                        if (e.Temp_AIN_State[i] == FieldStatus.Unblocked)
                         {
                             groupBox6TI.Controls["tlp"].Controls["MOD6TIAIN" + i.ToString()].Text = e.Temp_AIN[i].ToString();
                         }
@@ -235,7 +235,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
                 groupBox6TI.Controls["tlp"].Controls["MOD6TICJC_TEMP"].Invoke(new System.Action(() =>
                 {
-                    if (e.CJC_TEMP_State == FieldStatus.Steady)
+                    if (e.CJC_TEMP_State == FieldStatus.Unblocked)
                     {
                         groupBox6TI.Controls["tlp"].Controls["MOD6TICJC_TEMP"].Text = e.CJC_TEMP.ToString();
                     }
@@ -248,7 +248,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
                 groupBox6TI.Controls["tlp"].Controls["MOD6TICURRENT"].Invoke(new System.Action(() =>
                 {
-                    if (e.SOURCE_CURRENT_State == FieldStatus.Steady)
+                    if (e.SOURCE_CURRENT_State == FieldStatus.Unblocked)
                     {
                         groupBox6TI.Controls["tlp"].Controls["MOD6TICURRENT"].Text = e.SOURCE_CURRENT.ToString();
                     }
@@ -260,14 +260,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
                 groupBox6TI.Controls["tlp"].Controls["MOD6TICJC_SET"].Invoke(new System.Action(() =>
                 {
-                    if (e.CJC_SET_State == FieldStatus.Steady)
+                    if (e.CJC_SET_State == FieldStatus.Unblocked)
                     {
                         groupBox6TI.Controls["tlp"].Controls["MOD6TICJC_SET"].Text = e.CJC_SET.ToString();
                     }
                 }));
                 groupBox6TI.Controls["tlp"].Controls["MOD6TICJC_OFFSET"].Invoke(new System.Action(() =>
                 {
-                    if (e.CJC_OFFSET_State == FieldStatus.Steady)
+                    if (e.CJC_OFFSET_State == FieldStatus.Unblocked)
                     {
                         groupBox6TI.Controls["tlp"].Controls["MOD6TICJC_OFFSET"].Text = e.CJC_OFFSET.ToString();
                     }
@@ -276,7 +276,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MAX" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.ALARM_LEVEL_MAX_State[i] == FieldStatus.Steady)
+                        if (e.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unblocked)
                         {
                             // The value is a signed short, so negative alarm levels appear with a
                             // minus sign.
@@ -289,7 +289,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MIN" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.ALARM_LEVEL_MIN_State[i] == FieldStatus.Steady)
+                        if (e.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unblocked)
                         {
                             short temp = e.ALARM_LEVEL_MIN[i];
                             groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MIN" + i.ToString()].Text = temp.ToString();
@@ -302,7 +302,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_AIN" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.ALARMOUT_AIN_State[i] == FieldStatus.Steady)
+                        if (e.ALARMOUT_AIN_State[i] == FieldStatus.Unblocked)
                         {
                             short temp = e.ALARMOUT_AIN[i];
                             groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_AIN" + i.ToString()].Text = temp.ToString();
@@ -310,7 +310,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     }));
                     groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_LEVEL" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.ALARMOUT_LEVEL_State[i] == FieldStatus.Steady)
+                        if (e.ALARMOUT_LEVEL_State[i] == FieldStatus.Unblocked)
                         {
                             short temp = e.ALARMOUT_LEVEL[i];
                             groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_LEVEL" + i.ToString()].Text = temp.ToString();
@@ -318,7 +318,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     }));
                     groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_HYSTERESIS" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Steady)
+                        if (e.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Unblocked)
                         {
                             ushort temp = e.ALARMOUT_HYSTERESIS[i];
                             groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_HYSTERESIS" + i.ToString()].Text = temp.ToString();
@@ -327,7 +327,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
                 groupBox6TI.Controls["tlp"].Controls["MOD6TI_FILTER"].Invoke(new System.Action(() =>
                 {
-                    if (e.FILTER_State == FieldStatus.Steady)
+                    if (e.FILTER_State == FieldStatus.Unblocked)
                     {
                         ushort temp = e.FILTER;
                         groupBox6TI.Controls["tlp"].Controls["MOD6TI_FILTER"].Text = temp.ToString();
@@ -346,7 +346,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcbI" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.Inputs_State == FieldStatus.Steady)
+                    if (e.Inputs_State == FieldStatus.Unblocked)
                     {
                         (groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcbI" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean(e.Inputs & (1 << i));
                     }
@@ -356,7 +356,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DON" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.AIN_State[i] == FieldStatus.Steady)
+                    if (e.AIN_State[i] == FieldStatus.Unblocked)
                     {
                         groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DON" + i.ToString()].Text = e.AIN[i].ToString();
                     }
@@ -392,7 +392,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_AIN" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.ALARMOUT_AIN_State[i] == FieldStatus.Steady)
+                    if (e.ALARMOUT_AIN_State[i] == FieldStatus.Unblocked)
                     {
                         groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_AIN" + i.ToString()].Text = e.ALARMOUT_AIN[i].ToString();
                     }
@@ -402,7 +402,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcfg" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.INPUT_CFG_State[i] == FieldStatus.Steady)
+                    if (e.INPUT_CFG_State[i] == FieldStatus.Unblocked)
                     {
                         // Types 0 to 7 map directly to combo box indexes. 0xF is left as it is, so
                         // the combo box keeps whatever it shows.
@@ -424,7 +424,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MAX" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.ALARM_LEVEL_MAX_State[i] == FieldStatus.Steady)
+                    if (e.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unblocked)
                     {
                         short temp = e.ALARM_LEVEL_MAX[i];
                         groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MAX" + i.ToString()].Text = temp.ToString();
@@ -435,7 +435,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MIN" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.ALARM_LEVEL_MIN_State[i] == FieldStatus.Steady)
+                    if (e.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unblocked)
                     {
                         short temp = e.ALARM_LEVEL_MIN[i];
                         groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MIN" + i.ToString()].Text = temp.ToString();
@@ -446,7 +446,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_CFG" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.ALARM_CFG_State[i] == FieldStatus.Steady)
+                    if (e.ALARM_CFG_State[i] == FieldStatus.Unblocked)
                     {
                         if (e.ALARM_CFG[i] == 1)
                         {
@@ -463,7 +463,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_OUTPUT_ALARM" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.OutputAlarm_State == FieldStatus.Steady)
+                    if (e.OutputAlarm_State == FieldStatus.Unblocked)
                     {
                         // This tests the bit against itself instead of converting to bool. The
                         // result is the same as in the other handlers.
@@ -484,7 +484,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_OUTPUT_ALARM" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.OutputAlarm_State == FieldStatus.Steady)
+                    if (e.OutputAlarm_State == FieldStatus.Unblocked)
                     {
                         if ((e.OutputAlarm & (1 << i)) == (1 << i))
                         {
@@ -501,7 +501,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_LEVEL" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.ALARMOUT_LEVEL_State[i] == FieldStatus.Steady)
+                    if (e.ALARMOUT_LEVEL_State[i] == FieldStatus.Unblocked)
                     {
                         short temp = e.ALARMOUT_LEVEL[i];
                         groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_LEVEL" + i.ToString()].Text = temp.ToString();
@@ -509,7 +509,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }));
                 groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_HYSTERESIS" + i.ToString()].Invoke(new System.Action(() =>
                 {
-                    if (e.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Steady)
+                    if (e.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Unblocked)
                     {
                         ushort temp = e.ALARMOUT_HYSTERESIS[i];
                         groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_HYSTERESIS" + i.ToString()].Text = temp.ToString();
@@ -520,7 +520,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // this module.
             groupBox8AI2DO.Controls["tlpm"].Controls["tlp2"].Controls["MOD8AI2DO_FILTER"].Invoke(new System.Action(() =>
             {
-                if (e.FILTER_State == FieldStatus.Steady)
+                if (e.FILTER_State == FieldStatus.Unblocked)
                 {
                     ushort temp = e.FILTER;
                     groupBox8AI2DO.Controls["tlpm"].Controls["tlp2"].Controls["MOD8AI2DO_FILTER"].Text = temp.ToString();
@@ -539,7 +539,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox8AO.Controls["tlp"].Controls["MOD8AO" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.AOUT_State[i] == FieldStatus.Steady)
+                        if (e.AOUT_State[i] == FieldStatus.Unblocked)
                         {
                             groupBox8AO.Controls["tlp"].Controls["MOD8AO" + i.ToString()].Text = e.AOUT[i].ToString();
                         }
@@ -578,7 +578,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox8AO.Controls["tlp"].Controls["MOD8AODef" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.AOUTDef_State[i] == FieldStatus.Steady)
+                        if (e.AOUTDef_State[i] == FieldStatus.Unblocked)
                         {
                             groupBox8AO.Controls["tlp"].Controls["MOD8AODef" + i.ToString()].Text = e.AOUTDef[i].ToString();
                         }
@@ -612,7 +612,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox8AO.Controls["tlp"].Controls["MOD8AOcfg" + i.ToString()].Invoke(new System.Action(() =>
                     {
-                        if (e.AOUTCfg_State[i] == FieldStatus.Steady)
+                        if (e.AOUTCfg_State[i] == FieldStatus.Unblocked)
                         {
                             // After masking with 3, the value is always an index from 0 to 3 and
                             // maps directly to the combo box.
@@ -630,7 +630,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // The 8AO watchdog box sits directly in the group box, not inside "tlp".
                 groupBox8AO.Controls["watchdogTxt"].Invoke(new System.Action(() =>
                 {
-                    if (e.Watchdog_State == FieldStatus.Steady)
+                    if (e.Watchdog_State == FieldStatus.Unblocked)
                     {
                         groupBox8AO.Controls["watchdogTxt"].Text = e.Watchdog.ToString();
                     }

@@ -16,7 +16,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         public ModbusModule module = new ModbusModule();
 
         #region USB Status definition
-        private USBStatusType USBStatusValue = USBStatusType.Closed;
+        private USBStatusType USBStatusValue = USBStatusType.NotFound;
         #endregion
 
         private string oldValue;
@@ -140,7 +140,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // so an edit the technician has not yet sent survives a refresh from the device.
                 groupBox16RO.Controls["tlpOutputs"].Controls[String.Format("MOD16ROcbDOdef{0:X}", i)].Invoke(new Action(() =>
                 {
-                    if (args.DefaultOutputsState == FieldStatus.Unchanged)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                         (groupBox16RO.Controls["tlpOutputs"].Controls[String.Format("MOD16ROcbDOdef{0:X}", i)] as CheckBox).Checked = Convert.ToBoolean((args.DefaultOutputs & (1 << i)));
                 }));
             }
@@ -148,7 +148,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // as typed.
             groupBox16RO.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(new Action(() =>
             {
-                if (args.WatchdogState == FieldStatus.Unchanged)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                     groupBox16RO.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
             }));
         }
@@ -167,13 +167,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // pending user edits are not replaced by device values.
                 groupBox16DO.Controls["tlpOutputs"].Controls[String.Format("MOD16DOcbDOdef{0:X}", i)].Invoke(new Action(() =>
                 {
-                    if (args.DefaultOutputsState == FieldStatus.Unchanged)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                         (groupBox16DO.Controls["tlpOutputs"].Controls[String.Format("MOD16DOcbDOdef{0:X}", i)] as CheckBox).Checked = Convert.ToBoolean((args.DefaultOutputs & (1 << i)));
                 }));
             }
             groupBox16DO.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(new Action(() =>
             {
-                if (args.WatchdogState == FieldStatus.Unchanged)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                     groupBox16DO.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
 
             }));
@@ -192,7 +192,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // not catch it.
                 groupBox1AI.Controls.Find("MOD1AIcbI" + i.ToString(), true)[0].Invoke(new Action(() =>
                 {
-                    if (args.Inputs_State == FieldStatus.Unchanged)
+                    if (args.Inputs_State == FieldStatus.Unblocked)
                         (groupBox1AI.Controls.Find("MOD1AIcbI" + i.ToString(), true)[0] as CheckBox).Checked = Convert.ToBoolean((args.Inputs & (1 << i)));
                 }));
             }
@@ -203,7 +203,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // unit chosen by the channel's input type.
                 groupBox1AI.Controls.Find("MOD1AIN" + i.ToString(), true)[0].Invoke(new Action(() =>
                 {
-                    if (args.AIN_State[i] == FieldStatus.Unchanged)
+                    if (args.AIN_State[i] == FieldStatus.Unblocked)
                         groupBox1AI.Controls.Find("MOD1AIN" + i.ToString(), true)[0].Text = args.AIN[i].ToString();
                 }));
 
@@ -266,7 +266,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox1AI.Controls["tlp"].Controls["MOD1AIcfg" + i.ToString()].Invoke(new Action(() =>
                 {
-                    if (args.INPUT_CFG_State[i] == FieldStatus.Unchanged)
+                    if (args.INPUT_CFG_State[i] == FieldStatus.Unblocked)
                     {
                         // The low nibble is reused as the combo index, so the combo item order
                         // must match the type codes. For example, type 3 selects item 3.
@@ -308,7 +308,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox1AI.Controls["tlp"].Controls["MOD1AI_ALARM_LEVEL_MAX" + i.ToString()].Invoke(new Action(() =>
                 {
-                    if (args.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unchanged)
+                    if (args.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unblocked)
                     {
                         // The register is reinterpreted as signed 16-bit, so a raw value of 65535
                         // is shown as -1.
@@ -322,7 +322,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox1AI.Controls["tlp"].Controls["MOD1AI_ALARM_LEVEL_MIN" + i.ToString()].Invoke(new Action(() =>
                 {
-                    if (args.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unchanged)
+                    if (args.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unblocked)
                     {
                         // Same signed reinterpretation as the max level: a raw value of 65526 is
                         // shown as -10.
@@ -336,7 +336,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox1AI.Controls["tlp"].Controls["MOD1AI_ALARM_CFG" + i.ToString()].Invoke(new Action(() =>
                 {
-                    if (args.ALARM_CFG_State[i] == FieldStatus.Unchanged)
+                    if (args.ALARM_CFG_State[i] == FieldStatus.Unblocked)
                     {
                         // Only the exact value 1 checks the box. Any other value, including 2,
                         // leaves it unchecked.
@@ -356,7 +356,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 groupBox1AI.Controls["tlp"].Controls["MOD1AI_OUTPUT_ALARM" + i.ToString()].Invoke(new Action(() =>
                 {
-                    if (args.OutputAlarm_State == FieldStatus.Unchanged)
+                    if (args.OutputAlarm_State == FieldStatus.Unblocked)
                     {
                         // Bit i of OutputAlarm drives the checkbox for channel i.
                         if ((args.OutputAlarm & (1 << i)) == (1 << i))
@@ -375,7 +375,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // is found by name anywhere under the group box.
             groupBox1AI.Controls.Find("MOD1AI_OUTPUT_ALARM2", true)[0].Invoke(new Action(() =>
             {
-                if (args.OutputAlarm_State == FieldStatus.Unchanged)
+                if (args.OutputAlarm_State == FieldStatus.Unblocked)
                 {
                     if ((args.OutputAlarm & (1 << 2)) == (1 << 2))
                     {
@@ -390,7 +390,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             groupBox1AI.Controls.Find("MOD1AI_ALARMOUT_LEVEL0", true)[0].Invoke(new Action(() =>
             {
-                if (args.ALARMOUT_LEVEL_State == FieldStatus.Unchanged)
+                if (args.ALARMOUT_LEVEL_State == FieldStatus.Unblocked)
                 {
                     // Unlike the hysteresis and filter fields, the alarm-output level is shown as
                     // signed 16-bit.
@@ -401,7 +401,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             groupBox1AI.Controls.Find("MOD1AI_ALARMOUT_HYSTERESIS0", true)[0].Invoke(new Action(() =>
             {
-                if (args.ALARMOUT_HYSTERESIS_State == FieldStatus.Unchanged)
+                if (args.ALARMOUT_HYSTERESIS_State == FieldStatus.Unblocked)
                 {
                     // Hysteresis is shown unsigned, so the full range 0 to 65535 appears without
                     // negative values.
@@ -412,7 +412,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             groupBox1AI.Controls.Find("MOD1AI_FILTER", true)[0].Invoke(new Action(() =>
             {
-                if (args.FILTER_State == FieldStatus.Unchanged)
+                if (args.FILTER_State == FieldStatus.Unblocked)
                 {
                     // The filter value is shown as unsigned 16-bit.
                     UInt16 hysteresis = (UInt16)args.FILTER;
@@ -434,7 +434,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOcbI" + i.ToString()].Invoke(new Action(() =>
                         {
-                            if (args.Inputs_State == FieldStatus.Unchanged)
+                            if (args.Inputs_State == FieldStatus.Unblocked)
                                 (groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOcbI" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean((args.Inputs & (1 << i)));
                         }));
                 }
@@ -443,7 +443,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DO_ALARM_CFG" + i.ToString()].Invoke(new Action(() =>
                     {
-                        if (args.ALARM_CFG_State[i] == FieldStatus.Unchanged)
+                        if (args.ALARM_CFG_State[i] == FieldStatus.Unblocked)
                         {
                             if (args.ALARM_CFG[i] == 1)
                             {
@@ -461,7 +461,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DO_OUTPUT_ALARM" + i.ToString()].Invoke(new Action(() =>
                     {
-                        if (args.OutputAlarm_State == FieldStatus.Unchanged)
+                        if (args.OutputAlarm_State == FieldStatus.Unblocked)
                         {
                             (groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DO_OUTPUT_ALARM" + i.ToString()] as CheckBox).Checked = Convert.ToBoolean((args.OutputAlarm & (1 << i)));
                         }
@@ -474,7 +474,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls.Find("MOD1TI1DO_OUTPUT_ALARM" + i.ToString(), true)[0].Invoke(new Action(() =>
                     {
-                        if (args.OutputAlarm_State == FieldStatus.Unchanged)
+                        if (args.OutputAlarm_State == FieldStatus.Unblocked)
                         {
                             (groupBox1TI1DO.Controls.Find("MOD1TI1DO_OUTPUT_ALARM" + i.ToString(), true)[0] as CheckBox).Checked = Convert.ToBoolean((args.OutputAlarm & (1 << i)));
                         }
@@ -488,7 +488,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     // "Value" label next to it.
                     groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAIN" + i.ToString()].Invoke(new Action(() =>
                     {
-                        if (args.Temp_AIN_State[i] == FieldStatus.Unchanged)
+                        if (args.Temp_AIN_State[i] == FieldStatus.Unblocked)
                             groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAIN" + i.ToString()].Text = args.Temp_AIN[i].ToString();
                     }));
 
@@ -533,7 +533,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
                 groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_TEMP", true)[0].Invoke(new Action(() =>
                 {
-                    if (args.CJC_TEMP_State == FieldStatus.Unchanged)
+                    if (args.CJC_TEMP_State == FieldStatus.Unblocked)
                         groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_TEMP", true)[0].Text = args.CJC_TEMP.ToString();
                 }));
 
@@ -546,7 +546,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
                 groupBox1TI1DO.Controls.Find("MOD1TI1DOCURRENT", true)[0].Invoke(new Action(() =>
                 {
-                    if (args.SOURCE_CURRENT_State == FieldStatus.Unchanged)
+                    if (args.SOURCE_CURRENT_State == FieldStatus.Unblocked)
                         groupBox1TI1DO.Controls.Find("MOD1TI1DOCURRENT", true)[0].Text = args.SOURCE_CURRENT.ToString();
                 }));
 
@@ -559,13 +559,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
                 groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_SET", true)[0].Invoke(new Action(() =>
                 {
-                    if (args.CJC_SET_State == FieldStatus.Unchanged)
+                    if (args.CJC_SET_State == FieldStatus.Unblocked)
                         groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_SET", true)[0].Text = args.CJC_SET.ToString();
                 }));
 
                 groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_OFFSET", true)[0].Invoke(new Action(() =>
                 {
-                    if (args.CJC_OFFSET_State == FieldStatus.Unchanged)
+                    if (args.CJC_OFFSET_State == FieldStatus.Unblocked)
                         groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_OFFSET", true)[0].Text = args.CJC_OFFSET.ToString();
                 }));
 
@@ -573,7 +573,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DO_ALARM_LEVEL_MAX" + i.ToString()].Invoke(new Action(() =>
                     {
-                        if (args.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unchanged)
+                        if (args.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unblocked)
                         {
                             // The register is reinterpreted as signed 16-bit, so alarm levels
                             // below zero are shown with a minus sign.
@@ -587,7 +587,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DO_ALARM_LEVEL_MIN" + i.ToString()].Invoke(new Action(() =>
                     {
-                        if (args.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unchanged)
+                        if (args.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unblocked)
                         {
                             Int16 level = (Int16)args.ALARM_LEVEL_MIN[i];
                             groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DO_ALARM_LEVEL_MIN" + i.ToString()].Text = level.ToString();
@@ -601,7 +601,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     // shared value on the 1AI page.
                     groupBox1TI1DO.Controls.Find("MOD1TI1DO_ALARMOUT_LEVEL" + i.ToString(), true)[0].Invoke(new Action(() =>
                     {
-                        if (args.ALARMOUT_LEVEL_State[i] == FieldStatus.Unchanged)
+                        if (args.ALARMOUT_LEVEL_State[i] == FieldStatus.Unblocked)
                         {
                             // Shown as signed 16-bit, matching the alarm min and max fields.
                             Int16 level = (Int16)args.ALARMOUT_LEVEL[i];
@@ -614,7 +614,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     groupBox1TI1DO.Controls.Find("MOD1TI1DO_ALARMOUT_HYSTERESIS" + i.ToString(), true)[0].Invoke(new Action(() =>
                     {
-                        if (args.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Unchanged)
+                        if (args.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Unblocked)
                         {
                             // Hysteresis is shown as unsigned 16-bit.
                             UInt16 hysteresis = (UInt16)args.ALARMOUT_HYSTERESIS[i];
@@ -625,7 +625,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
                 groupBox1TI1DO.Controls.Find("MOD1TI1DO_FILTER", true)[0].Invoke(new Action(() =>
                 {
-                    if (args.FILTER_State == FieldStatus.Unchanged)
+                    if (args.FILTER_State == FieldStatus.Unblocked)
                     {
                         // The filter value is shown unsigned.
                         UInt16 hysteresis = (UInt16)args.FILTER;

@@ -1,5 +1,6 @@
 using EVMEMEX.ModulyModbus.Konfigurator.Properties;
 using System;
+using EVMEMEX.Proprietary.Taskbar;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;

@@ -1,10 +1,12 @@
+using System;
+
 namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 {
 	/// <summary>
 	/// Register mirror of one module. Each value has a FieldStatus: Blocked while being edited,
 	/// Changed while waiting to be written, and Unblocked when polling may refresh it.
 	/// </summary>
-	public class MOD1AOData
+	public class MOD1AOData : EventArgs
 	{
 		#region Properties
 		public byte Inputs;

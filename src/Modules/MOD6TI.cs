@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
-using static MODBUS.Utils;
 
 namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 {

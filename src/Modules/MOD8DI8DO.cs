@@ -1,4 +1,3 @@
-using EVMEMEX.BF;
 using EVMEMEX.LED;
 using System;
 using System.Drawing;

@@ -1,0 +1,8 @@
+// PLACEHOLDER
+namespace EVMEMEX.ModulyModbus.Konfigurator
+{
+    partial class Konfigurator
+    {
+        private void InitializeComponent() { }
+    }
+}
