@@ -37,7 +37,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 mainTable.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             }
 
-            mainTable.RowCount = 8;
+            mainTable.RowCount = 15;
             for (int i = 0; i < mainTable.RowCount; i++)
             {
                 mainTable.RowStyles.Add(new RowStyle());
