@@ -201,7 +201,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // Keeps only the matched type tab plus the Info and Transmission tabs.
                 tabControl1.Invoke(new Action(() =>
                 { //odstranění všech záložek jiného typu modulu
-                    foreach (TabPage p in tabControl1.TabPages)
+                    foreach (TabPage p in new System.Collections.ArrayList(tabControl1.TabPages))
                     {
                         if (p != tp && p != tabPageInfo && p != tabPageTransmisja) tabControl1.TabPages.Remove(p);
                     }

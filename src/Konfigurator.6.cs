@@ -397,7 +397,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 					// With a module chosen, only its tab, Info and Transmisja remain. With no
 					// match, tp stays null, all module tabs stay visible and Info is selected.
 					if (tp != null) {
-						foreach (TabPage tabPage in tabControl1.TabPages) {
+						foreach (TabPage tabPage in new System.Collections.ArrayList (tabControl1.TabPages)) {
 							if (tabPage != tp && tabPage != tabPageInfo && tabPage != tabPageTransmisja) {
 								tabControl1.TabPages.Remove (tabPage);
 							}
