@@ -12,7 +12,7 @@ namespace EVMEMEX.Boards
     public class ExtendedBackgroundWorker : BackgroundWorker
     {
         private volatile Thread workThread;
-        private volatile bool stopped;
+        private volatile Thread abortedThread;
 
         /// <summary>
         /// DoWork runs on a thread of its own, which StopImmediately aborts; the worker's thread
@@ -38,29 +38,34 @@ namespace EVMEMEX.Boards
                     error = ExceptionDispatchInfo.Capture(ex);
                 }
             }) { IsBackground = true };
-            stopped = false;
             workThread = thread;
             thread.Start();
             thread.Join();
             workThread = null;
-            if (stopped)
+            if (abortedThread == thread)
                 e.Cancel = true;
             else if (error != null)
                 error.Throw();
         }
 
+        /// <summary>
+        /// Aborts DoWork, also one that is only about to start, and waits until the worker has
+        /// completed.
+        /// </summary>
         public void StopImmediately()
         {
-            Thread thread = workThread;
-            if (thread != null && thread != Thread.CurrentThread)
+            if (workThread == Thread.CurrentThread)
+                return;
+            while (IsBusy)
             {
-                stopped = true;
-                thread.Abort();
-                while (IsBusy)
+                Thread thread = workThread;
+                if (thread != null && thread != abortedThread)
                 {
-                    System.Windows.Forms.Application.DoEvents();
-                    Thread.Sleep(10);
+                    abortedThread = thread;
+                    thread.Abort();
                 }
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(10);
             }
         }
     }
