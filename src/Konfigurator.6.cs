@@ -406,6 +406,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 						tp = tabPageInfo;
 					}
 					tabControl1.SelectedTab = tp;
+					// Mono keeps a page's visibility when the pages around the selection move, so only tp is shown here.
+					foreach (Control page in tabControl1.TabPages) page.Visible = page == tp;
 				}));
 			} catch {
 			}

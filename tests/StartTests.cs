@@ -31,6 +31,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Assert.Equal(new[] { "tabPageMODETH", "tabPageInfo", "tabPageTransmisja" },
                     tabs.TabPages.Cast<TabPage>().Select(p => p.Name));
                 Assert.Equal("tabPageMODETH", tabs.SelectedTab.Name);
+                Assert.True(tabs.SelectedTab.Visible);
             }
         }
     }
