@@ -913,6 +913,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // transTLP
             // 
             this.transTLP.AutoSize = true;
+            this.transTLP.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.transTLP.ColumnCount = 2;
             this.transTLP.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.transTLP.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
@@ -1134,6 +1135,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // statsTLP
             // 
             this.statsTLP.AutoSize = true;
+            this.statsTLP.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.statsTLP.ColumnCount = 2;
             this.statsTLP.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.statsTLP.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
