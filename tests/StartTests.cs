@@ -23,6 +23,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             using (var k = new Konfigurator())
             {
                 k.Show();
+                Application.DoEvents();
                 var combo = (ComboBox)k.Controls.Find("currentDeviceCombo", true)[0];
                 var tabs = (TabControl)k.Controls.Find("tabControl1", true)[0];
                 combo.SelectedIndex = 3;
