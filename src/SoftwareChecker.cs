@@ -26,7 +26,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         private TaskbarNotifier taskbarNotifier1 = new TaskbarNotifier();
         public SoftwareChecker()
         {
-            runVersion = Assembly.GetEntryAssembly().GetName().Version;
+            runVersion = Assembly.GetExecutingAssembly().GetName().Version;
             sc.DoWork += Sc_DoWork;
             sc.RunWorkerAsync();
         }
@@ -78,7 +78,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         {
             if (newestVersion > runVersion)
             {
-                Process.Start("http://support.vendor.example/configurator/");
+                Process.Start(Branding.Link1Destination);
             }
         }
     }
