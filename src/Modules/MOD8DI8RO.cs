@@ -320,16 +320,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					if (uint.TryParse((sender as TextBox).Text, out uint tmp))
 					{
 						// Counter boxes are named "MOD8DI8ROcnt" plus one hex digit, so the index
-						// is the character at position 11. Changing the prefix length breaks this
+						// is the character at position 12. Changing the prefix length breaks this
 						// offset.
-						Data.Counter[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] = tmp;
+						Data.Counter[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = tmp;
 					}
 					else
-						Data.Counter[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] = 0;
-					Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] = FieldStatus.Changed;
+						Data.Counter[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = 0;
+					Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Changed;
 				}
 				else
-					Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] = FieldStatus.Unblocked;
+					Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Unblocked;
 
 			}
 			if ((sender as TextBox).Name.StartsWith("MOD8DI8ROccnt"))
@@ -339,16 +339,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					if (uint.TryParse((sender as TextBox).Text, out uint tmp))
 					{
 						// The "MOD8DI8ROccnt" prefix is one character longer than "MOD8DI8ROcnt",
-						// so the index sits at position 12. Because of that one character, a
+						// so the index sits at position 13. Because of that one character, a
 						// captured-counter box also passes the "MOD8DI8ROcnt" prefix test above.
-						Data.CCounter[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = tmp;
+						Data.CCounter[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = tmp;
 					}
 					else
-						Data.CCounter[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = 0;
-					Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Changed;
+						Data.CCounter[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = 0;
+					Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = FieldStatus.Changed;
 				}
 				else
-					Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Unblocked;
+					Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = FieldStatus.Unblocked;
 			}
 
 			if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
@@ -379,12 +379,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			if (ModbusModule.Paused) return;
 			if ((sender as TextBox).Name.StartsWith("MOD8DI8ROcnt"))
 			{
-				Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] = FieldStatus.Blocked;
+				Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Blocked;
 				oldValue = (sender as TextBox).Text;
 			}
 			if ((sender as TextBox).Name.StartsWith("MOD8DI8ROccnt"))
 			{
-				Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Blocked;
+				Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = FieldStatus.Blocked;
 				oldValue = (sender as TextBox).Text;
 			}
 			if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
