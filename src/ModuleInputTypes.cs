@@ -26,14 +26,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
     }
 
     /// <summary>
-    /// Input type codes of the 1TI1DO channel (low 5 bits of INPUT_CFG), at the positions of the
-    /// input-mode list of TEConfiguration.
+    /// Input type codes of the 1TI1DO channel (low 5 bits of INPUT_CFG), the positions of the
+    /// input-mode list of TEConfiguration. The page scales them as the 6TI page scales the same
+    /// codes: 1 in tenths of a mV, 2 in hundredths of a mV, 12 (RES_0_8k) in ohms, and every
+    /// other code, the thermocouples and resistance thermometers among them, in tenths of a °C.
     /// </summary>
     public enum MOD1TI1DOInputType
     {
         Off = 0,
-        TC_J = 3,
-        TC_K = 4,
+        TC_J = 1,
+        TC_K = 2,
         TERM_OHM = 12
     }
 
