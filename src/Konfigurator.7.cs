@@ -415,6 +415,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                             // Any other code (8 to 14) shows index 0 and marks the field as
                             // Changed. Because every read updates only Steady fields, later reads
                             // stop touching this combo box until the state is reset elsewhere.
+                            MOD8AI2DO.Data.INPUT_CFG[i] = 0;
                             MOD8AI2DO.Data.INPUT_CFG_State[i] = FieldStatus.Changed;
                         }
                     }

@@ -285,6 +285,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                                 // This writes to MOD1AI.Data, not to args. Marking the field
                                 // Changed both queues it for sending and stops later reads from
                                 // overwriting the Off shown here.
+                                MOD1AI.Data.INPUT_CFG[i] = (ushort)MOD1AIInputType.Off;
                                 MOD1AI.Data.INPUT_CFG_State[i] = FieldStatus.Changed;
                             }
                         }
@@ -297,6 +298,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                             else
                             {
                                 (groupBox1AI.Controls["tlp"].Controls["MOD1AIcfg" + i.ToString()] as ComboBox).SelectedIndex = (int)MOD1AIInputType.Off;
+                                MOD1AI.Data.INPUT_CFG[i] = (ushort)MOD1AIInputType.Off;
                                 MOD1AI.Data.INPUT_CFG_State[i] = FieldStatus.Changed;
                             }
                         }
