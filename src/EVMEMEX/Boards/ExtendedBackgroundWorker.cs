@@ -12,13 +12,11 @@ namespace EVMEMEX.Boards
     public class ExtendedBackgroundWorker : BackgroundWorker
     {
         private volatile Thread workThread;
-        private volatile Thread abortedThread;
+        private volatile bool stopping;
 
         /// <summary>
-        /// DoWork runs on a thread of its own, which StopImmediately aborts; the worker's thread
-        /// waits for it and then completes as usual. Mono can end an aborted thread without
-        /// running its catch and finally blocks (when the abort meets a null reference fault), so
-        /// nothing that completes the worker may run on the aborted thread.
+        /// DoWork runs on a thread of its own, so that an interrupt StopImmediately leaves behind
+        /// ends with that thread; the worker's thread waits for it and then completes as usual.
         /// </summary>
         protected override void OnDoWork(DoWorkEventArgs e)
         {
@@ -29,40 +27,43 @@ namespace EVMEMEX.Boards
                 {
                     base.OnDoWork(e);
                 }
-                catch (ThreadAbortException)
+                catch (ThreadInterruptedException)
                 {
-                    Thread.ResetAbort();
                 }
                 catch (Exception ex)
                 {
                     error = ExceptionDispatchInfo.Capture(ex);
                 }
             }) { IsBackground = true };
+            stopping = false;
             workThread = thread;
             thread.Start();
             thread.Join();
             workThread = null;
-            if (abortedThread == thread)
+            if (stopping)
                 e.Cancel = true;
             else if (error != null)
                 error.Throw();
         }
 
         /// <summary>
-        /// Aborts DoWork, also one that is only about to start, and waits until the worker has
-        /// completed.
+        /// Cancels DoWork and interrupts every wait it makes (Sleep, WaitOne, Invoke) until it has
+        /// ended, then waits until the worker has completed. Thread.Abort is not used: Mono can end
+        /// an aborted thread without running its catch and finally blocks, leaving locks held.
         /// </summary>
         public void StopImmediately()
         {
             if (workThread == Thread.CurrentThread)
                 return;
+            if (IsBusy && WorkerSupportsCancellation)
+                CancelAsync();
             while (IsBusy)
             {
                 Thread thread = workThread;
-                if (thread != null && thread != abortedThread)
+                if (thread != null)
                 {
-                    abortedThread = thread;
-                    thread.Abort();
+                    stopping = true;
+                    thread.Interrupt();
                 }
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(10);

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
+{
+    /// <summary>
+    /// The module on USB, through the window: the module is the stand-in's file named by
+    /// KONFIGURATOR_MODULE, present while the file exists.
+    /// </summary>
+    public class UsbModuleTests
+    {
+        readonly string file = Path.Combine(Path.GetTempPath(), "usb-module-" + Guid.NewGuid().ToString("N") + ".txt");
+        Konfigurator k;
+
+        /// <summary>
+        /// Plugs in a module with non-default settings (baud rate 6, stop bits 2, data bits 7, odd
+        /// parity, reply delay 250, ASCII; frame counters 9, 8, 7), shows the window and runs the
+        /// test, then unplugs. All on a thread of its own: DoEvents on xUnit's thread can run
+        /// xUnit's own work.
+        /// </summary>
+        void Run(Action test)
+        {
+            ExceptionDispatchInfo error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    File.WriteAllText(file, "MMT_16I 2.5\n0x0004 6 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
+                    Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
+                    using (k = new Konfigurator())
+                    {
+                        k.Show();
+                        Assert.True(Pump(() => Text("transmittedFramesTxt") == "7"));
+                        try
+                        {
+                            test();
+                        }
+                        finally
+                        {
+                            File.Delete(file);
+                            Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND"));
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ExceptionDispatchInfo.Capture(ex);
+                }
+                finally
+                {
+                    File.Delete(file + ".log");
+                    Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            error?.Throw();
+        }
+
+        static bool Pump(Func<bool> done)
+        {
+            for (int i = 0; i < 1000 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        T Find<T>(string name) where T : Control => (T)k.Controls.Find(name, true)[0];
+
+        string Text(string name) => Find<Control>(name).Text;
+
+        string[] Pages() => Find<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(p => p.Name).ToArray();
+
+        [Fact]
+        public void PluggedModuleIsShownFromItsRegisters() => Run(() =>
+        {
+            Assert.Equal(Konfigurator._("DEVICE_CONNECTED"), Text("USBStatus"));
+            Assert.Equal(Konfigurator._("MMT_16I"), Text("DeviceType"));
+            Assert.Equal("2.5", Text("DeviceFirmware"));
+            Assert.Equal(new[] { "tabPageMOD16DI", "tabPageInfo", "tabPageTransmisja" }, Pages());
+            Assert.Equal(new[] { 6, 1, 0, 1, 1 }, new[] { "baudrateCmb", "stopBitsCmb", "dataBitsCmb", "parityCmb", "modbusTypeCmb" }
+                .Select(c => Find<ComboBox>(c).SelectedIndex));
+            Assert.Equal(new[] { "250", "9", "8" }, new[] { "responseDelayTxt", "receivedFramesTxt", "receiverErrorFramesTxt" }.Select(Text));
+        });
+
+        [Fact]
+        public void UnpluggedModuleIsFoundAgain() => Run(() =>
+        {
+            string saved = File.ReadAllText(file);
+            File.Delete(file);
+            Assert.True(Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND")));
+            Assert.Equal("----------", Text("DeviceType"));
+            Assert.Equal("------", Text("DeviceFirmware"));
+            Assert.Equal(19, Pages().Length);
+            Assert.False(Find<Button>("connectButton").Enabled || Find<Button>("sendToDevice").Enabled);
+            File.WriteAllText(file, saved);
+            Assert.True(Pump(() => Text("DeviceFirmware") == "2.5"));
+            Assert.Equal(Konfigurator._("DEVICE_CONNECTED"), Text("USBStatus"));
+        });
+
+        [Fact]
+        public void TransmissionEditIsWrittenAndReadBack() => Run(() =>
+        {
+            Find<TabControl>("tabControl1").SelectedTab = Find<TabPage>("tabPageTransmisja");
+            var delay = Find<TextBox>("responseDelayTxt");
+            var baudrate = Find<ComboBox>("baudrateCmb");
+            delay.Focus();
+            delay.Text = "ms";
+            baudrate.Focus();
+            baudrate.SelectedIndex = 2;
+            delay.Focus();
+            Assert.True(Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Length == 2));
+            Assert.Equal(new[] { "0x000A 0x00 0x00", "0x0004 0x02 0x00" }, File.ReadAllLines(file + ".log"));
+            Assert.True(Pump(() => delay.Text == "0"));
+        });
+    }
+}
