@@ -21,13 +21,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         /// Plugs in a module with non-default settings (baud rate 6, stop bits 2, data bits 7, odd
         /// parity, reply delay 250, ASCII; frame counters 9, 8, 7), shows the window and runs the
         /// test, then unplugs. All on a thread of its own: DoEvents on xUnit's thread can run
-        /// xUnit's own work.
+        /// xUnit's own work. Mono's WinForms context posts to the first thread that made one, so
+        /// none is installed and the worker completes on the thread pool.
         /// </summary>
         void Run(Action test)
         {
             ExceptionDispatchInfo error = null;
             var thread = new Thread(() =>
             {
+                bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 try
                 {
                     File.WriteAllText(file, "MMT_16I 2.5\n0x0004 6 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
@@ -53,6 +56,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 }
                 finally
                 {
+                    WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
                     File.Delete(file + ".log");
                     Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
                 }
@@ -109,16 +113,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         [Fact]
         public void TransmissionEditIsWrittenAndReadBack() => Run(() =>
         {
-            Find<TabControl>("tabControl1").SelectedTab = Find<TabPage>("tabPageTransmisja");
+            var tabs = Find<TabControl>("tabControl1");
+            tabs.SelectedTab = Find<TabPage>("tabPageTransmisja");
             var delay = Find<TextBox>("responseDelayTxt");
             var baudrate = Find<ComboBox>("baudrateCmb");
-            delay.Focus();
+            delay.Select();
             delay.Text = "ms";
-            baudrate.Focus();
+            baudrate.Select();
             baudrate.SelectedIndex = 2;
-            delay.Focus();
+            tabs.Select();
             Assert.True(Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Length == 2));
-            Assert.Equal(new[] { "0x000A 0x00 0x00", "0x0004 0x02 0x00" }, File.ReadAllLines(file + ".log"));
+            Assert.Equal(new[] { "0x0004 0x02 0x00", "0x000A 0x00 0x00" }, File.ReadAllLines(file + ".log"));
             Assert.True(Pump(() => delay.Text == "0"));
         });
     }
