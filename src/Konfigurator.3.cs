@@ -354,7 +354,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                             foreach (XElement xel in xdoc.Descendants("module").Where(p => p.Element("type").Value == fwr.Value.type.ToString()))
                             {
                                 xel.SetElementValue("version", fwr.Value.fv);
-                                xel.SetElementValue("url", Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(fwr.Value.url));
+                                xel.SetElementValue("url", "/" + System.IO.Path.GetFileName(fwr.Value.url));
                             }
                             xdoc.Save(Branding.LocalFirmwareLocation + "/firmwares.xml");
                         }
