@@ -500,7 +500,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					type.Items.Add("0-10");
 				}
 				type.SelectedIndex = 0;
-				type.Width = 130;
 				type.Enter += new EventHandler(type_Enter);
 				type.Leave += new EventHandler(type_Leave);
 				// Widens the drop-down list to fit the longest item.
