@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
@@ -93,6 +96,87 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Open(saved, f.read);
             Assert.Equal(saved, Save(f.write));
             page.Dispose();
+        }
+        // The module stand-in: a module file named by KONFIGURATOR_MODULE, then the window that
+        // finds it; unplugged (file deleted) before the window goes, so its polling stops.
+        static void WithModule(string module, Action<Konfigurator, string> run)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "analog-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(file, module);
+            Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
+            using (Konfigurator k = new Konfigurator())
+            {
+                k.Show();
+                try { run(k, file); }
+                finally
+                {
+                    File.Delete(file);
+                    Until(() => k.module.ModuleType == ModbusModuleType.Unknown);
+                }
+            }
+            File.Delete(file + ".log");
+            Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
+        }
+
+        static bool Until(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        static string Text(Konfigurator k, string name) => k.Controls.Find(name, true)[0].Text;
+
+        static string[] Log(string file) => File.Exists(file + ".log") ? File.ReadAllLines(file + ".log") : new string[0];
+
+        // An edit as the technician makes it: the field gets focus, takes the value, loses focus.
+        static void Edit(Konfigurator k, string name, string value)
+        {
+            Control c = k.Controls.Find(name, true)[0];
+            MethodInfo raise(string m) => typeof(Control).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance);
+            raise("OnEnter").Invoke(c, new object[] { EventArgs.Empty });
+            if (c is ComboBox cb) cb.SelectedIndex = int.Parse(value);
+            else c.Text = value;
+            raise("OnLeave").Invoke(c, new object[] { EventArgs.Empty });
+        }
+
+        // Registers preset in the module show on the page with the unit their type selects; an
+        // edit on the page is written to its register; an input type out of range is written back
+        // as Off (1AI channel 1, 8AI2DO channel 1).
+        [Theory]
+        [InlineData("MMT_6TE 3.5\n0x68 0xD7 0\n0xA4 1 0", "MOD6TIAINValue0", "21.5 mV", "MOD6TI_ALARMOUT_HYSTERESIS1", "9", "0x00BA 0x09 0x00", null)]
+        [InlineData("MMT_8AI 3.1\n104 0x0C 0xFE\n172 5 0 9 0", "MOD8AI2DONValue0", "-500 μA", "MOD8AI2DOcfg0", "2", "0x00AC 0x02 0x00", "0x00AE 0x00 0x00")]
+        [InlineData("MMT_8AO 3.1\n120 0xFA 0\n136 3 0", "MOD8AODefValue0", "8.00 mA", "MOD8AO1", "3000", "0x006A 0xB8 0x0B", null)]
+        [InlineData("MMT_1AI 3.2\n104 0xD2 0x04\n120 1 0 9 0", "MOD1AINValue0", "1234 mV", "MOD1AI_ALARM_LEVEL_MIN0", "-250", "0x006E 0x06 0xFF", "0x007A 0x00 0x00")]
+        [InlineData("MMT_1AO 3.0\n106 0x88 0x13", "MOD1AOValue1", "5000 mV", "MOD1AODef0", "333", "0x0080 0x4D 0x01", null)]
+        [InlineData("MMT_1TE 3.0\n104 0xD7 0\n120 2 0", "MOD1TI1DOAINValue0", "2.15 mV", "MOD1TI1DO_ALARMOUT_LEVEL0", "-100", "0x007C 0x9C 0xFF", null)]
+        public void LiveReadAndWrite(string module, string shown, string text, string edited, string value, string written, string writtenBack)
+        {
+            WithModule(module, (k, file) =>
+            {
+                Assert.True(Until(() => Text(k, shown) == text), shown + ": " + Text(k, shown));
+                if (writtenBack != null)
+                    Assert.True(Until(() => Log(file).Contains(writtenBack)), string.Join("|", Log(file)));
+                Edit(k, edited, value);
+                Assert.True(Until(() => Log(file).Contains(written)), string.Join("|", Log(file)));
+            });
+        }
+
+        // The 1TI1DO page scales its input as the 6TI page scales the same input-mode codes.
+        [Fact]
+        public void UnitFollowsTheInputType()
+        {
+            WithModule("MMT_1TE 3.0\n104 0xD7 0", (k, file) =>
+            {
+                foreach (var (code, unit) in new[] { (1, "21.5 mV"), (2, "2.15 mV"), (3, "21.5 °C"), (12, "215 Ω"), (0, "") })
+                {
+                    File.WriteAllText(file, "MMT_1TE 3.0\n104 0xD7 0\n120 " + code + " 0");
+                    Assert.True(Until(() => Text(k, "MOD1TI1DOAINValue0") == unit), code + ": " + Text(k, "MOD1TI1DOAINValue0"));
+                }
+            });
         }
     }
 }
