@@ -23,6 +23,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             using (var k = new Konfigurator())
             {
                 k.Show();
+                Application.DoEvents();
                 var combo = (ComboBox)k.Controls.Find("currentDeviceCombo", true)[0];
                 var tabs = (TabControl)k.Controls.Find("tabControl1", true)[0];
                 combo.SelectedIndex = 3;
@@ -31,6 +32,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Assert.Equal(new[] { "tabPageMODETH", "tabPageInfo", "tabPageTransmisja" },
                     tabs.TabPages.Cast<TabPage>().Select(p => p.Name));
                 Assert.Equal("tabPageMODETH", tabs.SelectedTab.Name);
+                Assert.True(tabs.SelectedTab.Visible);
             }
         }
     }
