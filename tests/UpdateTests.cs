@@ -145,12 +145,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             using (Konfigurator k = new Konfigurator())
             {
                 k.Show();
-                foreach (LinkLabel link in new[] { "linkLabel1", "linkLabel2" }.Select(n => k.Controls.Find(n, true)[0]))
+                string[] names = { "linkLabel1", "linkLabel2" }, destinations = { Branding.Link1Destination, Branding.Link2Destination };
+                Assert.Equal(new[] { Branding.Link1Label, Branding.Link2Label }, names.Select(n => k.Controls.Find(n, true)[0].Text));
+                for (int i = 0; i < 2; i++)
+                {
+                    LinkLabel link = (LinkLabel)k.Controls.Find(names[i], true)[0];
                     Raise(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
-                Assert.Equal(new[] { Branding.Link1Label, Branding.Link2Label }, new[] { "linkLabel1", "linkLabel2" }.Select(n => k.Controls.Find(n, true)[0].Text));
-                Assert.True(Pump(() => File.Exists("opened") && File.ReadAllLines("opened").Length == 2));
-                Assert.EndsWith(Branding.Link1Destination, File.ReadAllLines("opened")[0]);
-                Assert.EndsWith(Branding.Link2Destination, File.ReadAllLines("opened")[1]);
+                    Assert.True(Pump(() => File.Exists("opened") && File.ReadAllLines("opened").Length == i + 1));
+                    Assert.EndsWith(destinations[i], File.ReadAllLines("opened")[i]);
+                }
             }
         }
 
