@@ -7,10 +7,22 @@ using Xunit;
 
 namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 {
+    // One window for all the dialog tests. Its first look for the module (no module: it pauses)
+    // is let run before the tests set Paused.
+    public class DialogWindow : IDisposable
+    {
+        public readonly Konfigurator K = new Konfigurator();
+        public DialogWindow() { K.CreateControl(); Application.DoEvents(); }
+        public void Dispose() { K.Dispose(); }
+    }
+
     // The dialogs are opened live (not paused) by the pages' own click handlers; a timer answers
     // them while they are modal.
-    public class DialogTests
+    public class DialogTests : IClassFixture<DialogWindow>
     {
+        readonly Konfigurator window;
+        public DialogTests(DialogWindow w) { window = w.K; }
+
         static void When(Func<Form, bool> which, Action<Form> act)
         {
             var t = new Timer { Interval = 50 };
@@ -35,15 +47,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             page.GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Find(k, button), EventArgs.Empty });
         }
 
-        static void Live(Action<Konfigurator> test)
+        void Live(Action<Konfigurator> test)
         {
-            using (var k = new Konfigurator())
-            {
-                k.CreateControl();
-                ModbusModule.Paused = false;
-                try { test(k); }
-                finally { ModbusModule.Paused = true; }
-            }
+            ModbusModule.Paused = false;
+            try { test(window); }
+            finally { ModbusModule.Paused = true; }
         }
 
         [Fact]
