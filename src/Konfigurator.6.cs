@@ -415,7 +415,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 		void LinkLabel1_LinkClicked (object sender, LinkLabelLinkClickedEventArgs e) {
 			// With .NET Framework defaults the shell opens the destination, so a link goes to the
 			// default browser.
-			Process.Start (new ProcessStartInfo (Branding.Link1Destination));
+			// Mono throws where no program can open the destination; the window goes on.
+			try { Process.Start (new ProcessStartInfo (Branding.Link1Destination)); } catch (System.ComponentModel.Win32Exception) { }
 		}
 		void Konfigurator_Load (object sender, EventArgs e) {
 			linkLabel1.Text = Branding.Link1Label;
@@ -425,7 +426,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 			Icon = System.Drawing.Icon.ExtractAssociatedIcon (Application.ExecutablePath);
 		}
 		void linkLabel2_LinkClicked (object sender, LinkLabelLinkClickedEventArgs e) {
-			Process.Start (new ProcessStartInfo (Branding.Link2Destination));
+			// Mono throws where no program can open the destination; the window goes on.
+			try { Process.Start (new ProcessStartInfo (Branding.Link2Destination)); } catch (System.ComponentModel.Win32Exception) { }
 		}
 		#endregion
 		#region Ogólne

@@ -78,7 +78,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         {
             if (newestVersion > runVersion)
             {
-                Process.Start(Branding.Link1Destination);
+                // Mono throws where no program can open the destination; the window goes on.
+                try { Process.Start(Branding.Link1Destination); } catch (Win32Exception) { }
             }
         }
     }
