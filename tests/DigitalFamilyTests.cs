@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using EVMEMEX.ModulyModbus.Konfigurator.Modules;
+using Xunit;
+
+namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
+{
+    /// <summary>
+    /// The digital families' pages, each built on plain group boxes as the window builds it.
+    /// </summary>
+    public class DigitalFamilyTests
+    {
+        class Page
+        {
+            public Action<Control, Control> Create;
+            public Action<XmlWriter> Save;
+            public Action<XmlReader> Open;
+            // For the live test: the module type, the field's register, the page's box for it and
+            // the field as the page keeps it in Data.
+            public string Type, Box;
+            public Func<long> Value;
+            public int Address;
+        }
+
+        // Per root element: the page creation of the window's constructor and the calls of
+        // SaveButton_Click and OpenFileButton_Click.
+        static readonly Dictionary<string, Page> Pages = new Dictionary<string, Page>
+        {
+            ["MOD8DI8DO"] = new Page { Create = (a, b) => { MOD8DI8DO.CreateComponentsInputs(a); MOD8DI8DO.CreateComponentsOutputs(b); }, Save = MOD8DI8DO.WriteConfiguration, Open = MOD8DI8DO.ReadConfiguration, Type = "MMT_8I8O", Address = 0x6C, Box = "MOD8DI8DOcnt1", Value = () => MOD8DI8DO.Data.Counter[1] },
+            ["MOD8DI8RO"] = new Page { Create = (a, b) => { MOD8DI8RO.CreateComponentsInputs(a); MOD8DI8RO.CreateComponentsOutputs(b); }, Save = MOD8DI8RO.writeConfiguration, Open = MOD8DI8RO.readConfiguration, Type = "MMT_8I8RO", Address = 0x6C, Box = "MOD8DI8ROcnt1", Value = () => MOD8DI8RO.Data.Counter[1] },
+            ["MOD16DI"] = new Page { Create = (a, b) => MOD16DI.CreateComponents(a), Save = MOD16DI.WriteConfiguration, Open = MOD16DI.ReadConfiguration, Type = "MMT_16I", Address = 0x94, Box = "MOD16DIcntB", Value = () => MOD16DI.Data.Counter[11] },
+            ["MOD16DO"] = new Page { Create = (a, b) => MOD16DO.CreateComponentsOutputs(a), Save = MOD16DO.WriteConfiguration, Open = MOD16DO.ReadConfiguration, Type = "MMT_16O", Address = 0x10, Box = "watchdogTxt", Value = () => MOD16DO.Data.Watchdog },
+            ["MOD6RO"] = new Page { Create = (a, b) => MOD6RO.CreateComponentsOutputs(a), Save = MOD6RO.writeConfiguration, Open = MOD6RO.readConfiguration, Type = "MMT_6RO", Address = 0x10, Box = "watchdogTxt", Value = () => MOD6RO.Data.Watchdog },
+            ["MOD16RO"] = new Page { Create = (a, b) => MOD16RO.CreateComponentsOutputs(a), Save = MOD16RO.writeConfiguration, Open = MOD16RO.readConfiguration, Type = "MMT_16RO", Address = 0x10, Box = "watchdogTxt", Value = () => MOD16RO.Data.Watchdog },
+            ["MOD8TO"] = new Page { Create = (a, b) => MOD8TO.CreateComponentsOutputs(a), Save = MOD8TO.WriteConfiguration, Open = MOD8TO.ReadConfiguration, Type = "MMT_8TR", Address = 0x10A, Box = "MOD8TOcbPWMPeriod1", Value = () => MOD8TO.Data.PwmPeriod[1] },
+            ["MOD4DI"] = new Page { Create = (a, b) => MOD4DI.CreateComponents(a), Save = MOD4DI.WriteConfiguration, Open = MOD4DI.ReadConfiguration, Type = "MMT_4DI", Address = 0x6C, Box = "MOD4DIcnt1", Value = () => MOD4DI.Data.Counter[1] },
+            ["MOD4DO"] = new Page { Create = (a, b) => MOD4DO.CreateComponentsOutputs(a), Save = MOD4DO.WriteConfiguration, Open = MOD4DO.ReadConfiguration, Type = "MMT_4DO", Address = 0x10, Box = "watchdogTxt", Value = () => MOD4DO.Data.Watchdog },
+            ["MOD2I2O"] = new Page { Create = (a, b) => { MOD2I2O.CreateComponentsInputs(a); MOD2I2O.CreateComponentsOutputs(b); }, Save = MOD2I2O.WriteConfiguration, Open = MOD2I2O.ReadConfiguration, Type = "MMT_2I2O", Address = 0x6C, Box = "MOD2I2Ocnt1", Value = () => MOD2I2O.Data.Counter[1] },
+            ["MODETH"] = new Page { Create = (a, b) => { MODETH.CreateComponentsInputs(a); MODETH.CreateComponentsOutputs(b); }, Save = MODETH.WriteConfiguration, Open = MODETH.ReadConfiguration, Type = "MMT_ETH", Address = 0x6C, Box = "MODETHcnt1", Value = () => MODETH.Data.Counter[1] },
+        };
+
+        static IEnumerable<Control> Fields(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                if (child is CheckBox || child is TextBox)
+                    yield return child;
+                foreach (Control f in Fields(child))
+                    yield return f;
+            }
+        }
+
+        static string Save(Page page)
+        {
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment, NewLineOnAttributes = true, Indent = true }))
+                page.Save(writer);
+            return text.ToString();
+        }
+
+        [Theory]
+        [InlineData("MOD8DI8DO")]
+        [InlineData("MOD8DI8RO")]
+        [InlineData("MOD16DI")]
+        [InlineData("MOD16DO")]
+        [InlineData("MOD6RO")]
+        [InlineData("MOD16RO")]
+        [InlineData("MOD8TO")]
+        [InlineData("MOD4DI")]
+        [InlineData("MOD4DO")]
+        [InlineData("MOD2I2O")]
+        [InlineData("MODETH")]
+        public void SavedPageOpensAgain(string family)
+        {
+            Page page = Pages[family];
+            using (var inputs = new GroupBox())
+            using (var outputs = new GroupBox())
+            {
+                page.Create(inputs, outputs);
+                // Offline the module is paused, and OpenFileButton_Click pauses it before reading.
+                ModbusModule.Paused = true;
+                var fields = new List<Control>(Fields(inputs));
+                fields.AddRange(Fields(outputs));
+                int n = 0;
+                foreach (Control f in fields)
+                {
+                    if (f is CheckBox box) box.Checked = n++ % 3 != 1;
+                    else f.Text = (100 + n++).ToString();
+                }
+                string saved = Save(page);
+
+                foreach (Control f in fields)
+                {
+                    if (f is CheckBox box) box.Checked = false;
+                    else f.Text = "";
+                }
+                using (var reader = XmlReader.Create(new StringReader(saved), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment, CloseInput = false }))
+                {
+                    reader.MoveToContent();
+                    Assert.Equal(family, reader.Name);
+                    page.Open(reader);
+                }
+
+                Assert.Equal(saved, Save(page));
+            }
+        }
+
+        // Posts to the thread pool: the worker's completion needs no message loop of whichever
+        // thread first made a control.
+        class PoolContext : SynchronizationContext { }
+
+        static void Pump(string what, Func<bool> until)
+        {
+            for (int i = 0; i < 500 && !until(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            Assert.True(until(), what);
+        }
+
+        // Typing into a box: Enter, the text a moment later (a poll running meanwhile leaves the box
+        // alone), Leave. The events are raised directly: Mono's focus follows the X server late.
+        static void Type(TextBox box, string text)
+        {
+            Raise(box, "OnEnter");
+            Thread.Sleep(50);
+            box.Text = text;
+            Raise(box, "OnLeave");
+        }
+
+        static void Raise(Control control, string on)
+        {
+            typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        [Theory]
+        [InlineData("MOD8DI8DO")]
+        [InlineData("MOD8DI8RO")]
+        [InlineData("MOD16DI")]
+        [InlineData("MOD16DO")]
+        [InlineData("MOD6RO")]
+        [InlineData("MOD16RO")]
+        [InlineData("MOD8TO")]
+        [InlineData("MOD4DI")]
+        [InlineData("MOD4DO")]
+        [InlineData("MOD2I2O")]
+        [InlineData("MODETH")]
+        public void ModuleReadAndWrittenLive(string family)
+        {
+            Page page = Pages[family];
+            string file = Path.Combine(Path.GetTempPath(), "digital-" + family + ".module");
+            File.Delete(file + ".log");
+            File.WriteAllText(file, $"{page.Type} 3.0\n0x{page.Address:X} 0x39 0x30\n");
+            Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
+            SynchronizationContext context = SynchronizationContext.Current;
+            using (var form = new Form())
+            {
+                var inputs = new GroupBox();
+                var outputs = new GroupBox();
+                form.Controls.Add(inputs);
+                form.Controls.Add(outputs);
+                page.Create(inputs, outputs);
+                form.Show();
+                SynchronizationContext.SetSynchronizationContext(new PoolContext());
+                var module = new ModbusModule();
+                module.RegisterHandle(form.Handle);
+                int headers = 0;
+                module.OnModbusModuleRecognizedType += (sender, header) => Interlocked.Increment(ref headers);
+                module.CheckDevicePresent();
+                ModbusModule.Paused = false;
+                // Read as a second program would, leaving the module free to append.
+                Func<string> log = () =>
+                {
+                    if (!File.Exists(file + ".log")) return "";
+                    using (var reader = new StreamReader(new FileStream(file + ".log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        return reader.ReadToEnd();
+                };
+
+                Pump("read", () => page.Value() == 12345);
+                var box = (TextBox)form.Controls.Find(page.Box, true)[0];
+                Type(box, "54321");
+                Pump("written", () => log().Contains($"0x{page.Address:X4} 0x31 0xD4"));
+                // Two header events a pass: after the third the module has been read again.
+                int seen = Volatile.Read(ref headers);
+                Pump("kept after the next read", () => Volatile.Read(ref headers) > seen + 2 && page.Value() == 54321);
+                Type(box, "x");
+                Pump("not a number written as 0", () => log().Contains($"0x{page.Address:X4} 0x00 0x00"));
+
+                module.backgroundReader.CancelAsync();
+                Pump("stopped", () => !module.backgroundReader.IsBusy);
+                ModbusModule.Paused = true;
+            }
+            SynchronizationContext.SetSynchronizationContext(context);
+            Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
+            File.Delete(file);
+        }
+    }
+}
