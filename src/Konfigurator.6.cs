@@ -397,7 +397,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 					// With a module chosen, only its tab, Info and Transmisja remain. With no
 					// match, tp stays null, all module tabs stay visible and Info is selected.
 					if (tp != null) {
-						foreach (TabPage tabPage in tabControl1.TabPages) {
+						foreach (TabPage tabPage in new System.Collections.ArrayList (tabControl1.TabPages)) {
 							if (tabPage != tp && tabPage != tabPageInfo && tabPage != tabPageTransmisja) {
 								tabControl1.TabPages.Remove (tabPage);
 							}
@@ -406,6 +406,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 						tp = tabPageInfo;
 					}
 					tabControl1.SelectedTab = tp;
+					// Mono keeps a page's visibility when the pages around the selection move, so only tp is shown here.
+					foreach (Control page in tabControl1.TabPages) page.Visible = page == tp;
 				}));
 			} catch {
 			}
@@ -413,7 +415,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 		void LinkLabel1_LinkClicked (object sender, LinkLabelLinkClickedEventArgs e) {
 			// With .NET Framework defaults the shell opens the destination, so a link goes to the
 			// default browser.
-			Process.Start (new ProcessStartInfo (Branding.Link1Destination));
+			// Mono throws where no program can open the destination; the window goes on.
+			try { Process.Start (new ProcessStartInfo (Branding.Link1Destination)); } catch (System.ComponentModel.Win32Exception) { }
 		}
 		void Konfigurator_Load (object sender, EventArgs e) {
 			linkLabel1.Text = Branding.Link1Label;
@@ -423,7 +426,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 			Icon = System.Drawing.Icon.ExtractAssociatedIcon (Application.ExecutablePath);
 		}
 		void linkLabel2_LinkClicked (object sender, LinkLabelLinkClickedEventArgs e) {
-			Process.Start (new ProcessStartInfo (Branding.Link2Destination));
+			// Mono throws where no program can open the destination; the window goes on.
+			try { Process.Start (new ProcessStartInfo (Branding.Link2Destination)); } catch (System.ComponentModel.Win32Exception) { }
 		}
 		#endregion
 		#region Ogólne

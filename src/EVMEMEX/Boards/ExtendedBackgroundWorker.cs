@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace EVMEMEX.Boards
@@ -10,36 +12,61 @@ namespace EVMEMEX.Boards
     public class ExtendedBackgroundWorker : BackgroundWorker
     {
         private volatile Thread workThread;
+        private volatile bool stopping;
 
+        /// <summary>
+        /// DoWork runs on a thread of its own, so that an interrupt StopImmediately leaves behind
+        /// ends with that thread; the worker's thread waits for it and then completes as usual.
+        /// </summary>
         protected override void OnDoWork(DoWorkEventArgs e)
         {
-            workThread = Thread.CurrentThread;
-            try
+            ExceptionDispatchInfo error = null;
+            Thread thread = new Thread(() =>
             {
-                base.OnDoWork(e);
-            }
-            catch (ThreadAbortException)
-            {
+                try
+                {
+                    base.OnDoWork(e);
+                }
+                catch (ThreadInterruptedException)
+                {
+                }
+                catch (Exception ex)
+                {
+                    error = ExceptionDispatchInfo.Capture(ex);
+                }
+            }) { IsBackground = true };
+            stopping = false;
+            workThread = thread;
+            thread.Start();
+            thread.Join();
+            workThread = null;
+            if (stopping)
                 e.Cancel = true;
-                Thread.ResetAbort();
-            }
-            finally
-            {
-                workThread = null;
-            }
+            else if (error != null)
+                error.Throw();
         }
 
+        /// <summary>
+        /// Cancels DoWork and interrupts every wait it makes (Sleep, WaitOne, Invoke) until it has
+        /// ended, then waits until the worker has completed. Thread.Abort is not used: Mono can end
+        /// an aborted thread without running its catch and finally blocks, leaving locks held.
+        /// </summary>
         public void StopImmediately()
         {
-            Thread thread = workThread;
-            if (thread != null && thread != Thread.CurrentThread)
+            if (workThread == Thread.CurrentThread)
+                return;
+            if (IsBusy && WorkerSupportsCancellation)
+                CancelAsync();
+            while (IsBusy)
             {
-                thread.Abort();
-                while (IsBusy)
+                Thread thread = workThread;
+                if (thread != null)
                 {
-                    System.Windows.Forms.Application.DoEvents();
-                    Thread.Sleep(10);
+                    stopping = true;
+                    thread.Interrupt();
                 }
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(10);
             }
         }
     }
