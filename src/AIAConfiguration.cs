@@ -1,66 +1,14 @@
-using System;
-using System.Drawing;
-using System.Windows.Forms;
-
 namespace EVMEMEX.ModulyModbus.Konfigurator
 {
-    public partial class AIAConfiguration : Form
+    /// <summary>
+    /// The alarm-output configuration of an analog input module: TEAConfiguration with the
+    /// module's channels, MMT_1AI has 2, the others 8.
+    /// </summary>
+    public class AIAConfiguration : TEAConfiguration
     {
-        /// <summary>
-        /// alarmoutCfg is the alarm output's configuration word: bit i set means the alarm of
-        /// channel i switches the output. type is the module: MMT_1AI has 2 channels, the others 8.
-        /// </summary>
-        public AIAConfiguration(UInt16 alarmoutCfg, ModbusModuleType type = ModbusModuleType.MMT_8AI)
+        public AIAConfiguration(ushort alarmoutCfg, ModbusModuleType type = ModbusModuleType.MMT_8AI)
+            : base(alarmoutCfg, type == ModbusModuleType.MMT_1AI ? 2 : 8)
         {
-            InitializeComponent();
-            this.StartPosition = FormStartPosition.CenterParent;
-            int channels = type == ModbusModuleType.MMT_1AI ? 2 : 8;
-
-            TableLayoutPanel tlp = new TableLayoutPanel() { Name = "tlp", AutoSize = true, Padding = new Padding(1), Location = new Point(15, 15), Width = 10, Height = 10, ColumnCount = 1 };
-            tlp.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-            for (int i = 0; i < channels; i++)
-            {
-                CheckBox cbx = new CheckBox() { Name = $"Channel{i}", AutoSize = true, FlatStyle = FlatStyle.Flat, Text = String.Format(Konfigurator._("CHANNEL"), i + 1), Checked = (alarmoutCfg & (1 << i)) != 0 };
-                tlp.Controls.Add(cbx, 0, i);
-            }
-
-            AlarmoutCfg = alarmoutCfg;
-
-            this.Controls.Add(tlp);
-            // The buttons are anchored to the bottom, so they stay below the channel list.
-            this.ClientSize = new Size(this.ClientSize.Width, tlp.PreferredSize.Height + 60);
-            this.ChangeLanguage();
         }
-
-        private void Button1_Click(object sender, EventArgs e)
-        {
-            // Only the bits of the listed channels change; the rest of the word is kept.
-            foreach (CheckBox cbx in this.Controls["tlp"].Controls)
-            {
-                int bit = 1 << Convert.ToInt32(cbx.Name.Substring(7));
-                AlarmoutCfg = (UInt16)(cbx.Checked ? AlarmoutCfg | bit : AlarmoutCfg & ~bit);
-            }
-
-            // Setting DialogResult closes the modal dialog and returns OK to the caller.
-            this.DialogResult = DialogResult.OK;
-        }
-
-        private void ChangeLanguage()
-        {
-            button2.Text = Konfigurator._("CANCEL");
-            button1.Text = Konfigurator._("OK");
-
-            this.Text = Konfigurator._("ALARM_OUTPUT_SETTINGS");
-        }
-
-        private void AIAConfiguration_Load(object sender, EventArgs e)
-        {
-            this.Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
-        }
-
-        /// <summary>
-        /// Bit i is set when the alarm of channel i switches the output.
-        /// </summary>
-        public UInt16 AlarmoutCfg { get; set; }
     }
 }
