@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -29,6 +30,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
         // Per root element: the page creation of the window's constructor and the calls of
         // SaveButton_Click and OpenFileButton_Click.
+        public static IEnumerable<object[]> Families => Pages.Keys.Select(family => new object[] { family });
+
         static readonly Dictionary<string, Page> Pages = new Dictionary<string, Page>
         {
             ["MOD8DI8DO"] = new Page { Create = (a, b) => { MOD8DI8DO.CreateComponentsInputs(a); MOD8DI8DO.CreateComponentsOutputs(b); }, Save = MOD8DI8DO.WriteConfiguration, Open = MOD8DI8DO.ReadConfiguration, Type = "MMT_8I8O", Address = 0x6C, Box = "MOD8DI8DOcnt1", Value = () => MOD8DI8DO.Data.Counter[1] },
@@ -64,17 +67,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         }
 
         [Theory]
-        [InlineData("MOD8DI8DO")]
-        [InlineData("MOD8DI8RO")]
-        [InlineData("MOD16DI")]
-        [InlineData("MOD16DO")]
-        [InlineData("MOD6RO")]
-        [InlineData("MOD16RO")]
-        [InlineData("MOD8TO")]
-        [InlineData("MOD4DI")]
-        [InlineData("MOD4DO")]
-        [InlineData("MOD2I2O")]
-        [InlineData("MODETH")]
+        [MemberData(nameof(Families))]
         public void SavedPageOpensAgain(string family)
         {
             Page page = Pages[family];
@@ -140,17 +133,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         }
 
         [Theory]
-        [InlineData("MOD8DI8DO")]
-        [InlineData("MOD8DI8RO")]
-        [InlineData("MOD16DI")]
-        [InlineData("MOD16DO")]
-        [InlineData("MOD6RO")]
-        [InlineData("MOD16RO")]
-        [InlineData("MOD8TO")]
-        [InlineData("MOD4DI")]
-        [InlineData("MOD4DO")]
-        [InlineData("MOD2I2O")]
-        [InlineData("MODETH")]
+        [MemberData(nameof(Families))]
         public void ModuleReadAndWrittenLive(string family)
         {
             Page page = Pages[family];
