@@ -262,6 +262,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 					case ModbusModuleType.MMT_FBD_8I8O:
 					case ModbusModuleType.SDM_8I8O:
 					case ModbusModuleType.MMT_8I8O:
+					case ModbusModuleType.MMT_8I8TR:
 						MOD8DI8DO.Read8DI8DOModule (this);
 						OnModbusModuleRead8DI8DO?.Invoke (this, MOD8DI8DO.Data);
 						break;
@@ -345,6 +346,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 					case ModbusModuleType.MMT_FBD_8I8O:
 					case ModbusModuleType.SDM_8I8O:
 					case ModbusModuleType.MMT_8I8O:
+					case ModbusModuleType.MMT_8I8TR:
 						MOD8DI8DO.Write8DI8DOModule (this);
 						break;
 					case ModbusModuleType.MMT_8I8RO:
