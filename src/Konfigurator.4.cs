@@ -285,7 +285,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             // The update button is always hidden or shown again here, so a stale button from a
             // previous module does not persist.
-            button1.Invoke(new Action(() =>
+            Invoke(new Action(() =>
             {
                 button1.Visible = showUpdate;
             }));

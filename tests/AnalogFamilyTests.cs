@@ -63,7 +63,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         [InlineData("1AI")]
         [InlineData("1AO")]
         [InlineData("1TI1DO")]
-        public void SaveThenOpenGivesThePageBack(string family)
+        public void SaveThenOpenGivesThePageBack(string family) => UI.Run(() =>
         {
             var f = Families[family];
             ModbusModule.Paused = true;
@@ -96,10 +96,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Open(saved, f.read);
             Assert.Equal(saved, Save(f.write));
             page.Dispose();
-        }
+        });
         // The module stand-in: a module file named by KONFIGURATOR_MODULE, then the window that
         // finds it; unplugged (file deleted) before the window goes, so its polling stops.
-        static void WithModule(string module, Action<Konfigurator, string> run)
+        static void WithModule(string module, Action<Konfigurator, string> run) => UI.Run(() =>
         {
             string file = Path.Combine(Path.GetTempPath(), "analog-" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(file, module);
@@ -116,7 +116,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
             File.Delete(file + ".log");
             Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
-        }
+        });
 
         static bool Until(Func<bool> done)
         {

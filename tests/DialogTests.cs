@@ -11,9 +11,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
     // is let run before the tests set Paused.
     public class DialogWindow : IDisposable
     {
-        public readonly Konfigurator K = new Konfigurator();
-        public DialogWindow() { K.CreateControl(); Application.DoEvents(); }
-        public void Dispose() { K.Dispose(); }
+        public Konfigurator K;
+        public DialogWindow() => UI.Run(() => { K = new Konfigurator(); K.CreateControl(); Application.DoEvents(); });
+        public void Dispose() => UI.Run(K.Dispose);
     }
 
     // The dialogs are opened live (not paused) by the pages' own click handlers; a timer answers
@@ -47,12 +47,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             page.GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Find(k, button), EventArgs.Empty });
         }
 
-        void Live(Action<Konfigurator> test)
+        void Live(Action<Konfigurator> test) => UI.Run(() =>
         {
             ModbusModule.Paused = false;
             try { test(window); }
             finally { ModbusModule.Paused = true; }
-        }
+        });
 
         [Fact]
         public void CounterConfigurationOkAndCancel() => Live(k =>

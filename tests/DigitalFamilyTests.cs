@@ -32,6 +32,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         // SaveButton_Click and OpenFileButton_Click.
         public static IEnumerable<object[]> Families => Pages.Keys.Select(family => new object[] { family });
 
+        // Each page live with its module type; the 8DI8DO page serves MMT_8I8TR as well.
+        public static IEnumerable<object[]> Modules => Pages.Select(p => new object[] { p.Key, p.Value.Type }).Append(new object[] { "MOD8DI8DO", "MMT_8I8TR" });
+
         static readonly Dictionary<string, Page> Pages = new Dictionary<string, Page>
         {
             ["MOD8DI8DO"] = new Page { Create = (a, b) => { MOD8DI8DO.CreateComponentsInputs(a); MOD8DI8DO.CreateComponentsOutputs(b); }, Save = MOD8DI8DO.WriteConfiguration, Open = MOD8DI8DO.ReadConfiguration, Type = "MMT_8I8O", Address = 0x6C, Box = "MOD8DI8DOcnt1", Value = () => MOD8DI8DO.Data.Counter[1] },
@@ -68,7 +71,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
         [Theory]
         [MemberData(nameof(Families))]
-        public void SavedPageOpensAgain(string family)
+        public void SavedPageOpensAgain(string family) => UI.Run(() =>
         {
             Page page = Pages[family];
             using (var inputs = new GroupBox())
@@ -101,11 +104,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
                 Assert.Equal(saved, Save(page));
             }
-        }
-
-        // Posts to the thread pool: the worker's completion needs no message loop of whichever
-        // thread first made a control.
-        class PoolContext : SynchronizationContext { }
+        });
 
         static void Pump(string what, Func<bool> until)
         {
@@ -133,15 +132,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         }
 
         [Theory]
-        [MemberData(nameof(Families))]
-        public void ModuleReadAndWrittenLive(string family)
+        [MemberData(nameof(Modules))]
+        public void ModuleReadAndWrittenLive(string family, string type) => UI.Run(() =>
         {
             Page page = Pages[family];
-            string file = Path.Combine(Path.GetTempPath(), "digital-" + family + ".module");
+            string file = Path.Combine(Path.GetTempPath(), "digital-" + type + ".module");
             File.Delete(file + ".log");
-            File.WriteAllText(file, $"{page.Type} 3.0\n0x{page.Address:X} 0x39 0x30\n");
+            File.WriteAllText(file, $"{type} 3.0\n0x{page.Address:X} 0x39 0x30\n");
             Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
-            SynchronizationContext context = SynchronizationContext.Current;
             using (var form = new Form())
             {
                 var inputs = new GroupBox();
@@ -150,7 +148,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 form.Controls.Add(outputs);
                 page.Create(inputs, outputs);
                 form.Show();
-                SynchronizationContext.SetSynchronizationContext(new PoolContext());
                 var module = new ModbusModule();
                 module.RegisterHandle(form.Handle);
                 int headers = 0;
@@ -179,9 +176,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Pump("stopped", () => !module.backgroundReader.IsBusy);
                 ModbusModule.Paused = true;
             }
-            SynchronizationContext.SetSynchronizationContext(context);
             Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
             File.Delete(file);
-        }
+        });
     }
 }

@@ -18,7 +18,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             (T)typeof(Konfigurator).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(o);
 
         [Fact]
-        public void EachLanguageGivesItsTextForEveryKey()
+        public void EachLanguageGivesItsTextForEveryKey() => UI.Run(() =>
         {
             var keys = new ResourceManager("EVMEMEX.ModulyModbus.Konfigurator.Resources.Lang.polish", typeof(Konfigurator).Assembly)
                 .GetResourceSet(CultureInfo.InvariantCulture, true, false).Cast<DictionaryEntry>().Select(e => (string)e.Key).ToList();
@@ -34,10 +34,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     Assert.All(keys, key => Assert.NotNull(rm.GetString(key)));
                 }
             }
-        }
+        });
 
         [Fact]
-        public void NextWindowStartsInTheChosenLanguage()
+        public void NextWindowStartsInTheChosenLanguage() => UI.Run(() =>
         {
             var reg = Registry.CurrentUser.CreateSubKey(@"Software\EVMEMEX\Konfigurator Modbus");
             object saved = reg.GetValue("Language");
@@ -60,6 +60,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             {
                 if (saved != null) reg.SetValue("Language", saved); else reg.DeleteValue("Language", false);
             }
-        }
+        });
     }
 }

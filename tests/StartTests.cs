@@ -7,7 +7,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
     public class StartTests
     {
         [Fact]
-        public void WindowShowsAndClosesWithNoDevice()
+        public void WindowShowsAndClosesWithNoDevice() => UI.Run(() =>
         {
             var k = new Konfigurator();
             k.Show();
@@ -15,10 +15,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Assert.True(k.Visible);
             k.Close();
             Assert.True(k.IsDisposed);
-        }
+        });
 
         [Fact]
-        public void ChoosingAFamilyLeavesOnlyItsPage()
+        public void ChoosingAFamilyLeavesOnlyItsPage() => UI.Run(() =>
         {
             using (var k = new Konfigurator())
             {
@@ -34,6 +34,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Assert.Equal("tabPageMODETH", tabs.SelectedTab.Name);
                 Assert.True(tabs.SelectedTab.Visible);
             }
-        }
+        });
     }
 }

@@ -1,4 +1,7 @@
+using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -14,17 +17,41 @@ namespace System.Runtime.CompilerServices
 
 namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 {
-    static class TestSetup
+    /// <summary>
+    /// The window's thread, as Program.Main makes it: an STA thread running Application.Run. It is
+    /// the first to make a WinForms context (Mono's posts to the thread that made the first), so
+    /// the workers' completions and progress come back to it. The tests run on it.
+    /// </summary>
+    static class UI
     {
-        /// <summary>
-        /// Mono's WinForms synchronization context posts to the thread that first made one; the
-        /// tests make windows on several threads, which end, so none is installed and the workers
-        /// complete on the thread pool.
-        /// </summary>
+        static Control invoker;
+
         [ModuleInitializer]
-        internal static void NoWinFormsContext()
+        internal static void Start()
         {
-            WindowsFormsSynchronizationContext.AutoInstall = false;
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                invoker = new Control();
+                invoker.CreateControl();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+        }
+
+        public static void Run(Action test)
+        {
+            ExceptionDispatchInfo error = null;
+            invoker.Invoke(new Action(() =>
+            {
+                try { test(); }
+                catch (Exception ex) { error = ExceptionDispatchInfo.Capture(ex); }
+            }));
+            error?.Throw();
         }
     }
 }

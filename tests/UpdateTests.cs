@@ -1,10 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -59,15 +61,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
         public void Dispose()
         {
-            foreach (Form f in Application.OpenForms.OfType<Form>().ToList())
-                f.Dispose();
+            UI.Run(() =>
+            {
+                foreach (Form f in Application.OpenForms.OfType<Form>().ToList())
+                    f.Dispose();
+            });
             string dir = Environment.CurrentDirectory;
             Environment.CurrentDirectory = cwd;
             Directory.Delete(dir, true);
         }
 
         [Fact]
-        public void NewProgramVersionNoticeLeadsToTheDownloadPage()
+        public void NewProgramVersionNoticeLeadsToTheDownloadPage() => UI.Run(() =>
         {
             Opener(Branding.Link1Destination);
             string software = Path.Combine(server.Dir, "software.xml");
@@ -88,10 +93,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Assert.True(Pump(() => File.Exists("opened")));
                 Assert.EndsWith(Branding.Link1Destination, File.ReadAllText("opened").Trim());
             }
-        }
+        });
 
         [Fact]
-        public void GetFirmwareFetchesMissingThenRaisedImages()
+        public void GetFirmwareFetchesMissingThenRaisedImages() => UI.Run(() =>
         {
             using (Konfigurator k = new Konfigurator())
             {
@@ -107,10 +112,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
                 Assert.Null(GetFirmware(k));
             }
-        }
+        });
 
         [Fact]
-        public void UpgradeSendsTheImageThatReplacedTheLocalOne()
+        public void UpgradeSendsTheImageThatReplacedTheLocalOne() => UI.Run(() =>
         {
             string module = Path.GetFullPath("module.txt");
             File.WriteAllText(module, "MMT_4DI 2.0\n");
@@ -120,25 +125,29 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 using (Konfigurator k = new Konfigurator())
                 {
                     k.Show();
+                    // Where the pointer reaches the button (the window is wider than the screen).
+                    k.Location = Point.Empty;
+                    // Recognition shows the family's page; "get firmware" and the upgrade button are on Info.
+                    Assert.True(Pump(() => k.module.ModuleType == ModbusModuleType.MMT_4DI), "recognized");
+                    ((TabControl)k.Controls.Find("tabControl1", true)[0]).SelectedTab = (TabPage)k.Controls.Find("tabPageInfo", true)[0];
                     GetFirmware(k);
                     byte[] image = Publish("MMT_4DI", "2.2");
                     GetFirmware(k);
-                    // Recognition shows the family's page; the upgrade button is on Info.
-                    ((TabControl)k.Controls.Find("tabControl1", true)[0]).SelectedTab = (TabPage)k.Controls.Find("tabPageInfo", true)[0];
                     Control upgrade = k.Controls.Find("button1", true)[0];
-                    Assert.True(Pump(() => upgrade.Visible));
-                    Raise(upgrade, "OnClick", EventArgs.Empty);
-                    Assert.True(Pump(() => File.Exists(module + ".firmware") && k.module.ModuleType == ModbusModuleType.MMT_4DI, 30000));
+                    Assert.True(Pump(() => upgrade.Visible), "shown");
+                    Pump(() => false, 500);
+                    Press(upgrade);
+                    Assert.True(Pump(() => File.Exists(module + ".firmware") && k.module.ModuleType == ModbusModuleType.MMT_4DI, 30000), "upgraded");
                     Assert.Equal(100, ((ProgressBar)k.Controls.Find("progressBar1", true)[0]).Value);
                     Array.Resize(ref image, 512);
                     Assert.Equal(image, File.ReadAllBytes(module + ".firmware"));
                 }
             }
             finally { Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null); }
-        }
+        });
 
         [Fact]
-        public void LinksShowAndOpenBrandingsDestinations()
+        public void LinksShowAndOpenBrandingsDestinations() => UI.Run(() =>
         {
             Opener(Branding.Link1Destination);
             Opener(Branding.Link2Destination);
@@ -155,10 +164,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     Assert.EndsWith(destinations[i], File.ReadAllLines("opened")[i]);
                 }
             }
-        }
+        });
 
         [Fact]
-        public void FirmwareListEntryOfUnknownTypeKeepsTheOthers()
+        public void FirmwareListEntryOfUnknownTypeKeepsTheOthers() => UI.Run(() =>
         {
             Directory.CreateDirectory("firmware");
             File.WriteAllText("firmware/firmwares.xml", "<firmwares><module><type>MMT_4DI</type><version>2.1</version><url>/a.bin</url></module>"
@@ -168,7 +177,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Assert.Equal(new Version(2, 1), Konfigurator.localFirmwares["MMT_4DI"].fv);
                 Assert.Equal("/b.bin", Konfigurator.localFirmwares["Unknown"].url);
             }
-        }
+        });
 
         /// <summary>
         /// Mono's shell execute first runs the file name it is given as a program from the working
@@ -200,6 +209,25 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
             string content = (string)typeof(TaskbarNotifier).GetField("content", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(notice);
             return content.Substring(0, content.Length - Konfigurator._("FW_UPDATES_AVAILABLE_MSG").Length);
+        }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, int press, ulong delay);
+
+        /// <summary>
+        /// Presses and releases the mouse button over the control through the X server, as a user
+        /// does: the press reaches the control only if the window's thread handles its window.
+        /// </summary>
+        static void Press(Control c)
+        {
+            Point p = c.PointToScreen(new Point(c.Width / 2, c.Height / 2));
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            XTestFakeMotionEvent(display, -1, p.X, p.Y, 0);
+            XTestFakeButtonEvent(display, 1, 1, 0);
+            XTestFakeButtonEvent(display, 1, 0, 0);
+            XCloseDisplay(display);
         }
 
         /// <summary>

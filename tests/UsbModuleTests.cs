@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -20,52 +19,35 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         /// <summary>
         /// Plugs in a module with non-default settings (baud rate 6, stop bits 2, data bits 7, odd
         /// parity, reply delay 250, ASCII; frame counters 9, 8, 7), shows the window and runs the
-        /// test, then unplugs. All on a thread of its own: DoEvents on xUnit's thread can run
-        /// xUnit's own work. Mono's WinForms context posts to the first thread that made one, so
-        /// none is installed and the worker completes on the thread pool.
+        /// test, then unplugs.
         /// </summary>
-        void Run(Action test)
+        void Run(Action test) => UI.Run(() =>
         {
-            ExceptionDispatchInfo error = null;
-            var thread = new Thread(() =>
+            try
             {
-                bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
-                WindowsFormsSynchronizationContext.AutoInstall = false;
-                try
+                File.WriteAllText(file, "MMT_16I 2.5\n0x0004 6 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
+                Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
+                using (k = new Konfigurator())
                 {
-                    File.WriteAllText(file, "MMT_16I 2.5\n0x0004 6 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
-                    Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
-                    using (k = new Konfigurator())
+                    k.Show();
+                    Assert.True(Pump(() => Text("transmittedFramesTxt") == "7"));
+                    try
                     {
-                        k.Show();
-                        Assert.True(Pump(() => Text("transmittedFramesTxt") == "7"));
-                        try
-                        {
-                            test();
-                        }
-                        finally
-                        {
-                            File.Delete(file);
-                            Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND"));
-                        }
+                        test();
+                    }
+                    finally
+                    {
+                        File.Delete(file);
+                        Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND"));
                     }
                 }
-                catch (Exception ex)
-                {
-                    error = ExceptionDispatchInfo.Capture(ex);
-                }
-                finally
-                {
-                    WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
-                    File.Delete(file + ".log");
-                    Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            error?.Throw();
-        }
+            }
+            finally
+            {
+                File.Delete(file + ".log");
+                Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
+            }
+        });
 
         static bool Pump(Func<bool> done)
         {
