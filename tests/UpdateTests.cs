@@ -135,6 +135,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     GetFirmware(k);
                     Control upgrade = k.Controls.Find("button1", true)[0];
                     Assert.True(Pump(() => upgrade.Visible), "shown");
+                    // Its window is mapped before the press.
                     Pump(() => false, 500);
                     Press(upgrade);
                     Assert.True(Pump(() => File.Exists(module + ".firmware") && k.module.ModuleType == ModbusModuleType.MMT_4DI, 30000), "upgraded");
