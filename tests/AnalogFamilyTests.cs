@@ -111,22 +111,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 finally
                 {
                     File.Delete(file);
-                    Until(() => k.module.ModuleType == ModbusModuleType.Unknown);
+                    UI.Pump(() => k.module.ModuleType == ModbusModuleType.Unknown);
                 }
             }
             File.Delete(file + ".log");
             Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
         });
-
-        static bool Until(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            return done();
-        }
 
         static string Text(Konfigurator k, string name) => k.Controls.Find(name, true)[0].Text;
 
@@ -157,11 +147,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         {
             WithModule(module, (k, file) =>
             {
-                Assert.True(Until(() => Text(k, shown) == text), shown + ": " + Text(k, shown));
+                Assert.True(UI.Pump(() => Text(k, shown) == text), shown + ": " + Text(k, shown));
                 if (writtenBack != null)
-                    Assert.True(Until(() => Log(file).Contains(writtenBack)), string.Join("|", Log(file)));
+                    Assert.True(UI.Pump(() => Log(file).Contains(writtenBack)), string.Join("|", Log(file)));
                 Edit(k, edited, value);
-                Assert.True(Until(() => Log(file).Contains(written)), string.Join("|", Log(file)));
+                Assert.True(UI.Pump(() => Log(file).Contains(written)), string.Join("|", Log(file)));
             });
         }
 
@@ -174,7 +164,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 foreach (var (code, unit) in new[] { (1, "21.5 mV"), (2, "2.15 mV"), (3, "21.5 °C"), (12, "215 Ω"), (0, "") })
                 {
                     File.WriteAllText(file, "MMT_1TE 3.0\n104 0xD7 0\n120 " + code + " 0");
-                    Assert.True(Until(() => Text(k, "MOD1TI1DOAINValue0") == unit), code + ": " + Text(k, "MOD1TI1DOAINValue0"));
+                    Assert.True(UI.Pump(() => Text(k, "MOD1TI1DOAINValue0") == unit), code + ": " + Text(k, "MOD1TI1DOAINValue0"));
                 }
             });
         }

@@ -106,16 +106,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
         });
 
-        static void Pump(string what, Func<bool> until)
-        {
-            for (int i = 0; i < 500 && !until(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            Assert.True(until(), what);
-        }
-
         // Typing into a box: Enter, the text a moment later (a poll running meanwhile leaves the box
         // alone), Leave. The events are raised directly: Mono's focus follows the X server late.
         static void Type(TextBox box, string text)
@@ -162,18 +152,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                         return reader.ReadToEnd();
                 };
 
-                Pump("read", () => page.Value() == 12345);
+                Assert.True(UI.Pump(() => page.Value() == 12345), "read");
                 var box = (TextBox)form.Controls.Find(page.Box, true)[0];
                 Type(box, "54321");
-                Pump("written", () => log().Contains($"0x{page.Address:X4} 0x31 0xD4"));
+                Assert.True(UI.Pump(() => log().Contains($"0x{page.Address:X4} 0x31 0xD4")), "written");
                 // Two header events a pass: after the third the module has been read again.
                 int seen = Volatile.Read(ref headers);
-                Pump("kept after the next read", () => Volatile.Read(ref headers) > seen + 2 && page.Value() == 54321);
+                Assert.True(UI.Pump(() => Volatile.Read(ref headers) > seen + 2 && page.Value() == 54321), "kept after the next read");
                 Type(box, "x");
-                Pump("not a number written as 0", () => log().Contains($"0x{page.Address:X4} 0x00 0x00"));
+                Assert.True(UI.Pump(() => log().Contains($"0x{page.Address:X4} 0x00 0x00")), "not a number written as 0");
 
                 module.backgroundReader.CancelAsync();
-                Pump("stopped", () => !module.backgroundReader.IsBusy);
+                Assert.True(UI.Pump(() => !module.backgroundReader.IsBusy), "stopped");
                 ModbusModule.Paused = true;
             }
             Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);

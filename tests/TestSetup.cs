@@ -53,5 +53,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }));
             error?.Throw();
         }
+
+        /// <summary>
+        /// Lets the window's messages run until done holds or ms have passed; returns done.
+        /// </summary>
+        public static bool Pump(Func<bool> done, int ms = 10000)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(ms); !done() && DateTime.Now < end; Thread.Sleep(10))
+                Application.DoEvents();
+            return done();
+        }
     }
 }

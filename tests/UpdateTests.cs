@@ -35,7 +35,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             // SoftwareChecker leaves its response open, which holds one of the two connections a host
             // gets; the program makes one window, the tests make several.
             System.Net.ServicePointManager.FindServicePoint(new Uri("http://127.0.0.1:8400/")).ConnectionLimit = 100;
-            UpdateTests.Pump(() => { try { new TcpClient("127.0.0.1", 8400).Close(); return true; } catch { return false; } });
+            UI.Pump(() => { try { new TcpClient("127.0.0.1", 8400).Close(); return true; } catch { return false; } });
         }
 
         public void Dispose()
@@ -80,17 +80,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             using (Konfigurator k = new Konfigurator())
             {
                 k.Show();
-                Pump(() => false, 2000);
+                UI.Pump(() => false, 2000);
                 Assert.Null(Notice("NEW_SOFTWARE"));
             }
             File.WriteAllText(software, "<software><version>99.0</version></software>");
             using (Konfigurator k = new Konfigurator())
             {
                 k.Show();
-                Assert.True(Pump(() => Notice("NEW_SOFTWARE") != null));
+                Assert.True(UI.Pump(() => Notice("NEW_SOFTWARE") != null));
                 TaskbarNotifier notice = Notice("NEW_SOFTWARE");
                 Raise(notice, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, notice.ContentRectangle.X + 1, notice.ContentRectangle.Y + 1, 0));
-                Assert.True(Pump(() => File.Exists("opened")));
+                Assert.True(UI.Pump(() => File.Exists("opened")));
                 Assert.EndsWith(Branding.Link1Destination, File.ReadAllText("opened").Trim());
             }
         });
@@ -128,17 +128,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     // Where the pointer reaches the button (the window is wider than the screen).
                     k.Location = Point.Empty;
                     // Recognition shows the family's page; "get firmware" and the upgrade button are on Info.
-                    Assert.True(Pump(() => k.module.ModuleType == ModbusModuleType.MMT_4DI), "recognized");
+                    Assert.True(UI.Pump(() => k.module.ModuleType == ModbusModuleType.MMT_4DI), "recognized");
                     ((TabControl)k.Controls.Find("tabControl1", true)[0]).SelectedTab = (TabPage)k.Controls.Find("tabPageInfo", true)[0];
                     GetFirmware(k);
                     byte[] image = Publish("MMT_4DI", "2.2");
                     GetFirmware(k);
                     Control upgrade = k.Controls.Find("button1", true)[0];
-                    Assert.True(Pump(() => upgrade.Visible), "shown");
+                    Assert.True(UI.Pump(() => upgrade.Visible), "shown");
                     // Its window is mapped before the press.
-                    Pump(() => false, 500);
+                    UI.Pump(() => false, 500);
                     Press(upgrade);
-                    Assert.True(Pump(() => File.Exists(module + ".firmware") && k.module.ModuleType == ModbusModuleType.MMT_4DI, 30000), "upgraded");
+                    Assert.True(UI.Pump(() => File.Exists(module + ".firmware") && k.module.ModuleType == ModbusModuleType.MMT_4DI, 30000), "upgraded");
                     Assert.Equal(100, ((ProgressBar)k.Controls.Find("progressBar1", true)[0]).Value);
                     Array.Resize(ref image, 512);
                     Assert.Equal(image, File.ReadAllBytes(module + ".firmware"));
@@ -161,7 +161,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 {
                     LinkLabel link = (LinkLabel)k.Controls.Find(names[i], true)[0];
                     Raise(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
-                    Assert.True(Pump(() => File.Exists("opened") && File.ReadAllLines("opened").Length == i + 1));
+                    Assert.True(UI.Pump(() => File.Exists("opened") && File.ReadAllLines("opened").Length == i + 1));
                     Assert.EndsWith(destinations[i], File.ReadAllLines("opened")[i]);
                 }
             }
@@ -201,7 +201,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Control get = k.Controls.Find("button2", true)[0];
             BackgroundWorker checker = (BackgroundWorker)typeof(Konfigurator).GetField("firmwareChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(k);
             Raise(get, "OnClick", EventArgs.Empty);
-            Assert.True(Pump(() => get.Enabled && !checker.IsBusy, 30000));
+            Assert.True(UI.Pump(() => get.Enabled && !checker.IsBusy, 30000));
             TaskbarNotifier notice = Notice("FW_UPDATES_AVAILABLE");
             if (notice == null)
             {
@@ -242,13 +242,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             list.Descendants("module").Single(m => m.Element("type").Value == type).SetElementValue("version", version);
             list.Save(Path.Combine(server.Dir, "firmwares.xml"));
             return image;
-        }
-
-        public static bool Pump(Func<bool> done, int ms = 10000)
-        {
-            for (DateTime end = DateTime.Now.AddMilliseconds(ms); !done() && DateTime.Now < end; Thread.Sleep(10))
-                Application.DoEvents();
-            return done();
         }
 
         static TaskbarNotifier Notice(string title) =>

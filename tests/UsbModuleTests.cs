@@ -30,7 +30,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 using (k = new Konfigurator())
                 {
                     k.Show();
-                    Assert.True(Pump(() => Text("transmittedFramesTxt") == "7"));
+                    Assert.True(UI.Pump(() => Text("transmittedFramesTxt") == "7"));
                     try
                     {
                         test();
@@ -38,7 +38,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     finally
                     {
                         File.Delete(file);
-                        Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND"));
+                        UI.Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND"));
                     }
                 }
             }
@@ -48,16 +48,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
             }
         });
-
-        static bool Pump(Func<bool> done)
-        {
-            for (int i = 0; i < 1000 && !done(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return done();
-        }
 
         T Find<T>(string name) where T : Control => (T)k.Controls.Find(name, true)[0];
 
@@ -82,13 +72,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         {
             string saved = File.ReadAllText(file);
             File.Delete(file);
-            Assert.True(Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND")));
+            Assert.True(UI.Pump(() => Text("USBStatus") == Konfigurator._("DEVICE_NOT_FOUND")));
             Assert.Equal("----------", Text("DeviceType"));
             Assert.Equal("------", Text("DeviceFirmware"));
             Assert.Equal(19, Pages().Length);
             Assert.False(Find<Button>("connectButton").Enabled || Find<Button>("sendToDevice").Enabled);
             File.WriteAllText(file, saved);
-            Assert.True(Pump(() => Text("DeviceFirmware") == "2.5"));
+            Assert.True(UI.Pump(() => Text("DeviceFirmware") == "2.5"));
             Assert.Equal(Konfigurator._("DEVICE_CONNECTED"), Text("USBStatus"));
         });
 
@@ -104,9 +94,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             baudrate.Select();
             baudrate.SelectedIndex = 2;
             tabs.Select();
-            Assert.True(Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Length == 2));
+            Assert.True(UI.Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Length == 2));
             Assert.Equal(new[] { "0x0004 0x02 0x00", "0x000A 0x00 0x00" }, File.ReadAllLines(file + ".log"));
-            Assert.True(Pump(() => delay.Text == "0"));
+            Assert.True(UI.Pump(() => delay.Text == "0"));
         });
     }
 }
