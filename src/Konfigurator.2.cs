@@ -144,14 +144,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 dfLang = LanguageType.English;
             try
             {
-                // Creates the key chain first so that the read-only OpenSubKey calls below do not
-                // return null.
-                Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("EVMEMEX").CreateSubKey("Konfigurator Modbus");
-                object get = Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("EVMEMEX").OpenSubKey("Konfigurator Modbus").GetValue("Language");
+                // Creates the key chain first, so that the key is there to read; it is closed when
+                // this block ends.
+                using RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\EVMEMEX\Konfigurator Modbus");
+                object get = key.GetValue("Language");
                 // On first run, the default language is saved so later starts use it.
                 if (get == null)
                 {
-                    Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("EVMEMEX").CreateSubKey("Konfigurator Modbus").SetValue("Language",dfLang.ToString());
+                    key.SetValue("Language",dfLang.ToString());
                     language = dfLang;
                     LangComboBox.SelectedItem = language.ToString();
                 }

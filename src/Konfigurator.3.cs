@@ -59,7 +59,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 default:
                     break;
             }
-            Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("EVMEMEX").CreateSubKey("Konfigurator Modbus").SetValue("Language", language.ToString());
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EVMEMEX\Konfigurator Modbus"))
+                key.SetValue("Language", language.ToString());
             ChangeLanguage();
         }
 
@@ -160,6 +161,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
 
             firmwareChecker.DoWork += FirmwareChecker_DoWork;
+            // A download or list error ends the worker early: it is told, and the button is
+            // enabled again.
+            firmwareChecker.RunWorkerCompleted += (sender, args) =>
+            {
+                if (args.Error == null) return;
+                taskbarNotifier1.Show(_("MSG_ERROR"), args.Error.Message);
+                button2.Enabled = true;
+            };
             firmwareChecker.WorkerSupportsCancellation = true;
             softwareVersion.Text = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             groupBox4.Click += (sender, args) =>
@@ -327,6 +336,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             firmwares = string.Empty;
             remoteFirmwares.Clear();
             XmlTextReader reader = new XmlTextReader(Branding.FirmwareXMLLocation);
+            // An unreachable or malformed list throws here, so it is not taken for an empty one.
+            reader.MoveToContent();
             ParseFirmwares(reader, remoteFirmwares);
             reader.Close();
 
@@ -345,7 +356,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                         {
                             firmwares += _(fwr.Key) + ", ";
                             Console.WriteLine("sciagam " + fwr.Key);
-                            WebClient webClient = new WebClient();
+                            using WebClient webClient = new WebClient();
                             webClient.DownloadFile(
                                 fwr.Value.url,
                                 Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(fwr.Value.url)
@@ -364,7 +375,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                             if (!System.IO.File.Exists(Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(localFirmwares[fwr.Key].url)))
                             {
                                 Console.WriteLine("Brakuje pliku, ściągam");
-                                WebClient webClient = new WebClient();
+                                using WebClient webClient = new WebClient();
                                 webClient.DownloadFile(
                                     fwr.Value.url,
                                     Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(fwr.Value.url)
@@ -373,7 +384,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                             }
                             else
                             {
-                                WebClient webClient = new WebClient();
+                                using WebClient webClient = new WebClient();
                                 byte[] remote = webClient.DownloadData(fwr.Value.url);
                                 byte[] local = System.IO.File.ReadAllBytes(Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(fwr.Value.url));
                                 if (!ArraysEqual(remote, local))
@@ -391,7 +402,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     else
                     {
                         Console.WriteLine("dodaje " + fwr.Key);
-                        WebClient webClient = new WebClient();
+                        using WebClient webClient = new WebClient();
                         webClient.DownloadFile(
                             fwr.Value.url,
                             Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(fwr.Value.url)
@@ -413,7 +424,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 xdoc.Add(xelem);
                 foreach (KeyValuePair<string, Firmware> fwr in remoteFirmwares)
                 {
-                    WebClient webClient = new WebClient();
+                    using WebClient webClient = new WebClient();
                     webClient.DownloadFile(
                         fwr.Value.url,
                         Branding.LocalFirmwareLocation + "/" + System.IO.Path.GetFileName(fwr.Value.url));

@@ -323,8 +323,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             }
 
             // An exception thrown inside Invoke reaches this catch. An out-of-range code therefore
-            // falls back to the stored code 0, with combo index 3 (19200), and is marked Changed
-            // so the value gets written back.
+            // falls back to combo index 3 (19200), stored as code 3, and is marked Changed so the
+            // value gets written back.
             if (ModbusModule.modbusHeader.BAUD_RATEState == FieldStatus.Unblocked)
             {
                 try
@@ -340,7 +340,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     {
                         baudrateCmb.SelectedIndex = 3; //velikost 19200 v comboboxu
                     }));
-                    ModbusModule.modbusHeader.BAUD_RATE = 0;
+                    ModbusModule.modbusHeader.BAUD_RATE = 3;
                     ModbusModule.modbusHeader.BAUD_RATEState = FieldStatus.Changed;
                 }
             }

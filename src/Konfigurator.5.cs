@@ -143,8 +143,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
         /// <summary>
         /// Cancels selection of any tab other than Info, Transmisja and the one that fits the
-        /// module type. MMT_16RO and unknown types fall through with no check, so every tab can be
-        /// selected for them.
+        /// module type. Unknown types fall through with no check, so every tab can be selected for
+        /// them.
         /// </summary>
         private void TabControl1_Selecting(object sender, TabControlCancelEventArgs e)
         {
@@ -178,6 +178,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     if (e.TabPage != tabPageInfo && e.TabPage != tabPageTransmisja && e.TabPage != tabPageMOD6RO)
                         e.Cancel = true;
                     break;
+                case ModbusModuleType.MMT_16RO:
                 case ModbusModuleType.SDM_16RO:
                     if (e.TabPage != tabPageInfo && e.TabPage != tabPageTransmisja && e.TabPage != tabPageMOD16RO)
                         e.Cancel = true;
@@ -230,8 +231,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 case ModbusModuleType.MMT_ETH:
                     if (e.TabPage != tabPageInfo && e.TabPage != tabPageTransmisja && e.TabPage != tabPageMODETH)
                         e.Cancel = true;
-                    break;
-                case ModbusModuleType.MMT_16RO:
                     break;
                 default:
                     break;

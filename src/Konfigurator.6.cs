@@ -28,15 +28,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 				if ((FileStream = saveFileDialog1.OpenFile ()) != null) {
 					// Fragment conformance lets the module settings and the transmission settings
 					// be written as separate top-level elements with no common root. CloseOutput
-					// is false, so closing the writer leaves the file stream open until it is
-					// closed explicitly below.
+					// is true, so the writer closes the file stream with itself, also when a
+					// module's settings throw.
 					XmlWriterSettings cSettings = new XmlWriterSettings () {
 						ConformanceLevel = ConformanceLevel.Fragment,
 						NewLineOnAttributes = true,
 						Indent = true,
-						CloseOutput = false
+						CloseOutput = true
 					};
-					XmlWriter writer = XmlWriter.Create (FileStream, cSettings);
+					using XmlWriter writer = XmlWriter.Create (FileStream, cSettings);
 					// Unknown never reaches this switch because of the check at the top. A type
 					// with no case here produces a file with no elements. Each case writes the
 					// module settings before the transmission settings.
@@ -124,8 +124,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator {
 							WriteTransmissionConfig (writer);
 							break;
 					}
-					// Flush before Close so buffered XML reaches the stream. The stream is then
-					// closed on its own, because the writer does not close it.
+					// Flush before Close so buffered XML reaches the stream, which the writer then
+					// closes.
 					writer.Flush ();
 					writer.Close ();
 					FileStream.Close ();

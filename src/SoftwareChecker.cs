@@ -33,7 +33,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
         private void Sc_DoWork(object sender, DoWorkEventArgs e)
         {
-            XmlTextReader xr = new XmlTextReader(remoteSoftwareUrl);
+            using XmlTextReader xr = new XmlTextReader(remoteSoftwareUrl);
             xr.DtdProcessing = DtdProcessing.Ignore;
             string temp = "";
             try

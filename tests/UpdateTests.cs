@@ -32,8 +32,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Process which = Process.Start(new ProcessStartInfo("python3", "-c \"import sys; print(sys.executable)\"") { UseShellExecute = false, RedirectStandardOutput = true });
             server = Process.Start(new ProcessStartInfo(which.StandardOutput.ReadLine(), "-m http.server 8400 --bind 127.0.0.1 --directory " + Dir) { UseShellExecute = false, RedirectStandardError = true });
             server.BeginErrorReadLine();
-            // SoftwareChecker leaves its response open, which holds one of the two connections a host
-            // gets; the program makes one window, the tests make several.
+            // A request that failed may leave its response open, which holds one of the two
+            // connections a host gets; the program makes one window, the tests make several.
             System.Net.ServicePointManager.FindServicePoint(new Uri("http://127.0.0.1:8400/")).ConnectionLimit = 100;
             UI.Pump(() => { try { new TcpClient("127.0.0.1", 8400).Close(); return true; } catch { return false; } });
         }
@@ -147,6 +147,30 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             finally { Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null); }
         });
 
+        // An image and then the list the server does not have are each told as an error, and the
+        // button can be pressed again.
+        [Fact]
+        public void GetFirmwareTellsOfAMissingImageOrList() => UI.Run(() =>
+        {
+            string image = Path.Combine(server.Dir, "MMT_16I.bin"), list = Path.Combine(server.Dir, "firmwares.xml");
+            File.Move(image, image + ".away");
+            try
+            {
+                using (Konfigurator k = new Konfigurator())
+                {
+                    k.Show();
+                    Assert.Equal("MSG_ERROR", GetFirmware(k));
+                    File.Move(list, list + ".away");
+                    Assert.Equal("MSG_ERROR", GetFirmware(k));
+                }
+            }
+            finally
+            {
+                File.Move(image + ".away", image);
+                if (File.Exists(list + ".away")) File.Move(list + ".away", list);
+            }
+        });
+
         [Fact]
         public void LinksShowAndOpenBrandingsDestinations() => UI.Run(() =>
         {
@@ -194,7 +218,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
         /// <summary>
         /// Clicks the Info page's "get firmware" button and waits for it to be enabled again;
-        /// returns the modules the notice lists, or null when it says there are no updates.
+        /// returns the modules the notice lists, null when it says there are no updates, or
+        /// "MSG_ERROR" when it tells of an error.
         /// </summary>
         string GetFirmware(Konfigurator k)
         {
@@ -202,6 +227,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             BackgroundWorker checker = (BackgroundWorker)typeof(Konfigurator).GetField("firmwareChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(k);
             Raise(get, "OnClick", EventArgs.Empty);
             Assert.True(UI.Pump(() => get.Enabled && !checker.IsBusy, 30000));
+            if (Notice("MSG_ERROR") != null)
+                return "MSG_ERROR";
             TaskbarNotifier notice = Notice("FW_UPDATES_AVAILABLE");
             if (notice == null)
             {

@@ -18,14 +18,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
         /// <summary>
         /// Plugs in a module with non-default settings (baud rate 6, stop bits 2, data bits 7, odd
-        /// parity, reply delay 250, ASCII; frame counters 9, 8, 7), shows the window and runs the
-        /// test, then unplugs.
+        /// parity, reply delay 250, ASCII; frame counters 9, 8, 7), or with the given baud rate
+        /// code, shows the window and runs the test, then unplugs.
         /// </summary>
-        void Run(Action test) => UI.Run(() =>
+        void Run(Action test, int baudRate = 6) => UI.Run(() =>
         {
             try
             {
-                File.WriteAllText(file, "MMT_16I 2.5\n0x0004 6 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
+                File.WriteAllText(file, "MMT_16I 2.5\n0x0004 " + baudRate + " 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
                 Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
                 using (k = new Konfigurator())
                 {
@@ -81,6 +81,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Assert.True(UI.Pump(() => Text("DeviceFirmware") == "2.5"));
             Assert.Equal(Konfigurator._("DEVICE_CONNECTED"), Text("USBStatus"));
         });
+
+        // A code the baud rate list has no entry for shows 19200 and is written back as its code, 3.
+        [Fact]
+        public void UnknownBaudRateIsWrittenBackAs19200() => Run(() =>
+        {
+            Assert.True(UI.Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Contains("0x0004 0x03 0x00")));
+            Assert.True(UI.Pump(() => Find<ComboBox>("baudrateCmb").SelectedIndex == 3));
+        }, 20);
 
         [Fact]
         public void TransmissionEditIsWrittenAndReadBack() => Run(() =>

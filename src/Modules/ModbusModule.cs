@@ -190,7 +190,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 				send [6] |= 0x80;
 				// Compares the command, address, length and payload bytes of the echo with what
 				// was sent. Byte 0, the report id, is skipped.
-				for (uint i = 1; i < data.Length + 6; i++) {
+				for (uint i = 1; i < data.Length + 7; i++) {
 					if (receivedData [i] != send [i])
 						return false;
 				}
