@@ -535,39 +535,39 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
         /// <summary>
         /// Blocking the field stops header refreshes from overwriting the text while it is being
-        /// edited. oldValue records the text on entry so that Leave can tell whether anything
-        /// changed. Controls are matched by name prefix, so "modbus" picks modbusAddressTxt here.
+        /// edited. oldValue records the text on entry, or null while an edit waits to be sent, so
+        /// that Leave can tell whether anything changed. Controls are matched by name prefix, so "modbus" picks modbusAddressTxt here.
         /// </summary>
         private void Txt_Enter(object sender, EventArgs e)
         {
             if ((sender as TextBox).Name.StartsWith("modbus"))
             {
+                oldValue = ModbusModule.modbusHeader.ADDR_DIP_SWITCHState == FieldStatus.Changed ? null : modbusAddressTxt.Text;
                 ModbusModule.modbusHeader.ADDR_DIP_SWITCHState = FieldStatus.Blocked;
-                oldValue = modbusAddressTxt.Text;
             }
 
             if ((sender as TextBox).Name.StartsWith("response"))
             {
+                oldValue = ModbusModule.modbusHeader.REPLY_DELAYState == FieldStatus.Changed ? null : responseDelayTxt.Text;
                 ModbusModule.modbusHeader.REPLY_DELAYState = FieldStatus.Blocked;
-                oldValue = responseDelayTxt.Text;
             }
 
             if ((sender as TextBox).Name.StartsWith("receivedFramesTxt"))
             {
+                oldValue = ModbusModule.modbusHeader.RECEIVED_FRAMESState == FieldStatus.Changed ? null : receivedFramesTxt.Text;
                 ModbusModule.modbusHeader.RECEIVED_FRAMESState = FieldStatus.Blocked;
-                oldValue = receivedFramesTxt.Text;
             }
 
             if ((sender as TextBox).Name.StartsWith("receiverErrorFramesTxt"))
             {
+                oldValue = ModbusModule.modbusHeader.ERROR_FRAMESState == FieldStatus.Changed ? null : receiverErrorFramesTxt.Text;
                 ModbusModule.modbusHeader.ERROR_FRAMESState = FieldStatus.Blocked;
-                oldValue = receiverErrorFramesTxt.Text;
             }
 
             if ((sender as TextBox).Name.StartsWith("transmittedFramesTxt"))
             {
+                oldValue = ModbusModule.modbusHeader.TRANSMITTED_FRAMESState == FieldStatus.Changed ? null : transmittedFramesTxt.Text;
                 ModbusModule.modbusHeader.TRANSMITTED_FRAMESState = FieldStatus.Blocked;
-                oldValue = transmittedFramesTxt.Text;
             }
         }
 
@@ -701,7 +701,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
 
         /// <summary>
-        /// Blocks refreshes of the selected combo while it has focus and records the selected text.
+        /// Blocks refreshes of the selected combo while it has focus and records the selected text,
+        /// or null while an edit waits to be sent.
         /// When nothing is selected, SelectedItem is null, the exception is swallowed, and oldValue
         /// keeps its previous content. The "modbus" prefix here matches modbusTypeCmb.
         /// </summary>
@@ -709,48 +710,48 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         {
             if ((sender as ComboBox).Name.StartsWith("baudrate"))
             {
-                ModbusModule.modbusHeader.BAUD_RATEState = FieldStatus.Blocked;
                 try
                 {
-                    oldValue = baudrateCmb.SelectedItem.ToString();
+                    oldValue = ModbusModule.modbusHeader.BAUD_RATEState == FieldStatus.Changed ? null : baudrateCmb.SelectedItem.ToString();
                 }
                 catch { }
+                ModbusModule.modbusHeader.BAUD_RATEState = FieldStatus.Blocked;
             }
             if ((sender as ComboBox).Name.StartsWith("stop"))
             {
-                ModbusModule.modbusHeader.STOP_BITSState = FieldStatus.Blocked;
                 try
                 {
-                    oldValue = stopBitsCmb.SelectedItem.ToString();
+                    oldValue = ModbusModule.modbusHeader.STOP_BITSState == FieldStatus.Changed ? null : stopBitsCmb.SelectedItem.ToString();
                 }
                 catch { }
+                ModbusModule.modbusHeader.STOP_BITSState = FieldStatus.Blocked;
             }
             if ((sender as ComboBox).Name.StartsWith("data"))
             {
-                ModbusModule.modbusHeader.DATA_BITSState = FieldStatus.Blocked;
                 try
                 {
-                    oldValue = dataBitsCmb.SelectedItem.ToString();
+                    oldValue = ModbusModule.modbusHeader.DATA_BITSState == FieldStatus.Changed ? null : dataBitsCmb.SelectedItem.ToString();
                 }
                 catch { }
+                ModbusModule.modbusHeader.DATA_BITSState = FieldStatus.Blocked;
             }
             if ((sender as ComboBox).Name.StartsWith("parity"))
             {
-                ModbusModule.modbusHeader.PARITY_BITSState = FieldStatus.Blocked;
                 try
                 {
-                    oldValue = parityCmb.SelectedItem.ToString();
+                    oldValue = ModbusModule.modbusHeader.PARITY_BITSState == FieldStatus.Changed ? null : parityCmb.SelectedItem.ToString();
                 }
                 catch { }
+                ModbusModule.modbusHeader.PARITY_BITSState = FieldStatus.Blocked;
             }
             if ((sender as ComboBox).Name.StartsWith("modbus"))
             {
-                ModbusModule.modbusHeader.MODBUS_CFGState = FieldStatus.Blocked;
                 try
                 {
-                    oldValue = modbusTypeCmb.SelectedItem.ToString();
+                    oldValue = ModbusModule.modbusHeader.MODBUS_CFGState == FieldStatus.Changed ? null : modbusTypeCmb.SelectedItem.ToString();
                 }
                 catch { }
+                ModbusModule.modbusHeader.MODBUS_CFGState = FieldStatus.Blocked;
             }
         }
     }

@@ -29,7 +29,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             Label lbl = new Label() { AutoSize = true, Name = "InputModeLbl", TextAlign = ContentAlignment.MiddleRight, Anchor = AnchorStyles.None };
             tlp.Controls.Add(lbl, 0, 0);
-            ComboBox cb = new ComboBox() { Name = $"MOD6TIcfg", Anchor = AnchorStyles.None, FlatStyle = FlatStyle.Flat, Width = 160 };
+            ComboBox cb = new ComboBox() { Name = $"MOD6TIcfg", Anchor = AnchorStyles.None, FlatStyle = FlatStyle.Flat, Width = 160, DropDownStyle = ComboBoxStyle.DropDownList };
             tlp.SetColumnSpan(cb, 2);
             tlp.Controls.Add(cb, 1, 0);
             // Attached before ChangeLanguage sets SelectedIndex, so that first selection already

@@ -53,9 +53,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
         }
 
-        // Every field of the page gets a value of its own (alarm levels negative), the dialog
-        // settings kept in the file get 35; saved, the page cleared, opened and saved again, the
-        // file must come back the same.
+        // Every field of the page gets a value of its own (alarm levels negative; every fourth box
+        // left empty and every fourth a word, as a user may leave them), the dialog settings kept
+        // in the file get 35; saved, the page cleared, opened and saved again, the file must come
+        // back the same.
         [Theory]
         [InlineData("6TI")]
         [InlineData("8AI2DO")]
@@ -69,11 +70,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             ModbusModule.Paused = true;
             GroupBox page = new GroupBox();
             f.create(page);
-            int k = 2;
+            int k = 2, t = 0;
             foreach (Control c in All(page))
             {
                 if (c is TextBox)
-                    c.Text = (c.Name.Contains("LEVEL") ? -k : k).ToString();
+                    c.Text = new[] { "", "x", (c.Name.Contains("LEVEL") ? -k : k).ToString(), k.ToString() }[t++ % 4];
                 else if (c is ComboBox cb)
                     cb.SelectedIndex = cb.Items.Count - 1;
                 else if (c is CheckBox x)
@@ -152,6 +153,32 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     Assert.True(UI.Pump(() => Log(file).Contains(writtenBack)), string.Join("|", Log(file)));
                 Edit(k, edited, value);
                 Assert.True(UI.Pump(() => Log(file).Contains(written)), string.Join("|", Log(file)));
+            });
+        }
+
+        // Text typed into a type list, which offers only its items, leaves an item chosen, and
+        // leaving the list does not fail.
+        [Theory]
+        [InlineData("MMT_1AO 3.0", "MOD1AOcfg0")]
+        [InlineData("MMT_8AO 3.1", "MOD8AOcfg0")]
+        [InlineData("MMT_8AI 3.1", "MOD8AI2DOcfg0")]
+        public void TypedTextLeavesTheTypeListsItem(string module, string list)
+        {
+            WithModule(module, (k, file) =>
+            {
+                var cb = (ComboBox)k.Controls.Find(list, true)[0];
+                k.Location = System.Drawing.Point.Empty;
+                Assert.True(UI.Pump(() => cb.Visible && cb.SelectedItem != null), "shown");
+                UI.Pump(() => false, 500);
+                MethodInfo raise(string m) => typeof(Control).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance);
+                raise("OnEnter").Invoke(cb, new object[] { EventArgs.Empty });
+                k.Activate();
+                UI.Press(cb);
+                Assert.True(UI.Pump(() => cb.Focused), "clicked");
+                UI.Keys("z", "z", "Escape");
+                UI.Pump(() => false, 300);
+                raise("OnLeave").Invoke(cb, new object[] { EventArgs.Empty });
+                Assert.NotNull(cb.SelectedItem);
             });
         }
 

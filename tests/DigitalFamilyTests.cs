@@ -82,11 +82,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 ModbusModule.Paused = true;
                 var fields = new List<Control>(Fields(inputs));
                 fields.AddRange(Fields(outputs));
-                int n = 0;
+                // Text boxes as a user may leave them: empty, a word, a counter above the signed
+                // range, a number.
+                int n = 0, t = 0;
                 foreach (Control f in fields)
                 {
                     if (f is CheckBox box) box.Checked = n++ % 3 != 1;
-                    else f.Text = (100 + n++).ToString();
+                    else f.Text = new[] { "", "x", (4000000000 + n).ToString(), (100 + n).ToString() }[t++ % 4];
                 }
                 string saved = Save(page);
 
@@ -121,11 +123,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
         }
 
-        [Theory]
-        [MemberData(nameof(Modules))]
-        public void ModuleReadAndWrittenLive(string family, string type) => UI.Run(() =>
+        /// <summary>
+        /// The page on a form, live with the module stand-in of the given type whose page field
+        /// holds 12345; the test gets the form, the module, the count of header events and the
+        /// module's write log; the polling is stopped after it.
+        /// </summary>
+        static void Live(Page page, string type, Action<Form, ModbusModule, Func<int>, Func<string>> test)
         {
-            Page page = Pages[family];
             string file = Path.Combine(Path.GetTempPath(), "digital-" + type + ".module");
             File.Delete(file + ".log");
             File.WriteAllText(file, $"{type} 3.0\n0x{page.Address:X} 0x39 0x30\n");
@@ -153,14 +157,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 };
 
                 Assert.True(UI.Pump(() => page.Value() == 12345), "read");
-                var box = (TextBox)form.Controls.Find(page.Box, true)[0];
-                Type(box, "54321");
-                Assert.True(UI.Pump(() => log().Contains($"0x{page.Address:X4} 0x31 0xD4")), "written");
-                // Two header events a pass: after the third the module has been read again.
-                int seen = Volatile.Read(ref headers);
-                Assert.True(UI.Pump(() => Volatile.Read(ref headers) > seen + 2 && page.Value() == 54321), "kept after the next read");
-                Type(box, "x");
-                Assert.True(UI.Pump(() => log().Contains($"0x{page.Address:X4} 0x00 0x00")), "not a number written as 0");
+                test(form, module, () => Volatile.Read(ref headers), log);
 
                 module.backgroundReader.CancelAsync();
                 Assert.True(UI.Pump(() => !module.backgroundReader.IsBusy), "stopped");
@@ -168,6 +165,68 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
             Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", null);
             File.Delete(file);
+        }
+
+        [Theory]
+        [MemberData(nameof(Modules))]
+        public void ModuleReadAndWrittenLive(string family, string type) => UI.Run(() =>
+        {
+            Page page = Pages[family];
+            Live(page, type, (form, module, headers, log) =>
+            {
+                var box = (TextBox)form.Controls.Find(page.Box, true)[0];
+                Type(box, "54321");
+                // Entered again and left as it is before the edit is sent: the edit stays pending.
+                Raise(box, "OnEnter");
+                Raise(box, "OnLeave");
+                Assert.True(UI.Pump(() => log().Contains($"0x{page.Address:X4} 0x31 0xD4")), "written");
+                // Two header events a pass: after the third the module has been read again.
+                int seen = headers();
+                Assert.True(UI.Pump(() => headers() > seen + 2 && page.Value() == 54321), "kept after the next read");
+                Type(box, "x");
+                Assert.True(UI.Pump(() => log().Contains($"0x{page.Address:X4} 0x00 0x00")), "not a number written as 0");
+            });
+        });
+
+        // The pages' writes of their outputs, as the polling loop calls them.
+        static readonly Dictionary<string, Action<ModbusModule>> Writes = new Dictionary<string, Action<ModbusModule>>
+        {
+            ["MOD16RO"] = MOD16RO.write16ROModule,
+            ["MOD4DO"] = MOD4DO.Write4DOModule,
+            ["MOD8TO"] = MOD8TO.Write8TOModule,
+        };
+
+        // Output 2 ticked while output 1, ticked before it, is on its way to the module: both
+        // reach the module (register 0x66).
+        [Theory]
+        [InlineData("MOD16RO")]
+        [InlineData("MOD4DO")]
+        [InlineData("MOD8TO")]
+        public void OutputTickedWhileWritingIsWrittenToo(string family) => UI.Run(() =>
+        {
+            Page page = Pages[family];
+            Live(page, page.Type, (form, module, headers, log) =>
+            {
+                module.backgroundReader.CancelAsync();
+                Assert.True(UI.Pump(() => !module.backgroundReader.IsBusy), "stopped");
+                // The stand-in takes each report under a lock on its registers: held here, the
+                // write waits inside WriteDevice.
+                object port = typeof(ModbusModule).GetField("usbHidPort", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(module);
+                object registers = port.GetType().GetField("registers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(port);
+                string prefix = family + "cbDO";
+                ((CheckBox)form.Controls.Find(prefix + "0", true)[0]).Checked = true;
+                var writer = new Thread(() => Writes[family](module));
+                Monitor.Enter(registers);
+                try
+                {
+                    writer.Start();
+                    Assert.True(UI.Pump(() => (writer.ThreadState & ThreadState.WaitSleepJoin) != 0), "writing");
+                    ((CheckBox)form.Controls.Find(prefix + "1", true)[0]).Checked = true;
+                }
+                finally { Monitor.Exit(registers); }
+                Assert.True(writer.Join(10000), "written");
+                Assert.Contains(log().Split('\n'), line => line.StartsWith("0x0066 0x03"));
+            });
         });
     }
 }

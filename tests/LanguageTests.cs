@@ -39,8 +39,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         [Fact]
         public void NextWindowStartsInTheChosenLanguage() => UI.Run(() =>
         {
-            var reg = Registry.CurrentUser.CreateSubKey(@"Software\EVMEMEX\Konfigurator Modbus");
-            object saved = reg.GetValue("Language");
+            // Each key is closed after use: under Mono, a key closed by the program ends every other
+            // key open on the same path.
+            const string path = @"Software\EVMEMEX\Konfigurator Modbus";
+            object saved;
+            using (var reg = Registry.CurrentUser.CreateSubKey(path))
+                saved = reg.GetValue("Language");
             try
             {
                 using (var k = new Konfigurator())
@@ -58,7 +62,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
             finally
             {
-                if (saved != null) reg.SetValue("Language", saved); else reg.DeleteValue("Language", false);
+                using (var reg = Registry.CurrentUser.CreateSubKey(path))
+                    if (saved != null) reg.SetValue("Language", saved); else reg.DeleteValue("Language", false);
             }
         });
     }

@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -62,6 +64,44 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             for (DateTime end = DateTime.Now.AddMilliseconds(ms); !done() && DateTime.Now < end; Thread.Sleep(10))
                 Application.DoEvents();
             return done();
+        }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11.so.6")] static extern ulong XStringToKeysym(string name);
+        [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, ulong keysym);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, int press, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, int press, ulong delay);
+
+        /// <summary>
+        /// Presses and releases the mouse button over the control through the X server, as a user
+        /// does: the press reaches the control only if the window's thread handles its window.
+        /// </summary>
+        public static void Press(Control c)
+        {
+            Point p = c.PointToScreen(new Point(c.Width / 2, c.Height / 2));
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            XTestFakeMotionEvent(display, -1, p.X, p.Y, 0);
+            XTestFakeButtonEvent(display, 1, 1, 0);
+            XTestFakeButtonEvent(display, 1, 0, 0);
+            XCloseDisplay(display);
+        }
+
+        /// <summary>
+        /// Presses and releases each key (an X key name such as "z") through the X server, as a
+        /// user types into the control that has the focus.
+        /// </summary>
+        public static void Keys(params string[] keys)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            foreach (string key in keys)
+            {
+                uint code = XKeysymToKeycode(display, XStringToKeysym(key));
+                XTestFakeKeyEvent(display, code, 1, 0);
+                XTestFakeKeyEvent(display, code, 0, 0);
+            }
+            XCloseDisplay(display);
         }
     }
 }

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -137,7 +136,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                     Assert.True(UI.Pump(() => upgrade.Visible), "shown");
                     // Its window is mapped before the press.
                     UI.Pump(() => false, 500);
-                    Press(upgrade);
+                    UI.Press(upgrade);
                     Assert.True(UI.Pump(() => File.Exists(module + ".firmware") && k.module.ModuleType == ModbusModuleType.MMT_4DI, 30000), "upgraded");
                     Assert.Equal(100, ((ProgressBar)k.Controls.Find("progressBar1", true)[0]).Value);
                     Array.Resize(ref image, 512);
@@ -237,25 +236,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             }
             string content = (string)typeof(TaskbarNotifier).GetField("content", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(notice);
             return content.Substring(0, content.Length - Konfigurator._("FW_UPDATES_AVAILABLE_MSG").Length);
-        }
-
-        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
-        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
-        [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
-        [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, int press, ulong delay);
-
-        /// <summary>
-        /// Presses and releases the mouse button over the control through the X server, as a user
-        /// does: the press reaches the control only if the window's thread handles its window.
-        /// </summary>
-        static void Press(Control c)
-        {
-            Point p = c.PointToScreen(new Point(c.Width / 2, c.Height / 2));
-            IntPtr display = XOpenDisplay(IntPtr.Zero);
-            XTestFakeMotionEvent(display, -1, p.X, p.Y, 0);
-            XTestFakeButtonEvent(display, 1, 1, 0);
-            XTestFakeButtonEvent(display, 1, 0, 0);
-            XCloseDisplay(display);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -17,15 +18,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
         Konfigurator k;
 
         /// <summary>
-        /// Plugs in a module with non-default settings (baud rate 6, stop bits 2, data bits 7, odd
-        /// parity, reply delay 250, ASCII; frame counters 9, 8, 7), or with the given baud rate
-        /// code, shows the window and runs the test, then unplugs.
+        /// Plugs in a module (MMT_16I unless given) with non-default settings (baud rate 6, stop
+        /// bits 2, data bits 7, odd parity, reply delay 250, ASCII; frame counters 9, 8, 7), or
+        /// with the given baud rate code, shows the window and runs the test, then unplugs.
         /// </summary>
-        void Run(Action test, int baudRate = 6) => UI.Run(() =>
+        void Run(Action test, int baudRate = 6, string type = "MMT_16I") => UI.Run(() =>
         {
             try
             {
-                File.WriteAllText(file, "MMT_16I 2.5\n0x0004 " + baudRate + " 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
+                File.WriteAllText(file, type + " 2.5\n0x0004 " + baudRate + " 0 2 7 1 0 250 0 1 0\n0x0040 9 0 0 0 8 0 0 0 7 0 0 0\n");
                 Environment.SetEnvironmentVariable("KONFIGURATOR_MODULE", file);
                 using (k = new Konfigurator())
                 {
@@ -89,6 +90,19 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
             Assert.True(UI.Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Contains("0x0004 0x03 0x00")));
             Assert.True(UI.Pump(() => Find<ComboBox>("baudrateCmb").SelectedIndex == 3));
         }, 20);
+
+        // A configuration opened (the module paused, the page's input filter ticked as the file
+        // has it) goes to the module whole on "send to device", its input filter too.
+        [Fact]
+        public void SentConfigurationTakesItsInputFilter() => Run(() =>
+        {
+            Assert.Equal("tabPageMOD2I2O", Pages()[0]);
+            typeof(Konfigurator).GetMethod("PauseModule", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(k, new object[] { true });
+            Find<CheckBox>("MOD2I2Oif0").Checked = true;
+            Find<CheckBox>("MOD2I2Oif1").Checked = true;
+            Find<Button>("sendToDevice").PerformClick();
+            Assert.True(UI.Pump(() => File.Exists(file + ".log") && File.ReadAllLines(file + ".log").Contains("0x0022 0x03 0x00")));
+        }, type: "MMT_2I2O");
 
         [Fact]
         public void TransmissionEditIsWrittenAndReadBack() => Run(() =>

@@ -325,14 +325,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             if ((sender as TextBox).Name.StartsWith("MOD16DIcnt"))
             {
+                oldValue = Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1), 16)] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1), 16)] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
 
             if ((sender as TextBox).Name.StartsWith("MOD16DIccnt"))
             {
+                oldValue = Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1), 16)] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1), 16)] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -354,7 +354,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if (ModbusModule.Paused == true)
             {
-                CounterConfiguration cfg = new CounterConfiguration(tempCounterCfg[ind], bit8);
+                using CounterConfiguration cfg = new CounterConfiguration(tempCounterCfg[ind], bit8);
                 if (cfg.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[ind] = cfg.CounterCfg;
@@ -362,7 +362,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[ind], bit8);
+                using CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[ind], bit8);
                 Data.CounterCfgState[ind] = FieldStatus.Blocked;
                 if (cfg.ShowDialog() == DialogResult.OK)
                 {
@@ -547,9 +547,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 byte[] data = new byte[2];
                 if (Data.InputsFilterState == FieldStatus.Changed)
                 {
+                    Data.InputsFilterState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.InputsFilter).CopyTo(data, 0);
                     mm.WriteDevice(34, data);
-                    Data.InputsFilterState = FieldStatus.Unblocked;
                 }
                 // One 4-byte buffer is reused for every counter write, and each value overwrites
                 // all four bytes before the write.
@@ -558,18 +558,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.Counter[i]).CopyTo(data, 0);
                         mm.WriteDevice(104 + (i * 4), data);
-                        Data.CounterState[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 16; i++)
                 {
                     if (Data.CCounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CCounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CCounter[i]).CopyTo(data, 0);
                         mm.WriteDevice(168 + (i * 4), data);
-                        Data.CCounterState[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -578,24 +578,24 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CounterCfgState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(data, 0);
                         mm.WriteDevice(232 + (i * 2), data);
-                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                     }
                 }
 
                 data = new byte[2];
                 if (Data.CaptureState == FieldStatus.Changed)
                 {
+                    Data.CaptureState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Capture).CopyTo(data, 0);
                     mm.WriteDevice(264, data);
-                    Data.CaptureState = FieldStatus.Unblocked;
                 }
                 if (Data.StatusState == FieldStatus.Changed)
                 {
+                    Data.StatusState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Status).CopyTo(data, 0);
                     mm.WriteDevice(266, data);
-                    Data.StatusState = FieldStatus.Unblocked;
                 }
             }while (Data.StatusState == FieldStatus.Changed ||
             Data.InputsFilterState == FieldStatus.Changed ||
@@ -710,7 +710,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 for (int i = 0; i < 16; i++)
                 {
                     reader.ReadToFollowing($"CounterState{i}");
-                    (controlPlace.Controls.Find($"MOD16DIcnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find($"MOD16DIcnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                 }
                 for (int i = 0; i < 16; i++)
                 {

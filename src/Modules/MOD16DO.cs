@@ -61,8 +61,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.WatchdogState = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -264,23 +264,23 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 byte[] out_data = new byte[2];
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.DefaultOutputs).CopyTo(out_data, 0);
                     mm.WriteDevice(24, out_data);
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Outputs).CopyTo(out_data, 0);
                     mm.WriteDevice(102, out_data);
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(out_data, 0);
                     mm.WriteDevice(16, out_data);
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
 
             } while (Data.DefaultOutputsState == FieldStatus.Changed ||
@@ -337,7 +337,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         {
             UInt16 outs;
             UInt16 def;
-            UInt16 watchdog;
+            string watchdog;
             try
             {
                 reader.ReadToFollowing("Outputs");
@@ -345,7 +345,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing("DefaultOutputs");
                 def = Convert.ToUInt16(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
-                watchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                watchdog = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -353,7 +353,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 throw;
             }
 
-            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog.ToString();
+            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog;
 
             for (int i = 0; i < 16; i++)
             {

@@ -13,8 +13,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
     {
 
         /// <summary>
-        /// Watchdog text captured on Enter. On Leave it is compared with the current text to decide
-        /// whether the user actually edited the field.
+        /// Watchdog text captured on Enter, null while an edit waits to be sent. On Leave it is
+        /// compared with the current text to decide whether the user actually edited the field.
         /// </summary>
         static String oldValue;
         private static Control controlPlace;
@@ -66,8 +66,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.WatchdogState = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -256,7 +256,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
 
         /// <summary>
-        /// Sends every field marked Changed and then resets it to Unblocked. The loop repeats if a
+        /// Resets every field marked Changed to Unblocked and then sends it. The loop repeats if a
         /// handler marks a field Changed during the writes, and it ends only when nothing is
         /// pending.
         /// </summary>
@@ -268,23 +268,23 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 Byte[] out_data = new Byte[2];
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.DefaultOutputs).CopyTo(out_data, 0);
                     mm.WriteDevice(24, out_data);
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Outputs).CopyTo(out_data, 0);
                     mm.WriteDevice(102, out_data);
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(out_data, 0);
                     mm.WriteDevice(16, out_data);
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
 
             } while (Data.DefaultOutputsState == FieldStatus.Changed ||
@@ -341,7 +341,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         {
             UInt16 outs;
             UInt16 def;
-            UInt16 watchdog;
+            string watchdog;
             try
             {
                 reader.ReadToFollowing("Outputs");
@@ -349,7 +349,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing("DefaultOutputs");
                 def = Convert.ToUInt16(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
-                watchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                watchdog = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -357,7 +357,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 throw;
             }
 
-            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog.ToString();
+            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog;
 
             for (int i = 0; i < 16; i++)
             {

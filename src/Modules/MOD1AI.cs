@@ -93,7 +93,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					{
 						Name = string.Format("MOD1AIcfg{0}", i),
 						Anchor = AnchorStyles.None,
-						FlatStyle = FlatStyle.Flat
+						FlatStyle = FlatStyle.Flat,
+						DropDownStyle = ComboBoxStyle.DropDownList
 					};
 					cbConfig.Items.Add("Wyłączony");
 					cbConfig.Items.Add("Wejście 0V do 10V");
@@ -110,7 +111,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					{
 						Name = string.Format("MOD1AIcfg{0}", i),
 						Anchor = AnchorStyles.None,
-						FlatStyle = FlatStyle.Flat
+						FlatStyle = FlatStyle.Flat,
+						DropDownStyle = ComboBoxStyle.DropDownList
 					};
 					cbConfig.Items.Add("Wyłączony");
 					cbConfig.Items.Add("Wejście 4mA do 20mA");
@@ -423,7 +425,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		{
 			if (ModbusModule.Paused)
 			{
-				AIAConfiguration alarmoutForm = new AIAConfiguration(tempAlarmout, ModbusModuleType.MMT_1AI);
+				using AIAConfiguration alarmoutForm = new AIAConfiguration(tempAlarmout, ModbusModuleType.MMT_1AI);
 				if (alarmoutForm.ShowDialog() == DialogResult.OK)
 				{
 					tempAlarmout = alarmoutForm.AlarmoutCfg;
@@ -431,7 +433,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			}
 			else
 			{
-				AIAConfiguration alarmoutForm = new AIAConfiguration(Data.ALARMOUT_CFG, ModbusModuleType.MMT_1AI);
+				using AIAConfiguration alarmoutForm = new AIAConfiguration(Data.ALARMOUT_CFG, ModbusModuleType.MMT_1AI);
 				Data.ALARMOUT_CFG_State = FieldStatus.Blocked;
 				if (alarmoutForm.ShowDialog() == DialogResult.OK)
 				{
@@ -472,12 +474,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			if (ModbusModule.Paused) return;
 
 			int index = Convert.ToInt16((sender as ComboBox).Name.Substring(9, 1));
-			Data.INPUT_CFG_State[index] = FieldStatus.Blocked;
-
 			// SelectedItem is null when nothing is selected. oldValue then keeps its previous
 			// content.
-			try { oldValue = (sender as ComboBox).SelectedItem.ToString(); }
+			try { oldValue = Data.INPUT_CFG_State[index] == FieldStatus.Changed ? null : (sender as ComboBox).SelectedItem.ToString(); }
 			catch { };
+			Data.INPUT_CFG_State[index] = FieldStatus.Blocked;
 		}
 
 		/// <summary>
@@ -563,31 +564,31 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			if ((sender as TextBox).Name.StartsWith("MOD1AI_ALARM_LEVEL_MIN"))
 			{
 				int index = Convert.ToByte((sender as TextBox).Name.Substring(22, 1), 16);
+				oldValue = Data.ALARM_LEVEL_MIN_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.ALARM_LEVEL_MIN_State[index] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			else if ((sender as TextBox).Name.StartsWith("MOD1AI_ALARM_LEVEL_MAX"))
 			{
 				int index = Convert.ToByte((sender as TextBox).Name.Substring(22, 1), 16);
+				oldValue = Data.ALARM_LEVEL_MAX_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.ALARM_LEVEL_MAX_State[index] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			else if ((sender as TextBox).Name.StartsWith("MOD1AI_ALARMOUT_LEVEL"))
 			{
 				int index = Convert.ToByte((sender as TextBox).Name.Substring(21, 1), 16);
+				oldValue = Data.ALARMOUT_LEVEL_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.ALARMOUT_LEVEL_State = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			else if ((sender as TextBox).Name.StartsWith("MOD1AI_ALARMOUT_HYSTERESIS"))
 			{
 				int index = Convert.ToByte((sender as TextBox).Name.Substring(26, 1), 16);
+				oldValue = Data.ALARMOUT_HYSTERESIS_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.ALARMOUT_HYSTERESIS_State = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			else if ((sender as TextBox).Name.StartsWith("MOD1AI_FILTER"))
 			{
+				oldValue = Data.FILTER_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.FILTER_State = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 		}
 
@@ -636,7 +637,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		}
 
 		/// <summary>
-		/// Sends every field marked Changed, then marks it Unblocked. Each register is written as
+		/// Marks every field marked Changed Unblocked, then sends it. Each register is written as
 		/// two bytes in BitConverter order, little-endian on usual Windows hosts.
 		/// </summary>
 		public static void Write1AIModule(ModbusModule mm)
@@ -648,70 +649,70 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				byte[] data = new byte[2];
 				if (Data.OutputAlarm_State == FieldStatus.Changed)
 				{
+					Data.OutputAlarm_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.OutputAlarm).CopyTo(data, 0);
 					mm.WriteDevice(102, data);
-					Data.OutputAlarm_State = FieldStatus.Unblocked;
 				}
 				for (uint i = 0; i < 2; ++i)
 				{
 					if (Data.ALARM_LEVEL_MAX_State[i] == FieldStatus.Changed)
 					{
+						Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(data, 0);
 						// Per channel, the max limit is at 108 + 4*i and the min at 110 + 4*i.
 						// Channel 0 uses 108 and 110, and channel 1 uses 112 and 114.
 						mm.WriteDevice((ushort)(108 + i * 4), data);
-						Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
 					}
 					if (Data.ALARM_LEVEL_MIN_State[i] == FieldStatus.Changed)
 					{
+						Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(data, 0);
 						mm.WriteDevice((ushort)(110 + i * 4), data);
-						Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 2; ++i)
 				{
 					if (Data.ALARM_CFG_State[i] == FieldStatus.Changed)
 					{
+						Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(data, 0);
 						// Latch flags are at 116 and 118. Input ranges follow at 120 and 122.
 						mm.WriteDevice((ushort)(116 + i * 2), data);
-						Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 2; ++i)
 				{
 					if (Data.INPUT_CFG_State[i] == FieldStatus.Changed)
 					{
+						Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(data, 0);
 						mm.WriteDevice((ushort)(120 + i * 2), data);
-						Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
 					}
 				}
 				if (Data.ALARMOUT_CFG_State == FieldStatus.Changed)
 				{
+					Data.ALARMOUT_CFG_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.ALARMOUT_CFG).CopyTo(data, 0);
 					mm.WriteDevice((ushort)(124), data);
-					Data.ALARMOUT_CFG_State = FieldStatus.Unblocked;
 				}
 				if (Data.ALARMOUT_LEVEL_State == FieldStatus.Changed)
 				{
+					Data.ALARMOUT_LEVEL_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.ALARMOUT_LEVEL).CopyTo(data, 0);
 					mm.WriteDevice((ushort)(126), data);
-					Data.ALARMOUT_LEVEL_State = FieldStatus.Unblocked;
 				}
 				if (Data.ALARMOUT_HYSTERESIS_State == FieldStatus.Changed)
 				{
+					Data.ALARMOUT_HYSTERESIS_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS).CopyTo(data, 0);
 					mm.WriteDevice((ushort)(128), data);
-					Data.ALARMOUT_HYSTERESIS_State = FieldStatus.Unblocked;
 				}
 				if(Data.FILTER_State == FieldStatus.Changed)
 				{
+					Data.FILTER_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.FILTER).CopyTo(data, 0);
 					// The filter register sits apart from the 100..128 block.
 					mm.WriteDevice((ushort)18, data);
-					Data.FILTER_State = FieldStatus.Unblocked;
 				}
 			} while (Data.OutputAlarm_State == FieldStatus.Changed ||
 					Data.ALARM_LEVEL_MAX_State[0] == FieldStatus.Changed ||
@@ -875,10 +876,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					(controlPlace.Controls.Find(string.Format("MOD1AIcfg{0}", i), true)[0] as ComboBox).SelectedIndex = reader.ReadElementContentAsInt();
 
 					reader.ReadToFollowing(string.Format("AlarmMin{0}", i));
-					(controlPlace.Controls.Find(string.Format("MOD1AI_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+					(controlPlace.Controls.Find(string.Format("MOD1AI_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
 					reader.ReadToFollowing(string.Format("AlarmMax{0}", i));
-					(controlPlace.Controls.Find(string.Format("MOD1AI_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+					(controlPlace.Controls.Find(string.Format("MOD1AI_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
 					reader.ReadToFollowing(string.Format("AlarmActive{0}", i));
 					(controlPlace.Controls.Find(string.Format("MOD1AI_ALARM_CFG{0}", i), true)[0] as CheckBox).Checked = (reader.ReadElementContentAsInt()==1?true:false);
@@ -889,13 +890,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				tempAlarmout = Convert.ToUInt16(reader.ReadElementContentAsInt());
 
 				reader.ReadToFollowing(string.Format("AlarmLevel"));
-				(controlPlace.Controls.Find(string.Format("MOD1AI_ALARMOUT_LEVEL0"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+				(controlPlace.Controls.Find(string.Format("MOD1AI_ALARMOUT_LEVEL0"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
 				reader.ReadToFollowing(string.Format("Hysteresis"));
-				(controlPlace.Controls.Find(string.Format("MOD1AI_ALARMOUT_HYSTERESIS0"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+				(controlPlace.Controls.Find(string.Format("MOD1AI_ALARMOUT_HYSTERESIS0"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
 				reader.ReadToFollowing("Filter");
-				(controlPlace.Controls.Find(string.Format("MOD1AI_FILTER"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+				(controlPlace.Controls.Find(string.Format("MOD1AI_FILTER"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 			}
 			catch (Exception)
 			{

@@ -324,33 +324,33 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			if (ModbusModule.Paused) return;
 			if ((sender as TextBox).Name.StartsWith("MOD1AOcnt"))
 			{
+				oldValue = Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(9, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(9, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 				return;
 			}
 			//CCounter
 			if ((sender as TextBox).Name.StartsWith("MOD1AOccnt"))
 			{
+				oldValue = Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 				return;
 			}
 			if ((sender as TextBox).Name.StartsWith("MOD1AODef"))
 			{
+				oldValue = Data.AoutDefState[Convert.ToByte((sender as TextBox).Name.Substring(9, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.AoutDefState[Convert.ToByte((sender as TextBox).Name.Substring(9, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 				return;
 			}
 			if ((sender as TextBox).Name.StartsWith("MOD1AO"))
 			{
+				oldValue = Data.AoutState[Convert.ToByte((sender as TextBox).Name.Substring(6, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.AoutState[Convert.ToByte((sender as TextBox).Name.Substring(6, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 				return;
 			}
 			if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
 			{
+				oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.WatchdogState = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 				return;
 			}
 		}
@@ -366,7 +366,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			// writing to the device.
 			if (ModbusModule.Paused)
 			{
-				CounterConfiguration conf = new CounterConfiguration(tempCounterCfg[num], aout);
+				using CounterConfiguration conf = new CounterConfiguration(tempCounterCfg[num], aout);
 				if (conf.ShowDialog() == DialogResult.OK)
 				{
 					tempCounterCfg[num] = conf.CounterCfg;
@@ -374,7 +374,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			}
 			else
 			{
-				CounterConfiguration conf = new CounterConfiguration(Data.CounterCfg[num], aout);
+				using CounterConfiguration conf = new CounterConfiguration(Data.CounterCfg[num], aout);
 				// Blocked for as long as the dialog is open so polling cannot replace the value
 				// being edited; Cancel releases it unchanged.
 				Data.CounterCfgState[num] = FieldStatus.Blocked;
@@ -485,6 +485,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					Name = $"MOD1AOcfg{i}",
 					Anchor = AnchorStyles.None,
 					FlatStyle = FlatStyle.Flat,
+					DropDownStyle = ComboBoxStyle.DropDownList,
 				};
 				// The two outputs offer different range lists, and the index-to-register mapping
 				// in type_Leave and writeModuleControls depends on these exact orders.
@@ -585,7 +586,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		{
 			var senderComboBox = (ComboBox)sender;
 			int width = senderComboBox.DropDownWidth;
-			Graphics g = senderComboBox.CreateGraphics();
+			using Graphics g = senderComboBox.CreateGraphics();
 			Font font = senderComboBox.Font;
 			int vertScrollBarWidth =
 				(senderComboBox.Items.Count > senderComboBox.MaxDropDownItems)
@@ -631,12 +632,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		{
 			if (ModbusModule.Paused) return;
 			int num = Convert.ToInt16((sender as ComboBox).Name.Substring(9, 1));
-			Data.AoutCfgState[num] = FieldStatus.Blocked;
 			// Guards against having no selection; in that case oldValue keeps the previous field's
 			// text.
 			try
-			{ oldValue = (sender as ComboBox).SelectedItem.ToString(); }
+			{ oldValue = Data.AoutCfgState[num] == FieldStatus.Changed ? null : (sender as ComboBox).SelectedItem.ToString(); }
 			catch { }
+			Data.AoutCfgState[num] = FieldStatus.Blocked;
 		}
 
 		private static void cb_CheckedChanged(object sender, EventArgs e)
@@ -762,20 +763,20 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterState[i] == FieldStatus.Changed)
 					{
+						Data.CounterState[i] = FieldStatus.Unblocked;
 						// tmp is reused for both counter loops, and every write fully overwrites
 						// its four bytes.
 						BitConverter.GetBytes(Data.Counter[i]).CopyTo(tmp, 0);
 						mm.WriteDevice(108 + i * 4, tmp);
-						Data.CounterState[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 2; i++)
 				{
 					if (Data.CCounterState[i] == FieldStatus.Changed)
 					{
+						Data.CCounterState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.CCounter[i]).CopyTo(tmp, 0);
 						mm.WriteDevice(116 + i * 4, tmp);
-						Data.CCounterState[i] = FieldStatus.Unblocked;
 					}
 				}
 				tmp = new byte[2];
@@ -783,60 +784,60 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterCfgState[i] == FieldStatus.Changed)
 					{
+						Data.CounterCfgState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(tmp, 0);
 						mm.WriteDevice(136 + i * 2, tmp);
-						Data.CounterCfgState[i] = FieldStatus.Unblocked;
 					}
 				}
 				//================================
 				tmp = new byte[1];
 				if (Data.CaptureState == FieldStatus.Changed)
 				{
+					Data.CaptureState = FieldStatus.Unblocked;
 					tmp[0] = Data.Capture;
 					mm.WriteDevice(124, tmp);
-					Data.CaptureState = FieldStatus.Unblocked;
 				}
 
 				if (Data.StatusState == FieldStatus.Changed)
 				{
+					Data.StatusState = FieldStatus.Unblocked;
 					tmp[0] = Data.Status;
 					mm.WriteDevice(126, tmp);
-					Data.StatusState = FieldStatus.Unblocked;
 				}
 				//=========================================
 				tmp = new byte[2];
 				if (Data.WatchdogState == FieldStatus.Changed)
 				{
+					Data.WatchdogState = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.Watchdog).CopyTo(tmp, 0);
 					mm.WriteDevice(16, tmp);
-					Data.WatchdogState = FieldStatus.Unblocked;
 				}
 				//==================================
 				for (uint i = 0; i < 2; i++)
 				{
 					if (Data.AoutState[i] == FieldStatus.Changed)
 					{
+						Data.AoutState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.Aout[i]).CopyTo(tmp, 0);
 						mm.WriteDevice(104 + i * 2, tmp);
-						Data.AoutState[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 2; i++)
 				{
 					if (Data.AoutDefState[i] == FieldStatus.Changed)
 					{
+						Data.AoutDefState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.AoutDef[i]).CopyTo(tmp, 0);
 						mm.WriteDevice(128 + i * 2, tmp);
-						Data.AoutDefState[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 2; i++)
 				{
 					if (Data.AoutCfgState[i] == FieldStatus.Changed)
 					{
+						Data.AoutCfgState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.AoutCfg[i]).CopyTo(tmp, 0);
 						mm.WriteDevice(132 + i * 2, tmp);
-						Data.AoutCfgState[i] = FieldStatus.Unblocked;
 					}
 				}
 			} while (Data.WatchdogState == FieldStatus.Changed ||
@@ -894,7 +895,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		/// </summary>
 		public static void readConfiguration(System.Xml.XmlReader reader)
 		{
-			ushort tempWatchdog;
+			string tempWatchdog;
 			try
 			{
 				for (int i = 0; i < 2; i++)
@@ -906,7 +907,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				for (int i = 0; i < 2; i++)
 				{
 					reader.ReadToFollowing($"DefaultValue{i}");
-					(outputsControlPlace.Controls.Find($"MOD1AODef{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+					(outputsControlPlace.Controls.Find($"MOD1AODef{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 				}
 				for (int i = 0; i < 2; i++)
 				{
@@ -916,7 +917,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					tempCounterCfg[i] = Convert.ToUInt16(reader.ReadElementContentAsInt());
 				}
 				reader.ReadToFollowing($"Watchdog");
-				tempWatchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+				tempWatchdog = reader.ReadElementContentAsString();
 			}
 			catch (Exception)
 			{
@@ -924,7 +925,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				throw;
 			}
 			//finnaly set editValues
-			outputsControlPlace.Controls.Find($"watchdogTxt", true)[0].Text = tempWatchdog.ToString();
+			outputsControlPlace.Controls.Find($"watchdogTxt", true)[0].Text = tempWatchdog;
 		}
 		#endregion
 		//set module control in MainWindow to config values.

@@ -749,47 +749,47 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             if ((sender as TextBox).Name.StartsWith("MOD1TI1DO_ALARM_LEVEL_MIN"))
             {
                 int index = Convert.ToByte((sender as TextBox).Name.Substring(25, 1), 16);
-                Data.ALARM_LEVEL_MIN_State[index] = FieldStatus.Blocked;
                 // This captures the value from before the edit so Leave can detect whether it
-                // changed.
-                oldValue = (sender as TextBox).Text;
+                // changed; an edit still waiting to be sent counts as changed.
+                oldValue = Data.ALARM_LEVEL_MIN_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
+                Data.ALARM_LEVEL_MIN_State[index] = FieldStatus.Blocked;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD1TI1DO_ALARM_LEVEL_MAX"))
             {
                 int index = Convert.ToByte((sender as TextBox).Name.Substring(25, 1), 16);
+                oldValue = Data.ALARM_LEVEL_MAX_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.ALARM_LEVEL_MAX_State[index] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD1TI1DOCJC_OFFSET"))
             {
 
+                oldValue = Data.CJC_OFFSET_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CJC_OFFSET_State = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD1TI1DOCJC_SET"))
             {
+                oldValue = Data.CJC_SET_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CJC_SET_State = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD1TI1DO_ALARMOUT_LEVEL"))
             {
 
                 int index = Convert.ToByte((sender as TextBox).Name.Substring(24, 1), 16);
+                oldValue = Data.ALARMOUT_LEVEL_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.ALARMOUT_LEVEL_State[index] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD1TI1DO_ALARMOUT_HYSTERESIS"))
             {
 
                 int index = Convert.ToByte((sender as TextBox).Name.Substring(29, 1), 16);
+                oldValue = Data.ALARMOUT_HYSTERESIS_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.ALARMOUT_HYSTERESIS_State[index] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD1TI1DO_FILTER"))
             {
 
+                oldValue = Data.FILTER_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.FILTER_State = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
 
 
@@ -813,7 +813,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if (ModbusModule.Paused)
             {
-                TEConfiguration tec = new TEConfiguration(tempInputCfg[index], tempInputResistance[index]);
+                using TEConfiguration tec = new TEConfiguration(tempInputCfg[index], tempInputResistance[index]);
                 if (tec.ShowDialog() == DialogResult.OK)
                 {
                     tempInputCfg[index] = tec.InputCfg;
@@ -822,7 +822,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                TEConfiguration tec = new TEConfiguration(Data.INPUT_CFG[index], Data.INPUT_RESISTANCE[index]);
+                using TEConfiguration tec = new TEConfiguration(Data.INPUT_CFG[index], Data.INPUT_RESISTANCE[index]);
 
                 // These are blocked before the dialog is shown so polling does not overwrite the
                 // values being edited. Cancelling releases them without queuing a write.
@@ -858,7 +858,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             if (ModbusModule.Paused)
             {
                 // The second argument is always 1 here.
-                TEAConfiguration tea = new TEAConfiguration(tempAlarmoutConfig[index], 1);
+                using TEAConfiguration tea = new TEAConfiguration(tempAlarmoutConfig[index], 1);
                 if (tea.ShowDialog() == DialogResult.OK)
                 {
 
@@ -867,7 +867,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                TEAConfiguration tea = new TEAConfiguration(Data.ALARMOUT_CFG[index], 1);
+                using TEAConfiguration tea = new TEAConfiguration(Data.ALARMOUT_CFG[index], 1);
                 Data.ALARMOUT_CFG_State[index] = FieldStatus.Blocked;
                 if (tea.ShowDialog() == DialogResult.OK)
                 {
@@ -1111,7 +1111,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// This sends every field marked Changed and marks it Unblocked afterward. The loop repeats
+        /// This marks every field marked Changed Unblocked and sends it afterward. The loop repeats
         /// while any field is still Changed, which picks up edits committed by the UI during the
         /// pass. It never ends while a field keeps getting marked Changed.
         /// </summary>
@@ -1124,30 +1124,30 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
                 if (Data.OutputAlarm_State == FieldStatus.Changed)
                 {
+                    Data.OutputAlarm_State = FieldStatus.Unblocked;
                     // The byte is widened to 16 bits so it fills a full register.
                     BitConverter.GetBytes((Int16)Data.OutputAlarm).CopyTo(wrData, 0);
                     mm.WriteDevice(102, wrData);
-                    Data.OutputAlarm_State = FieldStatus.Unblocked;
                 }
 
                 for (uint i = 0; i < 1; i++)
                 {
                     if (Data.ALARM_LEVEL_MAX_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(wrData, 0);
                         // The address is the base register plus 2 per channel. For example,
                         // channel 0 writes register 110.
                         mm.WriteDevice((UInt16)(110 + (i * 2)), wrData);
-                        Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 1; i++)
                 {
                     if (Data.ALARM_LEVEL_MIN_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(112 + (i * 2)), wrData);
-                        Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1155,33 +1155,33 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARM_CFG_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(114 + (i * 2)), wrData);
-                        Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
                 if (Data.CJC_SET_State == FieldStatus.Changed)
                 {
+                    Data.CJC_SET_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.CJC_SET).CopyTo(wrData, 0);
                     mm.WriteDevice(116, wrData);
-                    Data.CJC_SET_State = FieldStatus.Unblocked;
                 }
 
                 if (Data.CJC_OFFSET_State == FieldStatus.Changed)
                 {
+                    Data.CJC_OFFSET_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.CJC_OFFSET).CopyTo(wrData, 0);
                     mm.WriteDevice(118, wrData);
-                    Data.CJC_OFFSET_State = FieldStatus.Unblocked;
                 }
 
                 for (uint i = 0; i < 1; i++)
                 {
                     if (Data.INPUT_CFG_State[i] == FieldStatus.Changed)
                     {
+                        Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(120 + (i * 2)), wrData);
-                        Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1189,9 +1189,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARMOUT_CFG_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_CFG[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(122 + (i * 2)), wrData);
-                        Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1199,9 +1199,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARMOUT_LEVEL_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_LEVEL[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(124 + (i * 2)), wrData);
-                        Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1209,9 +1209,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(126 + (i * 2)), wrData);
-                        Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1219,17 +1219,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.INPUT_RESISTANCE_State[i] == FieldStatus.Changed)
                     {
+                        Data.INPUT_RESISTANCE_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_RESISTANCE[i]).CopyTo(wrData, 0);
                         mm.WriteDevice((UInt16)(128 + (i * 2)), wrData);
-                        Data.INPUT_RESISTANCE_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
                 if (Data.FILTER_State == FieldStatus.Changed)
                 {
+                    Data.FILTER_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.FILTER).CopyTo(wrData, 0);
                     mm.WriteDevice(18, wrData);
-                    Data.FILTER_State = FieldStatus.Unblocked;
                 }
             } while (Data.OutputAlarm_State == FieldStatus.Changed
                             || Data.INPUT_CFG_State[0] == FieldStatus.Changed
@@ -1324,29 +1324,29 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     reader.ReadToFollowing(string.Format("ResistanceConfig{0}", i));
                     tempInputResistance[i] = Convert.ToUInt16(reader.ReadElementContentAsInt());
                     reader.ReadToFollowing(string.Format("AlarmMin{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                     reader.ReadToFollowing(string.Format("AlarmMax{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                     reader.ReadToFollowing(string.Format("AlarmActive{0}", i));
                     (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARM_CFG{0}", i), true)[0] as CheckBox).Checked = ((reader.ReadElementContentAsInt() == 1 ? 1 : 0) != 0);
                 }
 
                 reader.ReadToFollowing(string.Format("ConstantValue"));
-                (controlPlace.Controls.Find(string.Format("MOD1TI1DOCJC_SET"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD1TI1DOCJC_SET"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                 reader.ReadToFollowing(string.Format("Offset"));
-                (controlPlace.Controls.Find(string.Format("MOD1TI1DOCJC_OFFSET"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD1TI1DOCJC_OFFSET"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                 
                 reader.ReadToFollowing(string.Format("Filter"));
-                (controlPlace.Controls.Find(string.Format("MOD1TI1DO_FILTER"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD1TI1DO_FILTER"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 for (int i = 0; i < 1; i++)
                 {
                     reader.ReadToFollowing(string.Format("AlarmConfig{0}", i));
                     tempAlarmoutConfig[i] = Convert.ToUInt16(reader.ReadElementContentAsInt());
                     reader.ReadToFollowing(string.Format("AlarmLevel{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                     reader.ReadToFollowing(string.Format("Hysteresis{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD1TI1DO_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                 }
             }
             catch (System.Exception)
@@ -1401,9 +1401,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else Data.CJC_OFFSET = 0;
 
-            // Unlike Tb_Leave, this path does not limit the filter to the range 1 to 10, so any
-            // value that parses as a ushort is sent.
-            if (ushort.TryParse(((controlPlace.Controls.Find(string.Format("MOD1TI1DO_FILTER"), true)[0] as TextBox).Text), out tempUInt16))
+            // As in Tb_Leave, a filter outside the range 1 to 10 becomes 1.
+            if (ushort.TryParse(((controlPlace.Controls.Find(string.Format("MOD1TI1DO_FILTER"), true)[0] as TextBox).Text), out tempUInt16) && tempUInt16 >= 1 && tempUInt16 <= 10)
             {
                 Data.FILTER = tempUInt16;
             }

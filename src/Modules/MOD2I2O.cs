@@ -323,18 +323,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				return;
 			if ((sender as TextBox).Name.StartsWith("MOD2I2Ocnt"))
 			{
+				oldValue = Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			if ((sender as TextBox).Name.StartsWith("MOD2I2Occnt"))
 			{
+				oldValue = Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(11, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
 			{
+				oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.WatchdogState = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 		}
 		/// <summary>
@@ -354,12 +354,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			// copy, and WriteModuleControls later pushes it into Data.
 			if (ModbusModule.Paused)
 			{
-				CounterConfiguration counterConfiguration = new CounterConfiguration(tempCounterCfg[number], filter);
+				using CounterConfiguration counterConfiguration = new CounterConfiguration(tempCounterCfg[number], filter);
 				if (counterConfiguration.ShowDialog() == DialogResult.OK)
 					tempCounterCfg[number] = counterConfiguration.CounterCfg;
 				return;
 			}
-			CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[number], filter);
+			using CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[number], filter);
 			// The field stays Blocked while the dialog is open, so polling cannot replace the
 			// value being edited. Cancel returns it to Unblocked without a write.
 			Data.CounterCfgState[Convert.ToUInt16(b.Name.Substring(b.Name.Length - 1, 1))] = FieldStatus.Blocked;
@@ -639,22 +639,22 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				byte[] ret16 = new byte[2];
 				if (Data.InputsFilterState == FieldStatus.Changed)
 				{
+					Data.InputsFilterState = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.InputsFilter).CopyTo(ret16, 0);
 					mm.WriteDevice(34, ret16);
-					Data.InputsFilterState = FieldStatus.Unblocked;
 				}
 				byte[] ret = new byte[1];
 				if (Data.DefaultOutputsState == FieldStatus.Changed)
 				{
+					Data.DefaultOutputsState = FieldStatus.Unblocked;
 					ret[0] = Data.DefaultOutputs;
 					mm.WriteDevice(24, ret);
-					Data.DefaultOutputsState = FieldStatus.Unblocked;
 				}
 				if (Data.OutputsState == FieldStatus.Changed)
 				{
+					Data.OutputsState = FieldStatus.Unblocked;
 					ret[0] = Data.Outputs;
 					mm.WriteDevice(102, ret);
-					Data.OutputsState = FieldStatus.Unblocked;
 				}
 				// Counter i is written at 104 + 4·i, so counter 0 goes to 104 and counter 1 to
 				// 108. Captured values follow the same pattern from 112, giving 112 and 116.
@@ -663,18 +663,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterState[i] == FieldStatus.Changed)
 					{
+						Data.CounterState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.Counter[i]).CopyTo(ret, 0);
 						mm.WriteDevice(104 + i * 4, ret);
-						Data.CounterState[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 2; i++)
 				{
 					if (Data.CCounterState[i] == FieldStatus.Changed)
 					{
+						Data.CCounterState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.CCounter[i]).CopyTo(ret, 0);
 						mm.WriteDevice(112 + i * 4, ret);
-						Data.CCounterState[i] = FieldStatus.Unblocked;
 					}
 				}
 				ret16 = new byte[2];
@@ -683,30 +683,30 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterCfgState[i] == FieldStatus.Changed)
 					{
+						Data.CounterCfgState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(ret16, 0);
 						mm.WriteDevice(120 + (i * 2), ret16);
-						Data.CounterCfgState[i] = FieldStatus.Unblocked;
 					}
 				}
 				ret = new byte[1];
 				if (Data.CaptureState == FieldStatus.Changed)
 				{
+					Data.CaptureState = FieldStatus.Unblocked;
 					ret[0] = Data.Capture;
 					mm.WriteDevice(124, ret);
-					Data.CaptureState = FieldStatus.Unblocked;
 				}
 				if (Data.StatusState == FieldStatus.Changed)
 				{
+					Data.StatusState = FieldStatus.Unblocked;
 					ret[0] = Data.Status;
 					mm.WriteDevice(126, ret);
-					Data.StatusState = FieldStatus.Unblocked;
 				}
 				ret16 = new byte[2];
 				if (Data.WatchdogState == FieldStatus.Changed)
 				{
+					Data.WatchdogState = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.Watchdog).CopyTo(ret16, 0);
 					mm.WriteDevice(16, ret16);
-					Data.WatchdogState = FieldStatus.Unblocked;
 				}
 			} while (Data.WatchdogState == FieldStatus.Changed || Data.StatusState == FieldStatus.Changed || Data.CaptureState == FieldStatus.Changed || Data.OutputsState == FieldStatus.Changed || Data.DefaultOutputsState == FieldStatus.Changed || Data.CounterState[0] == FieldStatus.Changed || Data.CounterState[1] == FieldStatus.Changed || Data.CounterCfgState[0] == FieldStatus.Changed || Data.CounterCfgState[1] == FieldStatus.Changed);
 
@@ -775,17 +775,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			byte outputs;
 			byte defOutputs;
 			ushort counterFilter;
-			ushort watchdog;
+			string watchdog;
 			try
 			{
 				reader.ReadToFollowing("InputFilter");
 				counterFilter = Convert.ToUInt16(reader.ReadElementContentAsInt());
 				for (int i = 0; i < 2; i++)
 				{
-					// ReadElementContentAsInt limits a saved counter to the Int32 range, although
-					// the field itself is a uint.
+					// The counter comes back as the text it was saved as, as the watchdog below.
 					reader.ReadToFollowing($"CounterState{i}");
-					(inputControlPlace.Controls.Find($"MOD2I2Ocnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+					(inputControlPlace.Controls.Find($"MOD2I2Ocnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 				}
 				for (int i = 0; i < 2; i++)
 				{
@@ -799,7 +798,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				reader.ReadToFollowing("DefaultOutputs");
 				defOutputs = Convert.ToByte(reader.ReadElementContentAsInt());
 				reader.ReadToFollowing("Watchdog");
-				watchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+				watchdog = reader.ReadElementContentAsString();
 			}
 			catch (Exception)
 			{
@@ -817,7 +816,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				defOutput.Checked = ((defOutputs >> i) & 1) == 1;
 				filter.Checked = ((counterFilter >> i) & 1) == 1;
 			}
-			outputControlPlace.Controls.Find($"watchdogTxt", true)[0].Text = watchdog.ToString();
+			outputControlPlace.Controls.Find($"watchdogTxt", true)[0].Text = watchdog;
 		}
 		/// <summary>
 		/// Copies every control into Data and marks those fields Changed, so that the next
@@ -860,9 +859,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			{
 				Data.Watchdog = 0;
 			}
-			// Only counters, counter configurations, outputs, default outputs and the watchdog are
-			// marked here. The input filter bits are updated above but left in their current
-			// state.
+			// Counters, counter configurations, the input filter, outputs, default outputs and the
+			// watchdog are marked here.
+			Data.InputsFilterState = FieldStatus.Changed;
 			for (int i = 0; i < 2; i++)
 			{
 				Data.CounterCfgState[i] = FieldStatus.Changed;

@@ -202,14 +202,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             if (ModbusModule.Paused) return;
             if (((TextBox)sender).Name.StartsWith("MOD4DIcnt"))
             {
+                oldValue = Data.CounterState[Convert.ToByte(((TextBox)sender).Name.Substring(9, 1), 16)] == FieldStatus.Changed ? null : ((TextBox)sender).Text;
                 Data.CounterState[Convert.ToByte(((TextBox)sender).Name.Substring(9, 1), 16)] = FieldStatus.Blocked;
-                oldValue = ((TextBox)sender).Text;
             }
 
             if (((TextBox)sender).Name.StartsWith("MOD4DIccnt"))
             {
+                oldValue = Data.CCounterState[Convert.ToByte(((TextBox)sender).Name.Substring(10, 1), 16)] == FieldStatus.Changed ? null : ((TextBox)sender).Text;
                 Data.CCounterState[Convert.ToByte(((TextBox)sender).Name.Substring(10, 1), 16)] = FieldStatus.Blocked;
-                oldValue = ((TextBox)sender).Text;
             }
         }
 
@@ -228,7 +228,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             if (ModbusModule.Paused)
             {
                 // While paused the dialog edits the stored copy, not the live register image.
-                CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[index], externalClock);
+                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[index], externalClock);
                 if (cc.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[index] = cc.CounterCfg;
@@ -236,7 +236,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[index], externalClock);
+                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[index], externalClock);
                 // Blocked for as long as the dialog is open, so a poll cannot replace the value
                 // being edited. Cancel sets it back to Unblocked.
                 Data.CounterCfgState[index] = FieldStatus.Blocked;
@@ -386,9 +386,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 Data1 = new byte[2];
                 if (Data.InputsFilterState == FieldStatus.Changed)
                 {
+                    Data.InputsFilterState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.InputsFilter).CopyTo(Data1, 0);
                     mm.WriteDevice(0x22, Data1);
-                    Data.InputsFilterState = FieldStatus.Unblocked;
                 }
                 // One 4-byte buffer serves both counter groups. Each GetBytes copy fills all four
                 // bytes, so no stale data carries over between writes.
@@ -396,39 +396,39 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 for (UInt16 i = 0; i < 4; i++)
                     if (Data.CounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.Counter[i]).CopyTo(Data1, 0);
                         mm.WriteDevice(0x68 + (uint)i * 4, Data1);
-                        Data.CounterState[i] = FieldStatus.Unblocked;
                     }
                 for (UInt16 i = 0; i < 4; i++)
                     if (Data.CCounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CCounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CCounter[i]).CopyTo(Data1, 0);
                         mm.WriteDevice(0x78 + (uint)i * 4, Data1);
-                        Data.CCounterState[i] = FieldStatus.Unblocked;
                     }
                 Data1 = new byte[2];
                 for (UInt16 i = 0; i < 4; i++)
                     if (Data.CounterCfgState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(Data1, 0);
                         mm.WriteDevice(0x88 + (uint)i * 2, Data1);
-                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                     }
                 // The capture and status writes share this 2-byte buffer. Each copy overwrites
                 // both bytes.
                 Data1 = new byte[2];
                 if (Data.CaptureState == FieldStatus.Changed)
                 {
+                    Data.CaptureState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Capture).CopyTo(Data1, 0);
                     mm.WriteDevice(0x90, Data1);
-                    Data.CaptureState = FieldStatus.Unblocked;
                 }
                 if (Data.StatusState == FieldStatus.Changed)
                 {
+                    Data.StatusState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Status).CopyTo(Data1, 0);
                     mm.WriteDevice(0x92, Data1);
-                    Data.StatusState = FieldStatus.Unblocked;
                 }
             } while (Data.StatusState == FieldStatus.Changed ||
                      Data.CaptureState == FieldStatus.Changed ||
@@ -499,7 +499,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 for (int i = 0; i < 4; i++)
                 {
                     reader.ReadToFollowing(String.Format("CounterState{0}", i));
-                    ((TextBox)controlPlace.Controls.Find(string.Format("MOD4DIcnt{0:X}", i), true)[0]).Text = reader.ReadElementContentAsInt().ToString();
+                    ((TextBox)controlPlace.Controls.Find(string.Format("MOD4DIcnt{0:X}", i), true)[0]).Text = reader.ReadElementContentAsString();
                 }
                 for (int i = 0; i < 4; i++)
                 {

@@ -54,8 +54,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.WatchdogState = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -253,16 +253,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     data[0] = Data.DefaultOutputs;
                     mm.WriteDevice(0x18, data);
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     data[0] = Data.Outputs;
                     mm.WriteDevice(0x66, data);
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
 
                 // The one-byte buffer can't hold the 16-bit watchdog, so a two-byte buffer
@@ -271,9 +271,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(data, 0);
                     mm.WriteDevice(0x10, data);
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
             }
             while (Data.DefaultOutputsState == FieldStatus.Changed ||
@@ -315,14 +315,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// The elements are read in the order WriteConfiguration writes them. A missing element, a
-        /// non-number or a value outside the byte or UInt16 range is logged and the exception is
-        /// thrown again before any control changes.
+        /// The elements are read in the order WriteConfiguration writes them, the watchdog as the
+        /// text it was saved as. A missing element, a non-number or a value outside the byte range
+        /// is logged and the exception is thrown again before any control changes.
         /// </summary>
         public static void ReadConfiguration(System.Xml.XmlReader reader)
         {
             byte o1, o2;
-            UInt16 u16;
+            string u16;
             try
             {
                 reader.ReadToFollowing("Outputs");
@@ -330,7 +330,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing("DefaultOutputs");
                 o2 = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
-                u16 = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                u16 = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -339,7 +339,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             // Setting the controls raises CheckedChanged, which only updates Data when the module
             // is not paused.
-            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = u16.ToString();
+            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = u16;
             for (int i = 0; i < 4; i++)
             {
                 CheckBox cbo = (controlPlace.Controls.Find(String.Format("MOD4DOcbDO{0:X}", i), true)[0] as CheckBox);

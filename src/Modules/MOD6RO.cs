@@ -48,11 +48,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             if (ModbusModule.Paused) return;
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                // Kept so Leave can tell whether the text was actually edited; an edit still
+                // waiting to be sent counts as edited.
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 // Blocked stops read6ROModule from overwriting the watchdog value while the user
                 // is typing in the box.
                 Data.WatchdogState = FieldStatus.Blocked;
-                // Kept so Leave can tell whether the text was actually edited.
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -237,24 +238,24 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 byte[] tmp = new byte[1];
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     tmp[0] = Data.DefaultOutputs;
                     mm.WriteDevice(0x18, tmp);//DTP_11
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     tmp[0] = Data.Outputs;
                     mm.WriteDevice(0x66, tmp);//DTP_103
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
                 // The watchdog register is written as two bytes, unlike the one-byte output
                 // registers.
                 tmp = new byte[2];
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(tmp, 0);
                     mm.WriteDevice(0x10, tmp);//UP_19
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
             } while (Data.DefaultOutputsState == FieldStatus.Changed ||
             Data.OutputsState == FieldStatus.Changed ||
@@ -295,7 +296,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         {
             byte outsState;
             byte defOutsState;
-            UInt16 wd;
+            string wd;
             try
             {
                 reader.ReadToFollowing("Outputs");
@@ -303,7 +304,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing("DefaultOutputs");
                 defOutsState = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
-                wd = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                wd = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -312,7 +313,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             // Setting control values here raises CheckedChanged, which updates Data unless Paused
             // is set.
-            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = wd.ToString();
+            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = wd;
             for (int i = 0; i < 6; i++)
             {
                 CheckBox cb1 = controlPlace

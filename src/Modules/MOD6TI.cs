@@ -725,41 +725,41 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 if ((sender as TextBox).Name.StartsWith("MOD6TI_ALARM_LEVEL_MIN"))
                 {
                     int index = Convert.ToByte((sender as TextBox).Name.Substring(22, 1), 16);
+                    oldValue = Data.ALARM_LEVEL_MIN_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.ALARM_LEVEL_MIN_State[index] = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
                 else if ((sender as TextBox).Name.StartsWith("MOD6TI_ALARM_LEVEL_MAX"))
                 {
                     int index = Convert.ToByte((sender as TextBox).Name.Substring(22, 1), 16);
+                    oldValue = Data.ALARM_LEVEL_MAX_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.ALARM_LEVEL_MAX_State[index] = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
                 else if ((sender as TextBox).Name.StartsWith("MOD6TICJC_OFFSET"))
                 {
+                    oldValue = Data.CJC_OFFSET_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.CJC_OFFSET_State = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
                 else if ((sender as TextBox).Name.StartsWith("MOD6TICJC_SET"))
                 {
+                    oldValue = Data.CJC_SET_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.CJC_SET_State = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
                 else if ((sender as TextBox).Name.StartsWith("MOD6TI_ALARMOUT_LEVEL"))
                 {
                     int index = Convert.ToByte((sender as TextBox).Name.Substring(21, 1), 16);
+                    oldValue = Data.ALARMOUT_LEVEL_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.ALARMOUT_LEVEL_State[index] = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
                 else if ((sender as TextBox).Name.StartsWith("MOD6TI_ALARMOUT_HYSTERESIS"))
                 {
                     int index = Convert.ToByte((sender as TextBox).Name.Substring(26, 1), 16);
+                    oldValue = Data.ALARMOUT_HYSTERESIS_State[index] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.ALARMOUT_HYSTERESIS_State[index] = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
                 else if ((sender as TextBox).Name.StartsWith("MOD6TI_FILTER"))
                 {
+                    oldValue = Data.FILTER_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                     Data.FILTER_State = FieldStatus.Blocked;
-                    oldValue = (sender as TextBox).Text;
                 }
             }
         }
@@ -780,7 +780,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if (ModbusModule.Paused)
             {
-                TEConfiguration temperatureGenerator = new TEConfiguration(tempInputCfg[index], tempInputResistance[index]);
+                using TEConfiguration temperatureGenerator = new TEConfiguration(tempInputCfg[index], tempInputResistance[index]);
                 if(temperatureGenerator.ShowDialog() == DialogResult.OK)
                 {
                     tempInputCfg[index] = temperatureGenerator.InputCfg;
@@ -789,7 +789,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                TEConfiguration temperatureGenerator = new TEConfiguration(Data.INPUT_CFG[index], Data.INPUT_RESISTANCE[index]);
+                using TEConfiguration temperatureGenerator = new TEConfiguration(Data.INPUT_CFG[index], Data.INPUT_RESISTANCE[index]);
                 Data.INPUT_CFG_State[index] = FieldStatus.Blocked;
                 Data.INPUT_RESISTANCE_State[index] = FieldStatus.Blocked;
                 if(temperatureGenerator.ShowDialog() == DialogResult.OK)
@@ -817,7 +817,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if (ModbusModule.Paused)
             {
-                TEAConfiguration alarmoutConfiguration = new TEAConfiguration(tempAlarmoutConfig[index]);
+                using TEAConfiguration alarmoutConfiguration = new TEAConfiguration(tempAlarmoutConfig[index]);
                 if (alarmoutConfiguration.ShowDialog() == DialogResult.OK)
                 {
                     tempAlarmoutConfig[index] = alarmoutConfiguration.AlarmoutCfg;
@@ -825,7 +825,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                TEAConfiguration alarmoutConfiguration = new TEAConfiguration(Data.ALARMOUT_CFG[index]);
+                using TEAConfiguration alarmoutConfiguration = new TEAConfiguration(Data.ALARMOUT_CFG[index]);
                 Data.ALARMOUT_CFG_State[index] = FieldStatus.Blocked;
                 if (alarmoutConfiguration.ShowDialog() == DialogResult.OK)
                 {
@@ -1091,8 +1091,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// Sends every field marked Changed as a single 16-bit register, then marks it Unblocked so
-        /// polling resumes. Register address = block base + index*2; for example, ALARM_LEVEL_MIN
+        /// Marks every field marked Changed Unblocked so polling resumes, then sends it as a single
+        /// 16-bit register. Register address = block base + index*2; for example, ALARM_LEVEL_MIN
         /// of channel 3 goes to 0x88 + 3*2 = 0x8E. The outer loop repeats while any field is still
         /// Changed, which catches edits the UI thread marks Changed while a pass is in progress.
         /// Any field added here must also be added to the loop condition, or a late change to it
@@ -1107,20 +1107,20 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 byte[] value = new byte[2];
                 if (Data.OutputAlarm_State == FieldStatus.Changed)
                 {
+                    Data.OutputAlarm_State = FieldStatus.Unblocked;
                     // OutputAlarm is a byte, so it is widened to 16 bits so a full 2-byte register
                     // value is written.
                     BitConverter.GetBytes((short) Data.OutputAlarm).CopyTo(value, 0);
                     mm.WriteDevice(0x66, value);
-                    Data.OutputAlarm_State = FieldStatus.Unblocked;
                 }
 
                 for (uint i = 0; i < 6; i++)
                 {
                     if (Data.ALARM_LEVEL_MAX_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0x7C + (i * 2)), value);
-                        Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1128,9 +1128,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARM_LEVEL_MIN_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0x88 + (i * 2)), value);
-                        Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1138,33 +1138,33 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARM_CFG_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0x94 + (i * 2)), value);
-                        Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
                 if (Data.CJC_SET_State == FieldStatus.Changed)
                 {
+                    Data.CJC_SET_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.CJC_SET).CopyTo(value, 0);
                     mm.WriteDevice(0xA0, value);
-                    Data.CJC_SET_State = FieldStatus.Unblocked;
                 }
 
                 if (Data.CJC_OFFSET_State == FieldStatus.Changed)
                 {
+                    Data.CJC_OFFSET_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.CJC_OFFSET).CopyTo(value, 0);
                     mm.WriteDevice(0xA2, value);
-                    Data.CJC_OFFSET_State = FieldStatus.Unblocked;
                 }
 
                 for (uint i = 0; i < 6; i++)
                 {
                     if (Data.INPUT_CFG_State[i] == FieldStatus.Changed)
                     {
+                        Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0xA4 + (i * 2)), value);
-                        Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1172,9 +1172,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARMOUT_CFG_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_CFG[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0xB0 + (i * 2)), value);
-                        Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1182,9 +1182,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARMOUT_LEVEL_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_LEVEL[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0xB4 + (i * 2)), value);
-                        Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1192,9 +1192,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Changed)
                     {
+                        Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0xB8 + (i * 2)), value);
-                        Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -1202,17 +1202,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.INPUT_RESISTANCE_State[i] == FieldStatus.Changed)
                     {
+                        Data.INPUT_RESISTANCE_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_RESISTANCE[i]).CopyTo(value, 0);
                         mm.WriteDevice((uint) (0xBC + (i * 2)), value);
-                        Data.INPUT_RESISTANCE_State[i] = FieldStatus.Unblocked;
                     }
                 }
 
                 if (Data.FILTER_State == FieldStatus.Changed)
                 {
+                    Data.FILTER_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.FILTER).CopyTo(value, 0);
                     mm.WriteDevice(0x12, value);
-                    Data.FILTER_State = FieldStatus.Unblocked;
                 }
             } while (Data.OutputAlarm_State == FieldStatus.Changed ||
                         Data.INPUT_CFG_State[0] == FieldStatus.Changed ||    Data.INPUT_CFG_State[1] == FieldStatus.Changed ||
@@ -1316,25 +1316,25 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     tempInputResistance[i] =  Convert.ToUInt16(reader.ReadElementContentAsInt());
 
                     reader.ReadToFollowing(string.Format("AlarmMin{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                     reader.ReadToFollowing(string.Format("AlarmMax{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                     reader.ReadToFollowing(string.Format("AlarmActive{0}", i));
                     (controlPlace.Controls.Find(string.Format("MOD6TI_ALARM_CFG{0}", i), true)[0] as CheckBox).Checked = reader.ReadElementContentAsInt() == 1 ? true : false;
                 }
 
                 reader.ReadToFollowing(string.Format("ConstantValue"));
-                (controlPlace.Controls.Find(string.Format("MOD6TICJC_SET"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD6TICJC_SET"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 reader.ReadToFollowing(string.Format("Offset"));
-                (controlPlace.Controls.Find(string.Format("MOD6TICJC_OFFSET"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD6TICJC_OFFSET"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 // A value loaded from the file appears in the box without the 1..10 clamp that
                 // tb_Leave applies.
                 reader.ReadToFollowing("Filter");
-                (controlPlace.Controls.Find(string.Format("MOD6TI_FILTER"), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD6TI_FILTER"), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 for (int i = 0; i < 2; i++)
                 {
@@ -1342,10 +1342,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     tempAlarmoutConfig[i] =  Convert.ToUInt16(reader.ReadElementContentAsInt());
 
                     reader.ReadToFollowing(string.Format("AlarmLevel{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                     reader.ReadToFollowing(string.Format("Hysteresis{0}", i));
-                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    (controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                 }
             }
             catch (Exception)
@@ -1418,13 +1418,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
 
             ushort filterValue;
-            if(ushort.TryParse((controlPlace.Controls.Find(string.Format("MOD6TI_FILTER"), true)[0] as TextBox).Text, out filterValue))
+            if(ushort.TryParse((controlPlace.Controls.Find(string.Format("MOD6TI_FILTER"), true)[0] as TextBox).Text, out filterValue) && filterValue >= 1 && filterValue <= 10)
             {
                 Data.FILTER = filterValue;
             }
             else
             {
-                // Unparsable filter text becomes 1, the same fallback tb_Leave uses.
+                // Unparsable or out-of-range filter text becomes 1, the same fallback tb_Leave uses.
                 Data.FILTER = 1;
             }
 

@@ -138,6 +138,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     Name = $"MOD8AOcfg{i}",
                     Anchor = AnchorStyles.None,
                     FlatStyle = FlatStyle.Flat,
+                    DropDownStyle = ComboBoxStyle.DropDownList,
                 };
                 cb.Items.Add("Wyłączone");
                 cb.Items.Add("Wyjście 0V do 10V");
@@ -208,8 +209,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // index.
             int row = Convert.ToInt16((sender as ComboBox).Name.Substring(9, 1));
 
-            // SelectedItem is null when nothing is selected, and ToString then throws. Type_Enter
-            // guards its read with a catch, but this line does not.
+            // The list takes no typed text, so an item stays selected.
             if (oldValue != (sender as ComboBox).SelectedItem.ToString())
             {
                 // Marked Changed so the next write8AOModule sends it and read8AOModule does not
@@ -232,16 +232,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // Blocked stops read8AOModule from replacing the value while the user edits it.
             int row = Convert.ToInt16((sender as ComboBox).Name.Substring(9, 1));
 
-            MOD8AO.Data.AOUTCfg_State[row] = FieldStatus.Blocked;
-
             try
             {
-                oldValue = (sender as ComboBox).SelectedItem.ToString();
+                oldValue = MOD8AO.Data.AOUTCfg_State[row] == FieldStatus.Changed ? null : (sender as ComboBox).SelectedItem.ToString();
             }
             catch
             {
 
             }
+
+            MOD8AO.Data.AOUTCfg_State[row] = FieldStatus.Blocked;
         }
 
         /// <summary>
@@ -313,19 +313,19 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             if ((sender as TextBox).Name.StartsWith("MOD8AODef"))
             {
                 int row = Convert.ToByte((sender as TextBox).Name.Substring(9, 1), 16);
+                oldValue = MOD8AO.Data.AOUTDef_State[row] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 MOD8AO.Data.AOUTDef_State[row] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("MOD8AO"))
             {
                 int row = Convert.ToByte((sender as TextBox).Name.Substring(6, 1), 16);
+                oldValue = MOD8AO.Data.AOUT_State[row] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 MOD8AO.Data.AOUT_State[row] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             else if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = MOD8AO.Data.Watchdog_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 MOD8AO.Data.Watchdog_State = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -346,40 +346,40 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (MOD8AO.Data.AOUT_State[i] == FieldStatus.Changed)
                     {
+                        MOD8AO.Data.AOUT_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(MOD8AO.Data.AOUT[i]).CopyTo(bufOut, 0);
                         // Address 104 + 2·i holds channel outputs. For example, channel 3 is at
                         // 110. The step of 2 per channel matches 2-byte values.
                         mm.WriteDevice(104 + (i * 2), bufOut);
-                        MOD8AO.Data.AOUT_State[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 8; i++)
                 {
                     if (MOD8AO.Data.AOUTDef_State[i] == FieldStatus.Changed)
                     {
+                        MOD8AO.Data.AOUTDef_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(MOD8AO.Data.AOUTDef[i]).CopyTo(bufOut, 0);
                         // Default values start at address 120. For example, channel 7 is at 134.
                         mm.WriteDevice(120 + (i * 2), bufOut);
-                        MOD8AO.Data.AOUTDef_State[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 8; i++)
                 {
                     if (MOD8AO.Data.AOUTCfg_State[i] == FieldStatus.Changed)
                     {
+                        MOD8AO.Data.AOUTCfg_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(MOD8AO.Data.AOUTCfg[i]).CopyTo(bufOut, 0);
                         // Output types start at address 136. The value written is the combo box
                         // index.
                         mm.WriteDevice(136 + (i * 2), bufOut);
-                        MOD8AO.Data.AOUTCfg_State[i] = FieldStatus.Unblocked;
                     }
                 }
                 if (MOD8AO.Data.Watchdog_State == FieldStatus.Changed)
                 {
+                    MOD8AO.Data.Watchdog_State = FieldStatus.Unblocked;
                     BitConverter.GetBytes(MOD8AO.Data.Watchdog).CopyTo(bufOut, 0);
                     // The watchdog is a single 2-byte value at address 16.
                     mm.WriteDevice(16, bufOut);
-                    MOD8AO.Data.Watchdog_State = FieldStatus.Unblocked;
                 }
             } while (MOD8AO.Data.AOUT_State[0] == FieldStatus.Changed || MOD8AO.Data.AOUT_State[1] == FieldStatus.Changed ||
                 MOD8AO.Data.AOUT_State[2] == FieldStatus.Changed || MOD8AO.Data.AOUT_State[3] == FieldStatus.Changed ||
@@ -470,7 +470,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         /// <param name="reader">Sterownik pliku XML, z którego zostanie wczytana konfiguracja modułu.</param>
         public static void readConfiguration(XmlReader reader)
         {
-            ushort wd;
+            string wd;
 
             try
             {
@@ -486,11 +486,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     reader.ReadToFollowing(string.Format("DefaultValue{0}", i));
                     (controlPlace.Controls.Find($"MOD8AODef{i:X}", true)[0] as TextBox).Text =
-                        reader.ReadElementContentAsInt().ToString();
+                        reader.ReadElementContentAsString();
                 }
                 reader.ReadToFollowing("Watchdog");
-                // Convert.ToUInt16 throws OverflowException for values outside 0 to 65535.
-                wd = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                // The watchdog comes back as the text it was saved as.
+                wd = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -500,7 +500,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             // The watchdog box is filled after the try block, but wd is assigned only inside it.
             // Any failure rethrows before this line runs.
-            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = wd.ToString();
+            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = wd;
         }
 
         /// <summary>

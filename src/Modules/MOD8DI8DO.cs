@@ -352,8 +352,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// Blocks polling for the field and saves its text, so Tb_Leave can tell whether the user
-        /// changed anything. Only one oldValue exists, so this relies on Enter and Leave of the
+        /// Blocks polling for the field and saves its text (null while an edit waits to be sent), so
+        /// Tb_Leave can tell whether the user changed anything. Only one oldValue exists, so this relies on Enter and Leave of the
         /// same box coming in pairs.
         /// </summary>
         private static void Tb_Enter(object sender, EventArgs e)
@@ -364,18 +364,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             if ((sender as TextBox).Name.StartsWith("MOD8DI8DOcnt"))
             {
+                oldValue = Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             if ((sender as TextBox).Name.StartsWith("MOD8DI8DOccnt"))
             {
+                oldValue = Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.WatchdogState = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -397,7 +397,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // into Data later, and WriteConfiguration saves it from there.
             if (ModbusModule.Paused)
             {
-                CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[id], flag);
+                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[id], flag);
                 if (cc.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[id] = cc.CounterCfg;
@@ -405,7 +405,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[id], flag);
+                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[id], flag);
 
                 // The config stays Blocked while the modal dialog is open, so a poll cannot
                 // overwrite it. Cancel returns it to Unblocked without a write.
@@ -752,7 +752,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// Every field marked Changed is written, then set to Unblocked. The loop runs again while
+        /// Every field marked Changed is set to Unblocked, then written. The loop runs again while
         /// any field is still Changed, because the UI thread can mark a field during the writes.
         /// Writes with a null or failed result are not checked here. The field is marked Unblocked
         /// either way.
@@ -765,25 +765,25 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
                 if (Data.InputsFilterState == FieldStatus.Changed)
                 {
+                    Data.InputsFilterState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.InputsFilter).CopyTo(tab, 0);
                     mm.WriteDevice(34, tab);
-                    Data.InputsFilterState = FieldStatus.Unblocked;
                 }
 
                 tab = new byte[1];
 
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     tab[0] = Data.DefaultOutputs;
                     mm.WriteDevice(24, tab);
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     tab[0] = Data.Outputs;
                     mm.WriteDevice(102, tab);
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
 
                 // One 4-byte buffer is reused for each counter. It is fully overwritten before
@@ -794,9 +794,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.Counter[i]).CopyTo(tab, 0);
                         mm.WriteDevice(104 + (i * 4), tab);
-                        Data.CounterState[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -804,9 +804,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CCounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CCounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CCounter[i]).CopyTo(tab, 0);
                         mm.WriteDevice(168 + (i * 4), tab);
-                        Data.CCounterState[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -817,9 +817,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CounterCfgState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(tab, 0);
                         mm.WriteDevice(232 + (i * 2), tab);
-                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                     }
                 }
 
@@ -827,24 +827,24 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
                 if (Data.CaptureState == FieldStatus.Changed)
                 {
+                    Data.CaptureState = FieldStatus.Unblocked;
                     tab[0] = Data.Capture;
                     mm.WriteDevice(264, tab);
-                    Data.CaptureState = FieldStatus.Unblocked;
                 }
                 if (Data.StatusState == FieldStatus.Changed)
                 {
+                    Data.StatusState = FieldStatus.Unblocked;
                     tab[0] = Data.Status;
                     mm.WriteDevice(266, tab);
-                    Data.StatusState = FieldStatus.Unblocked;
                 }
 
                 tab = new byte[2];
 
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(tab, 0);
                     mm.WriteDevice(16, tab);
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
             }
             while (Data.InputsFilterState == FieldStatus.Changed || Data.WatchdogState == FieldStatus.Changed || Data.StatusState == FieldStatus.Changed || Data.CaptureState == FieldStatus.Changed || Data.OutputsState == FieldStatus.Changed || Data.DefaultOutputsState == FieldStatus.Changed || Data.CounterState[0] == FieldStatus.Changed || Data.CounterState[1] == FieldStatus.Changed || Data.CounterState[2] == FieldStatus.Changed || Data.CounterState[3] == FieldStatus.Changed || Data.CounterState[4] == FieldStatus.Changed || Data.CounterState[5] == FieldStatus.Changed || Data.CounterState[6] == FieldStatus.Changed || Data.CounterState[7] == FieldStatus.Changed || Data.CCounterState[0] == FieldStatus.Changed || Data.CCounterState[1] == FieldStatus.Changed || Data.CCounterState[2] == FieldStatus.Changed || Data.CCounterState[3] == FieldStatus.Changed || Data.CCounterState[4] == FieldStatus.Changed || Data.CCounterState[5] == FieldStatus.Changed || Data.CCounterState[6] == FieldStatus.Changed || Data.CCounterState[7] == FieldStatus.Changed || Data.CounterCfgState[0] == FieldStatus.Changed || Data.CounterCfgState[1] == FieldStatus.Changed || Data.CounterCfgState[2] == FieldStatus.Changed || Data.CounterCfgState[3] == FieldStatus.Changed || Data.CounterCfgState[4] == FieldStatus.Changed || Data.CounterCfgState[5] == FieldStatus.Changed || Data.CounterCfgState[6] == FieldStatus.Changed || Data.CounterCfgState[7] == FieldStatus.Changed);
@@ -931,7 +931,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         {
 
             byte outputs, defOutputs;
-            ushort inputFilter, watchdog;
+            ushort inputFilter;
+            string watchdog;
             try
             {
                 reader.ReadToFollowing("InputFilter");
@@ -942,7 +943,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 for (int i = 0; i < 8; i++)
                 {
                     reader.ReadToFollowing("CounterState" + $"{i}");
-                    ((inputControlPlace.Controls.Find("MOD8DI8DOcnt" + $"{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    ((inputControlPlace.Controls.Find("MOD8DI8DOcnt" + $"{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsString();
                 }
                 for (int i = 0; i < 8; i++)
                 {
@@ -955,7 +956,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 defOutputs = Convert.ToByte(reader.ReadElementContentAsInt());
 
                 reader.ReadToFollowing("Watchdog");
-                watchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                watchdog = reader.ReadElementContentAsString();
 
             }
             catch (Exception)
@@ -977,7 +978,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 outDefCb.Checked = (defOutputs >> i & 0x1) == 1;
                 filterCb.Checked = (inputFilter >> i & 0x1) == 1;
             }
-            outputControlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog.ToString();
+            outputControlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog;
         }
 
         /// <summary>

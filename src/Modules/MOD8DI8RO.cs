@@ -339,8 +339,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					if (uint.TryParse((sender as TextBox).Text, out uint tmp))
 					{
 						// The "MOD8DI8ROccnt" prefix is one character longer than "MOD8DI8ROcnt",
-						// so the index sits at position 13. Because of that one character, a
-						// captured-counter box also passes the "MOD8DI8ROcnt" prefix test above.
+						// so the index sits at position 13.
 						Data.CCounter[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = tmp;
 					}
 					else
@@ -370,7 +369,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
 		/// <summary>
 		/// Entering a box marks its field Blocked so read8DI8ROModule stops overwriting what the
-		/// user is typing. It also snapshots the text for the comparison on Leave. One shared
+		/// user is typing. It also snapshots the text (null while an edit waits to be sent, which
+		/// Leave then keeps) for the comparison on Leave. One shared
 		/// snapshot serves every box, so it relies on Enter and Leave alternating for one box at a
 		/// time.
 		/// </summary>
@@ -379,18 +379,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			if (ModbusModule.Paused) return;
 			if ((sender as TextBox).Name.StartsWith("MOD8DI8ROcnt"))
 			{
+				oldValue = Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(12, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			if ((sender as TextBox).Name.StartsWith("MOD8DI8ROccnt"))
 			{
+				oldValue = Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(13, 1))] = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 			if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
 			{
+				oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
 				Data.WatchdogState = FieldStatus.Blocked;
-				oldValue = (sender as TextBox).Text;
 			}
 		}
 
@@ -410,7 +410,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			// the field Blocked while the dialog is open.
 			if (ModbusModule.Paused)
 			{
-				CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[tmp], countMode);
+				using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[tmp], countMode);
 				if (cc.ShowDialog() == DialogResult.OK)
 				{
 					tempCounterCfg[tmp] = cc.CounterCfg;
@@ -418,7 +418,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			}
 			else
 			{
-				CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[tmp], countMode);
+				using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[tmp], countMode);
 
 				Data.CounterCfgState[Convert.ToUInt16(button.Name.Substring(button.Name.Length - 1, 1))] = FieldStatus.Blocked;
 				if (cc.ShowDialog() == DialogResult.OK)
@@ -763,18 +763,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				byte[] data = new byte[2];
 				if (Data.InputsFilterState == FieldStatus.Changed)
 				{
+					Data.InputsFilterState = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.InputsFilter).CopyTo(data, 0);
 
 					mm.WriteDevice(34u, data);
-					Data.InputsFilterState = FieldStatus.Unblocked;
 				}
 
 				data = new byte[1];
 				if (Data.DefaultOutputsState == FieldStatus.Changed)
 				{
+					Data.DefaultOutputsState = FieldStatus.Unblocked;
 					data[0] = Data.DefaultOutputs;
 					mm.WriteDevice(24u, data);
-					Data.DefaultOutputsState = FieldStatus.Unblocked;
 				}
 				if (Data.OutputsState == (FieldStatus.Changed))
 				{
@@ -790,18 +790,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterState[i] == FieldStatus.Changed)
 					{
+						Data.CounterState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.Counter[i]).CopyTo(data, 0);
 						mm.WriteDevice(104u + i * 4, data);
-						Data.CounterState[i] = FieldStatus.Unblocked;
 					}
 				}
 				for (uint i = 0; i < 8; i++)
 				{
 					if (Data.CCounterState[i] == FieldStatus.Changed)
 					{
+						Data.CCounterState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.CCounter[i]).CopyTo(data, 0);
 						mm.WriteDevice(168u + i * 4, data);
-						Data.CCounterState[i] = FieldStatus.Unblocked;
 					}
 				}
 
@@ -810,32 +810,32 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterCfgState[i] == FieldStatus.Changed)
 					{
+						Data.CounterCfgState[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(data, 0);
 						mm.WriteDevice(232u + i * 2, data);
-						Data.CounterCfgState[i] = FieldStatus.Unblocked;
 					}
 				}
 
 				data = new byte[1];
 				if (Data.CaptureState == FieldStatus.Changed)
 				{
+					Data.CaptureState = FieldStatus.Unblocked;
 					data[0] = Data.Capture;
 					mm.WriteDevice(264u, data);
-					Data.CaptureState = FieldStatus.Unblocked;
 				}
 				if (Data.StatusState == FieldStatus.Changed)
 				{
+					Data.StatusState = FieldStatus.Unblocked;
 					data[0] = Data.Status;
 					mm.WriteDevice(266u, data);
-					Data.StatusState = FieldStatus.Unblocked;
 				}
 
 				data = new byte[2];
 				if (Data.WatchdogState == FieldStatus.Changed)
 				{
+					Data.WatchdogState = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.Watchdog).CopyTo(data, 0);
 					mm.WriteDevice(16u, data);
-					Data.WatchdogState = FieldStatus.Unblocked;
 				}
 			} while (Data.InputsFilterState == FieldStatus.Changed || Data.WatchdogState == FieldStatus.Changed ||
 			    Data.StatusState == FieldStatus.Changed || Data.CaptureState == FieldStatus.Changed ||
@@ -931,7 +931,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		{
 
 			byte output=0, defaultOuput=0;
-			ushort input=0,watchdog=0;
+			ushort input=0;
+			string watchdog;
 			try
 			{
 				reader.ReadToFollowing("InputFilter");
@@ -940,7 +941,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				for (int i = 0; i < 8; i++)
 				{
 					reader.ReadToFollowing($"CounterState{i}");
-					(inputControlPlace.Controls.Find($"MOD8DI8ROcnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+					(inputControlPlace.Controls.Find($"MOD8DI8ROcnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 				}
 				for (int i = 0; i < 8; i++)
 				{
@@ -954,7 +955,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				reader.ReadToFollowing("DefaultOutputs");
 				defaultOuput = Convert.ToByte(reader.ReadElementContentAsInt());
 				reader.ReadToFollowing("Watchdog");
-				watchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+				watchdog = reader.ReadElementContentAsString();
 
 			}
 			catch (Exception)
@@ -974,7 +975,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				cbDefOutput.Checked = ((defaultOuput >> i) & 1) == 1 ? true : false;
 				cbInput.Checked = ((input >> i) & 1) == 1 ? true : false;
 			}
-			outputControlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog.ToString();
+			outputControlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog;
 		}
 		/// <summary>
 		/// Copies every control into Data and marks all writable groups as Changed, so the next

@@ -123,7 +123,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         /// <summary>
         /// Marks the field Blocked while it has focus, so Read8TOModule does not overwrite text the
         /// user is typing. It also records the text so Tb_Leave can tell whether anything was
-        /// edited.
+        /// edited; for an edit still waiting to be sent it records null, so that Leave keeps it.
         /// </summary>
         private static void Tb_Enter(object sender, EventArgs e)
         {
@@ -133,23 +133,23 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.WatchdogState = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             if ((sender as TextBox).Name.StartsWith("MOD8TOcbPWMPeriod"))
             {
+                oldValue = Data.PwmPeriodState[Convert.ToByte((sender as TextBox).Name.Substring(17, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.PwmPeriodState[Convert.ToByte((sender as TextBox).Name.Substring(17, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             if ((sender as TextBox).Name.StartsWith("MOD8TOcbPWMDuty"))
             {
+                oldValue = Data.PwmDutyState[Convert.ToByte((sender as TextBox).Name.Substring(15, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.PwmDutyState[Convert.ToByte((sender as TextBox).Name.Substring(15, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             if ((sender as TextBox).Name.StartsWith("MOD8TOcbPWMDefaultDuty"))
             {
+                oldValue = Data.PwmDefaultDutyState[Convert.ToByte((sender as TextBox).Name.Substring(22, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.PwmDefaultDutyState[Convert.ToByte((sender as TextBox).Name.Substring(22, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -554,7 +554,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// Sends every field marked Changed, then marks it Unblocked so later reads can refresh it.
+        /// Marks every field marked Changed Unblocked so later reads can refresh it, then sends it.
         /// </summary>
         public static void Write8TOModule(ModbusModule mm)
         {
@@ -563,15 +563,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 byte[] data = new byte[1];
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     data[0] = Data.DefaultOutputs;
                     mm.WriteDevice(24, data);
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     data[0] = Data.Outputs;
                     mm.WriteDevice(102, data);
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
 
 
@@ -580,18 +580,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 data = new byte[2];
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(data, 0);
                     mm.WriteDevice(16, data);
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
 
 
                 data = new byte[1];
                 if (Data.OutputsConfigState == FieldStatus.Changed)
                 {
+                    Data.OutputsConfigState = FieldStatus.Unblocked;
                     data[0] = Data.OutputsConfig;
                     mm.WriteDevice(36, data);
-                    Data.OutputsConfigState = FieldStatus.Unblocked;
                 }
 
 
@@ -600,29 +600,29 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.PwmPeriodState[i] == FieldStatus.Changed)
                     {
+                        Data.PwmPeriodState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.PwmPeriod[i]).CopyTo(data, 0);
                         // For example, output 3 goes to address 270, inside the 264..279 block
                         // read by Read8TOModule.
                         mm.WriteDevice(264 + i * 2, data);
-                        Data.PwmPeriodState[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 8; i++)
                 {
                     if (Data.PwmDutyState[i] == FieldStatus.Changed)
                     {
+                        Data.PwmDutyState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.PwmDuty[i]).CopyTo(data, 0);
                         mm.WriteDevice(280 + i * 2, data);
-                        Data.PwmDutyState[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 8; i++)
                 {
                     if (Data.PwmDefaultDutyState[i] == FieldStatus.Changed)
                     {
+                        Data.PwmDefaultDutyState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.PwmDefaultDuty[i]).CopyTo(data, 0);
                         mm.WriteDevice(38 + i * 2, data);
-                        Data.PwmDefaultDutyState[i] = FieldStatus.Unblocked;
                     }
                 }
             } while (Data.WatchdogState == FieldStatus.Changed ||
@@ -693,23 +693,23 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         public static void ReadConfiguration(XmlReader reader)
         {
             byte outE = 0, outD = 0, outC = 0;
-            ushort wd = 0;
+            string wd = null;
             try
             {
                 for (int i = 0; i < 8; i++)
                 {
                     reader.ReadToFollowing($"PWMPeriod{i}");
-                    ((controlPlace.Controls.Find($"MOD8TOcbPWMPeriod{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    ((controlPlace.Controls.Find($"MOD8TOcbPWMPeriod{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsString();
                 }
                 for (int i = 0; i < 8; i++)
                 {
                     reader.ReadToFollowing($"PWMDuty{i}");
-                    ((controlPlace.Controls.Find($"MOD8TOcbPWMDuty{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    ((controlPlace.Controls.Find($"MOD8TOcbPWMDuty{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsString();
                 }
                 for (int i = 0; i < 8; i++)
                 {
                     reader.ReadToFollowing($"PWMDefaultDuty{i}");
-                    ((controlPlace.Controls.Find($"MOD8TOcbPWMDefaultDuty{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                    ((controlPlace.Controls.Find($"MOD8TOcbPWMDefaultDuty{i:X}", true)[0]) as TextBox).Text = reader.ReadElementContentAsString();
                 }
                 reader.ReadToFollowing($"OutputsConfig");
                 // Convert.ToByte throws OverflowException outside 0..255, which the catch below
@@ -720,14 +720,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing($"DefaultOutputs");
                 outD = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing($"Watchdog");
-                wd = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                wd = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
                 Console.Out.WriteLine("NOT FOUND");
                 throw;
             }
-            (controlPlace.Controls.Find($"watchdogTxt", true)[0]).Text = wd.ToString();
+            (controlPlace.Controls.Find($"watchdogTxt", true)[0]).Text = wd;
             for (int i = 0; i < 8; i++)
             {
                 CheckBox cbOut = ((controlPlace.Controls.Find($"MOD8TOcbDO{i:X}", true)[0]) as CheckBox);

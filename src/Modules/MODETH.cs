@@ -222,9 +222,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
 
         /// <summary>
-        /// Blocks polling updates of the focused field and remembers its text. Leave compares
-        /// against this text to decide whether anything was edited, and one shared oldValue is
-        /// enough because only one box has focus at a time.
+        /// Blocks polling updates of the focused field and remembers its text (null while an edit
+        /// waits to be sent, so that Leave keeps it). Leave compares against this text to decide
+        /// whether anything was edited, and one shared oldValue is enough because only one box has
+        /// focus at a time.
         /// </summary>
         private static void Tb_Enter(object sender, EventArgs e)
         {
@@ -232,19 +233,19 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 return;
             if ((sender as TextBox).Name.StartsWith("MODETHcnt"))
             {
+                oldValue = Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(9, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CounterState[Convert.ToByte((sender as TextBox).Name.Substring(9, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
             if ((sender as TextBox).Name.StartsWith("MODETHccnt"))
             {
+                oldValue = Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1))] == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.CCounterState[Convert.ToByte((sender as TextBox).Name.Substring(10, 1))] = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
 
             if ((sender as TextBox).Name.StartsWith("watchdogTxt"))
             {
+                oldValue = Data.WatchdogState == FieldStatus.Changed ? null : (sender as TextBox).Text;
                 Data.WatchdogState = FieldStatus.Blocked;
-                oldValue = (sender as TextBox).Text;
             }
         }
 
@@ -266,7 +267,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // WriteModuleControls copies it into Data later.
             if (ModbusModule.Paused)
             {
-                CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[cId], deb);
+                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[cId], deb);
                 if (cc.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[cId] = cc.CounterCfg;
@@ -274,7 +275,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[cId], deb);
+                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[cId], deb);
                 // Blocked for the whole modal dialog so that polling cannot replace the value
                 // being edited. Cancel unblocks the field without marking it for writing.
                 Data.CounterCfgState[Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)))] = FieldStatus.Blocked;
@@ -532,24 +533,24 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 byte[] wd2 = new byte[2];
                 if (Data.InputsFilterState == FieldStatus.Changed)
                 {
+                    Data.InputsFilterState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.InputsFilter).CopyTo(wd2, 0);
                     mm.WriteDevice(0x22, wd2);
-                    Data.InputsFilterState = FieldStatus.Unblocked;
                 }
 
                 byte[] wd = new byte[1];
                 if (Data.DefaultOutputsState == FieldStatus.Changed)
                 {
+                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                     wd[0] = Data.DefaultOutputs;
                     mm.WriteDevice(0x18, wd);
-                    Data.DefaultOutputsState = FieldStatus.Unblocked;
                 }
 
                 if (Data.OutputsState == FieldStatus.Changed)
                 {
+                    Data.OutputsState = FieldStatus.Unblocked;
                     wd[0] = Data.Outputs;
                     mm.WriteDevice(0x66, wd);
-                    Data.OutputsState = FieldStatus.Unblocked;
                 }
 
                 // One buffer is reused for all the counters. Each call gets the freshly copied
@@ -559,18 +560,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.Counter[i]).CopyTo(wd, 0);
                         mm.WriteDevice(0x68 + i * 4, wd);
-                        Data.CounterState[i] = FieldStatus.Unblocked;
                     }
                 }
                 for (uint i = 0; i < 4; i++)
                 {
                     if (Data.CCounterState[i] == FieldStatus.Changed)
                     {
+                        Data.CCounterState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CCounter[i]).CopyTo(wd, 0);
                         mm.WriteDevice(0xA8 + i * 4, wd);
-                        Data.CCounterState[i] = FieldStatus.Unblocked;
                     }
                 }
                 wd = new byte[2];
@@ -578,31 +579,31 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     if (Data.CounterCfgState[i] == FieldStatus.Changed)
                     {
+                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(wd, 0);
                         mm.WriteDevice(0xE8 + i * 2, wd);
-                        Data.CounterCfgState[i] = FieldStatus.Unblocked;
                     }
                 }
                 wd = new byte[1];
                 if (Data.CaptureState == FieldStatus.Changed)
                 {
+                    Data.CaptureState = FieldStatus.Unblocked;
                     wd[0] = Data.Capture;
                     mm.WriteDevice(0x108, wd);
-                    Data.CaptureState = FieldStatus.Unblocked;
                 }
                 if (Data.StatusState == FieldStatus.Changed)
                 {
+                    Data.StatusState = FieldStatus.Unblocked;
                     wd[0] = Data.Status;
                     mm.WriteDevice(0x10A, wd);
-                    Data.StatusState = FieldStatus.Unblocked;
                 }
 
                 wd2 = new byte[2];
                 if (Data.WatchdogState == FieldStatus.Changed)
                 {
+                    Data.WatchdogState = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.Watchdog).CopyTo(wd2, 0);
                     mm.WriteDevice(0x10, wd2);
-                    Data.WatchdogState = FieldStatus.Unblocked;
                 }
 
             } while (Data.InputsFilterState == FieldStatus.Changed || Data.WatchdogState == FieldStatus.Changed ||
@@ -682,7 +683,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             byte out00;
             byte out01;
             ushort input0;
-            ushort watchdog;
+            string watchdog;
             try
             {
 
@@ -691,7 +692,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 for (int i = 0; i < 4; i++)
                 {
                     reader.ReadToFollowing($"CounterState{i}");
-                    (inputControlPlace.Controls.Find($"MODETHcnt{i:X}", true)[0] as TextBox).Text = (reader.ReadElementContentAsInt()).ToString();
+                    (inputControlPlace.Controls.Find($"MODETHcnt{i:X}", true)[0] as TextBox).Text = reader.ReadElementContentAsString();
                 }
                 for (int i = 0; i < 4; i++)
                 {
@@ -703,7 +704,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing("DefaultOutputs");
                 out01 = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
-                watchdog = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                watchdog = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -726,7 +727,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 tempCB1.Checked = (((out00 >> i) & 1) == 1);
                 tempCB2.Checked = (((out01 >> i) & 1) == 1);
             }
-            (outputControlPlace.Controls.Find($"watchdogTxt", true)[0].Text) = watchdog.ToString();
+            (outputControlPlace.Controls.Find($"watchdogTxt", true)[0].Text) = watchdog;
         }
 
 

@@ -682,61 +682,61 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 			do {
 				byte[] update = new byte[2];
 				if (modbusHeader.ADDR_DIP_SWITCHState == FieldStatus.Changed) {
+					modbusHeader.ADDR_DIP_SWITCHState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.ADDR_DIP_SWITCH).CopyTo (update, 0);
 					WriteDevice (0x0002, update);
-					modbusHeader.ADDR_DIP_SWITCHState = FieldStatus.Unblocked; 
 				}
 				if (modbusHeader.BAUD_RATEState == FieldStatus.Changed) {
+					modbusHeader.BAUD_RATEState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.BAUD_RATE).CopyTo (update, 0);
 					WriteDevice (0x0004, update);
-					modbusHeader.BAUD_RATEState = FieldStatus.Unblocked;
 				}
 				// Data and stop bits share the register at 0x0006, so a change to either one
 				// rewrites both bytes together.
 				if (modbusHeader.DATA_BITSState == FieldStatus.Changed) {
+					modbusHeader.DATA_BITSState = FieldStatus.Unblocked;
 					update [0] = modbusHeader.STOP_BITS;
 					update [1] = modbusHeader.DATA_BITS;
 					WriteDevice (0x0006, update);
-					modbusHeader.DATA_BITSState = FieldStatus.Unblocked;
 				}
 				if (modbusHeader.STOP_BITSState == FieldStatus.Changed) {
+					modbusHeader.STOP_BITSState = FieldStatus.Unblocked;
 					update [0] = modbusHeader.STOP_BITS;
 					update [1] = modbusHeader.DATA_BITS;
 					WriteDevice (0x0006, update);
-					modbusHeader.STOP_BITSState = FieldStatus.Unblocked;
 				}
 				if (modbusHeader.PARITY_BITSState == FieldStatus.Changed) {
+					modbusHeader.PARITY_BITSState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.PARITY_BITS).CopyTo (update, 0);
 					WriteDevice (0x0008, update);
-					modbusHeader.PARITY_BITSState = FieldStatus.Unblocked;
 				}
 				if (modbusHeader.REPLY_DELAYState == FieldStatus.Changed) {
+					modbusHeader.REPLY_DELAYState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.REPLY_DELAY).CopyTo (update, 0);
 					WriteDevice (0x000A, update);
-					modbusHeader.REPLY_DELAYState = FieldStatus.Unblocked;
 				}
 				if (modbusHeader.MODBUS_CFGState == FieldStatus.Changed) {
+					modbusHeader.MODBUS_CFGState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.MODBUS_CFG).CopyTo (update, 0);
 					WriteDevice (0x000C, update);
-					modbusHeader.MODBUS_CFGState = FieldStatus.Unblocked;
 				}
 				// The frame counters are 32-bit, so a 4-byte buffer replaces the 2-byte one used
 				// for the settings.
 				update = new byte[4];
 				if (modbusHeader.RECEIVED_FRAMESState == FieldStatus.Changed) {
+					modbusHeader.RECEIVED_FRAMESState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.RECEIVED_FRAMES).CopyTo (update, 0);
 					WriteDevice (0x0040, update);
-					modbusHeader.RECEIVED_FRAMESState = FieldStatus.Unblocked;
 				}
 				if (modbusHeader.ERROR_FRAMESState == FieldStatus.Changed) {
+					modbusHeader.ERROR_FRAMESState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.ERROR_FRAMES).CopyTo (update, 0);
 					WriteDevice (0x0044, update);
-					modbusHeader.ERROR_FRAMESState = FieldStatus.Unblocked;
 				}
 				if (modbusHeader.TRANSMITTED_FRAMESState == FieldStatus.Changed) {
+					modbusHeader.TRANSMITTED_FRAMESState = FieldStatus.Unblocked;
 					BitConverter.GetBytes (modbusHeader.TRANSMITTED_FRAMES).CopyTo (update, 0);
 					WriteDevice (0x0048, update);
-					modbusHeader.TRANSMITTED_FRAMESState = FieldStatus.Unblocked;
 				}
 			} while (modbusHeader.ADDR_DIP_SWITCHState == FieldStatus.Changed ||
 			modbusHeader.BAUD_RATEState == FieldStatus.Changed ||

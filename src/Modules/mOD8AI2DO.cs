@@ -120,6 +120,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 Name = string.Format("MOD8AI2DOcfg{0}", i),
                 Anchor = AnchorStyles.None,
                 FlatStyle = FlatStyle.Flat,
+                DropDownStyle = ComboBoxStyle.DropDownList,
             };
             // The item index is the value written to the input configuration register. The order
             // of these items must match the device's mode codes, with "Wyłączony" as 0.
@@ -554,7 +555,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         ushort i = Convert.ToUInt16(btn.Name.Substring(btn.Name.Length - 1, 1), 16);
         if (ModbusModule.Paused)
         {
-            AIAConfiguration config = new AIAConfiguration(tempAlarmout[i]);
+            using AIAConfiguration config = new AIAConfiguration(tempAlarmout[i]);
             if (config.ShowDialog() == DialogResult.OK)
             {
                 tempAlarmout[i] = config.AlarmoutCfg;
@@ -562,7 +563,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         }
         else
         {
-            AIAConfiguration config = new AIAConfiguration(Data.ALARMOUT_CFG[i]);
+            using AIAConfiguration config = new AIAConfiguration(Data.ALARMOUT_CFG[i]);
             Data.ALARMOUT_CFG_State[i] = FieldStatus.Blocked;
             if (config.ShowDialog() == DialogResult.OK)
             {
@@ -605,23 +606,24 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
     /// <summary>
     /// Blocks the field so polling does not overwrite the selection while the list is open. Also
-    /// captures the current item for comparison on Leave.
+    /// captures the current item for comparison on Leave, or null while an edit waits to be sent,
+    /// so that Leave keeps it.
     /// </summary>
     private static void Type_Enter(object sender, EventArgs e)
     {
         if (!ModbusModule.Paused)
         {
             int num = Convert.ToInt16((sender as ComboBox).Name.Substring(12, 1));
-            Data.INPUT_CFG_State[num] = FieldStatus.Blocked;
             // SelectedItem may be null when nothing is selected. In that case oldValue keeps
             // whatever it held before.
             try
             {
-                oldValue = (sender as ComboBox).SelectedItem.ToString();
+                oldValue = Data.INPUT_CFG_State[num] == FieldStatus.Changed ? null : (sender as ComboBox).SelectedItem.ToString();
             }
             catch
             {
             }
+            Data.INPUT_CFG_State[num] = FieldStatus.Blocked;
         }
     }
 
@@ -742,31 +744,31 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         if ((sender as TextBox).Name.StartsWith("MOD8AI2DO_ALARM_LEVEL_MIN"))
         {
             int num = Convert.ToByte((sender as TextBox).Name.Substring(("MOD8AI2DO_ALARM_LEVEL_MIN").Length), 16);
+            oldValue = Data.ALARM_LEVEL_MIN_State[num] == FieldStatus.Changed ? null : (sender as TextBox).Text;
             Data.ALARM_LEVEL_MIN_State[num] = FieldStatus.Blocked;
-            oldValue = (sender as TextBox).Text;
         }
         else if ((sender as TextBox).Name.StartsWith("MOD8AI2DO_ALARM_LEVEL_MAX"))
         {
             int num = Convert.ToByte((sender as TextBox).Name.Substring(("MOD8AI2DO_ALARM_LEVEL_MAX").Length), 16);
+            oldValue = Data.ALARM_LEVEL_MAX_State[num] == FieldStatus.Changed ? null : (sender as TextBox).Text;
             Data.ALARM_LEVEL_MAX_State[num] = FieldStatus.Blocked;
-            oldValue = (sender as TextBox).Text;
         }
         else if ((sender as TextBox).Name.StartsWith("MOD8AI2DO_ALARMOUT_LEVEL"))
         {
             int num = Convert.ToByte((sender as TextBox).Name.Substring(("MOD8AI2DO_ALARMOUT_LEVEL").Length), 16);
+            oldValue = Data.ALARMOUT_LEVEL_State[num] == FieldStatus.Changed ? null : (sender as TextBox).Text;
             Data.ALARMOUT_LEVEL_State[num] = FieldStatus.Blocked;
-            oldValue = (sender as TextBox).Text;
         }
         else if ((sender as TextBox).Name.StartsWith("MOD8AI2DO_ALARMOUT_HYSTERESIS"))
         {
             int num = Convert.ToByte((sender as TextBox).Name.Substring(("MOD8AI2DO_ALARMOUT_HYSTERESIS").Length), 16);
+            oldValue = Data.ALARMOUT_HYSTERESIS_State[num] == FieldStatus.Changed ? null : (sender as TextBox).Text;
             Data.ALARMOUT_HYSTERESIS_State[num] = FieldStatus.Blocked;
-            oldValue = (sender as TextBox).Text;
         }
         else if ((sender as TextBox).Name.StartsWith("MOD8AI2DO_FILTER"))
         {
+            oldValue = Data.FILTER_State == FieldStatus.Changed ? null : (sender as TextBox).Text;
             Data.FILTER_State = FieldStatus.Blocked;
-            oldValue = (sender as TextBox).Text;
         }
     }
 
@@ -836,89 +838,80 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if (Data.OutputAlarm_State == FieldStatus.Changed)
             {
+                // Clears the field to Unblocked before sending, so the next read reloads the device
+                // value and an edit made while sending marks it Changed again.
+                Data.OutputAlarm_State = FieldStatus.Unblocked;
                 BitConverter.GetBytes(Data.OutputAlarm).CopyTo(bytes, 0);
                 mm.WriteDevice(REG_OUTPUT_STATUS, bytes);
-
-                // Clears the field to Unblocked after sending, so the next read reloads the device
-                // value.
-                Data.OutputAlarm_State = FieldStatus.Unblocked;
             }
             for (uint i = 0; i < 8; i++)
             {
                 if (Data.ALARM_LEVEL_MAX_State[i] == FieldStatus.Changed)
                 {
+                    Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_ALARM_LEVEL_MAX + (i * 2)), bytes);
-
-                    Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                 }
             }
             for (uint i = 0; i < 8; i++)
             {
                 if (Data.ALARM_LEVEL_MIN_State[i] == FieldStatus.Changed)
                 {
+                    Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_ALARM_LEVEL_MIN + (i * 2)), bytes);
-
-                    Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                 }
             }
             for (uint i = 0; i < 8; i++)
             {
                 if (Data.ALARM_CFG_State[i] == FieldStatus.Changed)
                 {
+                    Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_ALARM_CFG + (i * 2)), bytes);
-
-                    Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                 }
             }
             for (uint i = 0; i < 8; i++)
             {
                 if (Data.INPUT_CFG_State[i] == FieldStatus.Changed)
                 {
+                    Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_INPUT_CFG + (i * 2)), bytes);
-
-                    Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                 }
             }
             for (uint i = 0; i < 2; i++)
             {
                 if (Data.ALARMOUT_CFG_State[i] == FieldStatus.Changed)
                 {
+                    Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARMOUT_CFG[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_ALARMOUT_CFG + (i * 2)), bytes);
-
-                    Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                 }
             }
             for (uint i = 0; i < 2; i++)
             {
                 if (Data.ALARMOUT_LEVEL_State[i] == FieldStatus.Changed)
                 {
+                    Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARMOUT_LEVEL[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_ALARMOUT_LEVEL + (i * 2)), bytes);
-
-                    Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                 }
             }
             for (uint i = 0; i < 2; i++)
             {
                 if (Data.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Changed)
                 {
+                    Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS[i]).CopyTo(bytes, 0);
                     mm.WriteDevice((uint)(REG_ALARMOUT_HYSTERESIS + (i * 2)), bytes);
-
-                    Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                 }
             }
             if (Data.FILTER_State == FieldStatus.Changed)
             {
+                Data.FILTER_State = FieldStatus.Unblocked;
                 BitConverter.GetBytes(Data.FILTER).CopyTo(bytes, 0);
                 mm.WriteDevice((uint)(REG_FILTER), bytes);
-
-                Data.FILTER_State = FieldStatus.Unblocked;
             }
         } while (Data.OutputAlarm_State == FieldStatus.Changed || Data.ALARM_LEVEL_MAX_State[0] == FieldStatus.Changed
             || Data.ALARM_LEVEL_MAX_State[1] == FieldStatus.Changed || Data.ALARM_LEVEL_MAX_State[2] == FieldStatus.Changed
@@ -1169,10 +1162,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 (controlPlace.Controls.Find(string.Format("MOD8AI2DOcfg{0}", i), true)[0] as ComboBox).SelectedIndex = reader.ReadElementContentAsInt();
 
                 reader.ReadToFollowing(string.Format("AlarmMin{0}", i));
-                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARM_LEVEL_MIN{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 reader.ReadToFollowing(string.Format("AlarmMax{0}", i));
-                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARM_LEVEL_MAX{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 reader.ReadToFollowing(string.Format("AlarmActive{0}", i));
                 (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARM_CFG{0}", i), true)[0] as CheckBox).Checked = reader.ReadElementContentAsInt() == 1 ? true : false;
@@ -1185,13 +1178,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 tempAlarmout[i] = Convert.ToUInt16(reader.ReadElementContentAsInt());
 
                 reader.ReadToFollowing(string.Format("AlarmLevel{0}", i));
-                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
 
                 reader.ReadToFollowing(string.Format("Hysteresis{0}", i));
-                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+                (controlPlace.Controls.Find(string.Format("MOD8AI2DO_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
             }
             reader.ReadToFollowing(string.Format("Filter"));
-            (controlPlace.Controls.Find(string.Format(string.Format("MOD8AI2DO_FILTER")), true)[0] as TextBox).Text = reader.ReadElementContentAsInt().ToString();
+            (controlPlace.Controls.Find(string.Format(string.Format("MOD8AI2DO_FILTER")), true)[0] as TextBox).Text = reader.ReadElementContentAsString();
         }
         catch (Exception)
         {
