@@ -536,7 +536,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         /// <summary>
         /// Blocking the field stops header refreshes from overwriting the text while it is being
         /// edited. oldValue records the text on entry, or null while an edit waits to be sent, so
-        /// that Leave can tell whether anything changed. Controls are matched by name prefix, so "modbus" picks modbusAddressTxt here.
+        /// that Leave can tell whether anything changed. Controls are matched by name prefix, so
+        /// "modbus" picks modbusAddressTxt here.
         /// </summary>
         private void Txt_Enter(object sender, EventArgs e)
         {
@@ -702,9 +703,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
         /// <summary>
         /// Blocks refreshes of the selected combo while it has focus and records the selected text,
-        /// or null while an edit waits to be sent.
-        /// When nothing is selected, SelectedItem is null, the exception is swallowed, and oldValue
-        /// keeps its previous content. The "modbus" prefix here matches modbusTypeCmb.
+        /// or null while an edit waits to be sent. When nothing is selected, SelectedItem is null,
+        /// the exception is swallowed, and oldValue keeps its previous content. The "modbus" prefix
+        /// here matches modbusTypeCmb.
         /// </summary>
         private void Cmb_Enter(object sender, EventArgs e)
         {

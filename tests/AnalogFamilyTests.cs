@@ -123,15 +123,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
 
         static string[] Log(string file) => File.Exists(file + ".log") ? File.ReadAllLines(file + ".log") : new string[0];
 
+        static void Raise(Control c, string on) =>
+            typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+
         // An edit as the technician makes it: the field gets focus, takes the value, loses focus.
         static void Edit(Konfigurator k, string name, string value)
         {
             Control c = k.Controls.Find(name, true)[0];
-            MethodInfo raise(string m) => typeof(Control).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance);
-            raise("OnEnter").Invoke(c, new object[] { EventArgs.Empty });
+            Raise(c, "OnEnter");
             if (c is ComboBox cb) cb.SelectedIndex = int.Parse(value);
             else c.Text = value;
-            raise("OnLeave").Invoke(c, new object[] { EventArgs.Empty });
+            Raise(c, "OnLeave");
         }
 
         // Registers preset in the module show on the page with the unit their type selects; an
@@ -170,14 +172,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Tests
                 k.Location = System.Drawing.Point.Empty;
                 Assert.True(UI.Pump(() => cb.Visible && cb.SelectedItem != null), "shown");
                 UI.Pump(() => false, 500);
-                MethodInfo raise(string m) => typeof(Control).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance);
-                raise("OnEnter").Invoke(cb, new object[] { EventArgs.Empty });
+                Raise(cb, "OnEnter");
                 k.Activate();
                 UI.Press(cb);
                 Assert.True(UI.Pump(() => cb.Focused), "clicked");
                 UI.Keys("z", "z", "Escape");
                 UI.Pump(() => false, 300);
-                raise("OnLeave").Invoke(cb, new object[] { EventArgs.Empty });
+                Raise(cb, "OnLeave");
                 Assert.NotNull(cb.SelectedItem);
             });
         }

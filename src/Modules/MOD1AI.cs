@@ -466,8 +466,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		}
 
 		/// <summary>
-		/// Blocks the field before capturing the old value, so a poll landing between the two steps
-		/// cannot replace the selection.
+		/// Captures the old value (null while an edit waits to be sent), then blocks the field. The
+		/// selection changes only on the window's thread, so no poll lands between the two steps.
 		/// </summary>
 		private static void Type_Enter(object sender, EventArgs e)
 		{

@@ -353,8 +353,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
         /// <summary>
         /// Blocks polling for the field and saves its text (null while an edit waits to be sent), so
-        /// Tb_Leave can tell whether the user changed anything. Only one oldValue exists, so this relies on Enter and Leave of the
-        /// same box coming in pairs.
+        /// Tb_Leave can tell whether the user changed anything. Only one oldValue exists, so this
+        /// relies on Enter and Leave of the same box coming in pairs.
         /// </summary>
         private static void Tb_Enter(object sender, EventArgs e)
         {

@@ -370,9 +370,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		/// <summary>
 		/// Entering a box marks its field Blocked so read8DI8ROModule stops overwriting what the
 		/// user is typing. It also snapshots the text (null while an edit waits to be sent, which
-		/// Leave then keeps) for the comparison on Leave. One shared
-		/// snapshot serves every box, so it relies on Enter and Leave alternating for one box at a
-		/// time.
+		/// Leave then keeps) for the comparison on Leave. One shared snapshot serves every box, so
+		/// it relies on Enter and Leave alternating for one box at a time.
 		/// </summary>
 		private static void tb_Enter(object sender, EventArgs e)
 		{
