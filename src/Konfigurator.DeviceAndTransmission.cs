@@ -11,7 +11,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         /// <summary>
         /// Runs whenever the module reports its header, not only on first connect. Every control
         /// update here goes through Invoke, and each field is refreshed only while its state is
-        /// Normal. That way a value the user is editing (Blocked) or has edited but not yet written
+        /// Unblocked. That way a value the user is editing (Blocked) or has edited but not yet written
         /// (Changed) is not overwritten.
         /// </summary>
         private void Module_OnModbusModuleRecognizedType(object sender, ModbusHeader args)
@@ -602,8 +602,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
                 else
                 {
-                    // An unchanged value goes to Unblocked rather than Normal, and nothing is
-                    // queued for writing.
+                    // An unchanged value goes back to Unblocked, and nothing is queued for
+                    // writing.
                     ModbusModule.modbusHeader.ADDR_DIP_SWITCHState = FieldStatus.Unblocked;
                 }
 

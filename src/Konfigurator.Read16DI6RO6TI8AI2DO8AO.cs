@@ -113,7 +113,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     }
                 }));
             }
-            // Refreshed only while Steady, so a watchdog value typed but not yet sent stays
+            // Refreshed only while Unblocked, so a watchdog value typed but not yet sent stays
             // visible.
             groupBox6RO.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(new System.Action(() =>
             {
@@ -413,7 +413,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                         {
                             (groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcfg" + i.ToString()] as ComboBox).SelectedIndex = 0;
                             // Any other code (8 to 14) shows index 0 and marks the field as
-                            // Changed. Because every read updates only Steady fields, later reads
+                            // Changed. Because every read updates only Unblocked fields, later reads
                             // stop touching this combo box until the state is reset elsewhere.
                             MOD8AI2DO.Data.INPUT_CFG[i] = 0;
                             MOD8AI2DO.Data.INPUT_CFG_State[i] = FieldStatus.Changed;

@@ -20,20 +20,20 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // sees the loop's current i. A non-zero InputsState leaves the LEDs showing their
             // previous state.
             for (int i = 0; i < 2; i++)
-                groupBox1AOIn.Controls["tlpi"].Controls["MOD1AOcbDI" + i].Invoke((MethodInvoker)delegate { if (args.InputsState == 0) ((EVMEMEX.LED.LED)groupBox1AOIn.Controls["tlpi"].Controls["MOD1AOcbDI" + i]).Active = Convert.ToBoolean(args.Inputs & (1 << i)); });
+                groupBox1AOIn.Controls["tlpi"].Controls["MOD1AOcbDI" + i].Invoke((MethodInvoker)delegate { if (args.InputsState == FieldStatus.Unblocked) ((EVMEMEX.LED.LED)groupBox1AOIn.Controls["tlpi"].Controls["MOD1AOcbDI" + i]).Active = Convert.ToBoolean(args.Inputs & (1 << i)); });
             // Each counter has its own read state, so one failed counter does not block the other.
             for (int i = 0; i < 2; i++)
-                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcnt" + i].Invoke((MethodInvoker)delegate { if (args.CounterState[i] == 0) groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcnt" + i].Text = args.Counter[i].ToString(); });
+                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcnt" + i].Invoke((MethodInvoker)delegate { if (args.CounterState[i] == FieldStatus.Unblocked) groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcnt" + i].Text = args.Counter[i].ToString(); });
             for (int i = 0; i < 2; i++)
-                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOccnt" + i].Invoke((MethodInvoker)delegate { if (args.CCounterState[i] == 0) groupBox1AOIn.Controls["tlp"].Controls["MOD1AOccnt" + i].Text = args.CCounter[i].ToString(); });
+                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOccnt" + i].Invoke((MethodInvoker)delegate { if (args.CCounterState[i] == FieldStatus.Unblocked) groupBox1AOIn.Controls["tlp"].Controls["MOD1AOccnt" + i].Text = args.CCounter[i].ToString(); });
             for (int i = 0; i < 2; i++)
-                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcc" + i].Invoke((MethodInvoker)delegate { if (args.CaptureState == 0) ((CheckBox)groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcc" + i]).Checked = Convert.ToBoolean(args.Capture & (1 << i)); });
+                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcc" + i].Invoke((MethodInvoker)delegate { if (args.CaptureState == FieldStatus.Unblocked) ((CheckBox)groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcc" + i]).Checked = Convert.ToBoolean(args.Capture & (1 << i)); });
             for (int i = 0; i < 2; i++)
-                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcs" + i].Invoke((MethodInvoker)delegate { if (args.StatusState == 0) ((CheckBox)groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcs" + i]).Checked = Convert.ToBoolean(args.Status & (1 << i)); });
+                groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcs" + i].Invoke((MethodInvoker)delegate { if (args.StatusState == FieldStatus.Unblocked) ((CheckBox)groupBox1AOIn.Controls["tlp"].Controls["MOD1AOcs" + i]).Checked = Convert.ToBoolean(args.Status & (1 << i)); });
             // This only stores data and touches no control, so it runs on the calling thread
             // without Invoke.
             for (int i = 0; i < 2; i++)
-                if (args.CounterCfgState[i] == 0)
+                if (args.CounterCfgState[i] == FieldStatus.Unblocked)
                     Modules.MOD1AO.Data.CounterCfg[i] = args.CounterCfg[i];
             for (var i = 0; i < 2; i++)
             {
@@ -43,7 +43,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
                 groupBox1AOut.Controls.Find("MOD1AOcbAO" + i.ToString("X"), true)[0].Invoke((MethodInvoker)delegate
                 {
-                    if (args.AoutState[index] == 0)
+                    if (args.AoutState[index] == FieldStatus.Unblocked)
                         ((EVMEMEX.LED.LED)groupBox1AOut.Controls.Find("MOD1AOcbAO" + index.ToString("X"), true)[0]).Active = Convert.ToBoolean(args.Outputs & (1 << index));
                 });
                 groupBox1AOut.Controls.Find(String.Format("MOD1AOcfg{0:X}", i), true)[0].Invoke((MethodInvoker)delegate
@@ -52,24 +52,24 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     // configuration.
                     if (index == 1)
                     {
-                        if (args.AoutCfgState[index] == 0)
+                        if (args.AoutCfgState[index] == FieldStatus.Unblocked)
                             ((ComboBox)groupBox1AOut.Controls.Find("MOD1AOcfg" + index.ToString("X"), true)[0]).SelectedIndex = args.AoutCfg[index] & 0x01;
                     }
                     else if (args.AoutCfg[index] > 0)
                     {
-                        if (args.AoutCfgState[index] == 0)
+                        if (args.AoutCfgState[index] == FieldStatus.Unblocked)
                             ((ComboBox)groupBox1AOut.Controls.Find("MOD1AOcfg" + index.ToString("X"), true)[0]).SelectedIndex = (args.AoutCfg[index] - 1) & 0x03;
                     }
                     else
                     {
-                        if (args.AoutCfgState[index] == 0)
+                        if (args.AoutCfgState[index] == FieldStatus.Unblocked)
                             ((ComboBox)groupBox1AOut.Controls.Find("MOD1AOcfg" + index.ToString("X"), true)[0]).SelectedIndex = args.AoutCfg[index] & 0x03;
                     }
                 });
-                // The raw output value is shown only when AoutState is 0.
+                // The raw output value is shown only when AoutState is Unblocked.
                 groupBox1AOut.Controls.Find(String.Format("MOD1AO{0:X}", i), true)[0].Invoke((MethodInvoker)delegate
                 {
-                    if (args.AoutState[index] == 0)
+                    if (args.AoutState[index] == FieldStatus.Unblocked)
                         ((TextBox)groupBox1AOut.Controls.Find("MOD1AO" + index.ToString("X"), true)[0]).Text = args.Aout[index].ToString();
                 });
                 // Channel 1 is always shown in mV. Unlike the text boxes, this label is rewritten
@@ -93,7 +93,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // AoutDefState.
                 groupBox1AOut.Controls.Find(String.Format("MOD1AODef{0:X}", i), true)[0].Invoke((MethodInvoker)delegate
                 {
-                    if (args.AoutDefState[index] == 0)
+                    if (args.AoutDefState[index] == FieldStatus.Unblocked)
                         ((TextBox)groupBox1AOut.Controls.Find("MOD1AODef" + index.ToString("X"), true)[0]).Text = args.AoutDef[index].ToString();
                 });
                 // The default value label uses the same unit rules as the live value label above.
@@ -113,17 +113,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             }
             // Here watchdogTxt is a direct child of the group box. In the 4DO handler it is found
             // inside tlpOutputs instead.
-            groupBox1AOut.Controls["watchdogTxt"].Invoke((MethodInvoker)delegate { if (args.WatchdogState == 0) groupBox1AOut.Controls["watchdogTxt"].Text = args.Watchdog.ToString(); });
+            groupBox1AOut.Controls["watchdogTxt"].Invoke((MethodInvoker)delegate { if (args.WatchdogState == FieldStatus.Unblocked) groupBox1AOut.Controls["watchdogTxt"].Text = args.Watchdog.ToString(); });
         }
         private void Module_OnModbusModuleRead4DO(object sender, Modules.MOD4DOData args)
         {
             // Live digital outputs are written on every read with no state check.
             for (int i = 0; i < 4; i++)
                 groupBox4DO.Controls["tlpOutputs"].Controls.Find("MOD4DOcbDO" + i, true)[0].Invoke((MethodInvoker)delegate { ((CheckBox)groupBox4DO.Controls["tlpOutputs"].Controls.Find("MOD4DOcbDO" + i, true)[0]).Checked = Convert.ToBoolean(args.Outputs & (1 << i)); }); // Załaduj wartość wyjścia cyfrowego
-            // Default outputs change only when DefaultOutputsState is 0.
+            // Default outputs change only when DefaultOutputsState is Unblocked.
             for (int i = 0; i < 4; i++)
-                groupBox4DO.Controls["tlpOutputs"].Controls.Find("MOD4DOcbDOdef" + i, true)[0].Invoke((MethodInvoker)delegate { if (args.DefaultOutputsState == 0) ((CheckBox)groupBox4DO.Controls["tlpOutputs"].Controls.Find("MOD4DOcbDOdef" + i, true)[0]).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i)); }); // Załaduj domyślną wartość wyjścia cyfrowego
-            groupBox4DO.Controls["tlpOutputs"].Controls.Find("watchdogTxt", true)[0].Invoke((MethodInvoker)delegate { if (args.WatchdogState == 0) groupBox4DO.Controls["tlpOutputs"].Controls.Find("watchdogTxt", true)[0].Text = args.Watchdog.ToString(); }); // Załaduj watchdog
+                groupBox4DO.Controls["tlpOutputs"].Controls.Find("MOD4DOcbDOdef" + i, true)[0].Invoke((MethodInvoker)delegate { if (args.DefaultOutputsState == FieldStatus.Unblocked) ((CheckBox)groupBox4DO.Controls["tlpOutputs"].Controls.Find("MOD4DOcbDOdef" + i, true)[0]).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i)); }); // Załaduj domyślną wartość wyjścia cyfrowego
+            groupBox4DO.Controls["tlpOutputs"].Controls.Find("watchdogTxt", true)[0].Invoke((MethodInvoker)delegate { if (args.WatchdogState == FieldStatus.Unblocked) groupBox4DO.Controls["tlpOutputs"].Controls.Find("watchdogTxt", true)[0].Text = args.Watchdog.ToString(); }); // Załaduj watchdog
         }
 
         private void InitialTranslate()

@@ -49,7 +49,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     // the control showing its previous value. The Controls[name] indexer returns
                     // null when no control has that name, which ends in a NullReferenceException,
                     // and so does an "as" cast to the wrong control type.
-                    if (args.DefaultOutputsState == 0)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                     {
                         (groupBox2.Controls["tlpOutputs"].Controls[$"MOD2I2OcbDOdef{i}"] as CheckBox).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i));
                     }
@@ -67,7 +67,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox6.Controls["tlpi"].Controls[$"MOD2I2OcbDI{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsState == 0)
+                    if (args.InputsState == FieldStatus.Unblocked)
                     {
                         (groupBox6.Controls["tlpi"].Controls[$"MOD2I2OcbDI{i}"] as LED.LED).Active = Convert.ToBoolean(args.Inputs & (1 << i));
                     }
@@ -79,7 +79,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox6.Controls["tlpi"].Controls[$"MOD2I2Oif{i:X}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsFilterState == 0)
+                    if (args.InputsFilterState == FieldStatus.Unblocked)
                     {
                         (groupBox6.Controls["tlpi"].Controls[$"MOD2I2Oif{i:X}"] as CheckBox).Checked = Convert.ToBoolean(args.InputsFilter & (1 << i));
                     }
@@ -94,7 +94,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox6.Controls["tlp"].Controls[$"MOD2I2Ocnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CounterState[i] == 0)
+                    if (args.CounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox6.Controls["tlp"].Controls[$"MOD2I2Ocnt{i}"].Text = args.Counter[i].ToString();
                     }
@@ -106,7 +106,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox6.Controls["tlp"].Controls[$"MOD2I2Occnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CCounterState[i] == 0)
+                    if (args.CCounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox6.Controls["tlp"].Controls[$"MOD2I2Occnt{i}"].Text = args.CCounter[i].ToString();
                     }
@@ -118,7 +118,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox6.Controls["tlp"].Controls[$"MOD2I2Occ{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CaptureState == 0)
+                    if (args.CaptureState == FieldStatus.Unblocked)
                     {
                         (groupBox6.Controls["tlp"].Controls[$"MOD2I2Occ{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Capture & (1 << i));
                     }
@@ -130,7 +130,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox6.Controls["tlp"].Controls[$"MOD2I2Ocs{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.StatusState == 0)
+                    if (args.StatusState == FieldStatus.Unblocked)
                     {
                         (groupBox6.Controls["tlp"].Controls[$"MOD2I2Ocs{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Status & (1 << i));
                     }
@@ -146,7 +146,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             // is zero replace the stored ones, and the rest keep their earlier values.
             for (int i = 0; i < 2; i++)
             {
-                if (args.CounterCfgState[i] == 0)
+                if (args.CounterCfgState[i] == FieldStatus.Unblocked)
                 {
                     MOD2I2O.Data.CounterCfg[i] = args.CounterCfg[i];
                 }
@@ -159,7 +159,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             groupBox2.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(
                 new Action(() =>
             {
-                if (args.WatchdogState == 0)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                 {
                     groupBox2.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
                 }
@@ -192,7 +192,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox8.Controls["tlpOutputs"].Controls[$"MOD8DI8ROcbDOdef{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.DefaultOutputsState == 0)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                     {
                         (groupBox8.Controls["tlpOutputs"].Controls[$"MOD8DI8ROcbDOdef{i}"] as CheckBox).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i));
                     }
@@ -208,7 +208,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox7.Controls["tlpi"].Controls[$"MOD8DI8ROcbDI{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsState == 0)
+                    if (args.InputsState == FieldStatus.Unblocked)
                     {
                         (groupBox7.Controls["tlpi"].Controls[$"MOD8DI8ROcbDI{i}"] as LED.LED).Active = Convert.ToBoolean(args.Inputs & (1 << i));
                     }
@@ -220,7 +220,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox7.Controls["tlpi"].Controls[$"MOD8DI8ROif{i:X}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsFilterState == 0)
+                    if (args.InputsFilterState == FieldStatus.Unblocked)
                     {
                         (groupBox7.Controls["tlpi"].Controls[$"MOD8DI8ROif{i:X}"] as CheckBox).Checked = Convert.ToBoolean(args.InputsFilter & (1 << i));
                     }
@@ -232,7 +232,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROcnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CounterState[i] == 0)
+                    if (args.CounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROcnt{i}"].Text = args.Counter[i].ToString();
                     }
@@ -244,7 +244,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROccnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CCounterState[i] == 0)
+                    if (args.CCounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROccnt{i}"].Text = args.CCounter[i].ToString();
                     }
@@ -256,7 +256,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROcc{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CaptureState == 0)
+                    if (args.CaptureState == FieldStatus.Unblocked)
                     {
                         (groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROcc{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Capture & (1 << i));
                     }
@@ -268,7 +268,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROcs{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.StatusState == 0)
+                    if (args.StatusState == FieldStatus.Unblocked)
                     {
                         (groupBox7.Controls["tlp"].Controls[$"MOD8DI8ROcs{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Status & (1 << i));
                     }
@@ -281,7 +281,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             for (int i = 0; i < 8; i++)
             {
-                if (args.CounterCfgState[i] == 0)
+                if (args.CounterCfgState[i] == FieldStatus.Unblocked)
                 {
                     MOD8DI8RO.Data.CounterCfg[i] = args.CounterCfg[i];
                 }
@@ -292,7 +292,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             groupBox8.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(
                 new Action(() =>
             {
-                if (args.WatchdogState == 0)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                 {
                     groupBox8.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
                 }
@@ -325,7 +325,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthOutputGroup.Controls["tlpOutputs"].Controls[$"MODETHcbDOdef{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.DefaultOutputsState == 0)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                     {
                         (modEthOutputGroup.Controls["tlpOutputs"].Controls[$"MODETHcbDOdef{i}"] as CheckBox).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i));
                     }
@@ -342,7 +342,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthInputGroup.Controls["tlpi"].Controls[$"MODETHcbDI{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsState == 0)
+                    if (args.InputsState == FieldStatus.Unblocked)
                     {
                         (modEthInputGroup.Controls["tlpi"].Controls[$"MODETHcbDI{i}"] as LED.LED).Active = Convert.ToBoolean(args.Inputs & (1 << i));
                     }
@@ -354,7 +354,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthInputGroup.Controls["tlpi"].Controls[$"MODETHif{i:X}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsFilterState == 0)
+                    if (args.InputsFilterState == FieldStatus.Unblocked)
                     {
                         (modEthInputGroup.Controls["tlpi"].Controls[$"MODETHif{i:X}"] as CheckBox).Checked = Convert.ToBoolean(args.InputsFilter & (1 << i));
                     }
@@ -366,7 +366,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthInputGroup.Controls["tlp"].Controls[$"MODETHcnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CounterState[i] == 0)
+                    if (args.CounterState[i] == FieldStatus.Unblocked)
                     {
                         modEthInputGroup.Controls["tlp"].Controls[$"MODETHcnt{i}"].Text = args.Counter[i].ToString();
                     }
@@ -378,7 +378,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthInputGroup.Controls["tlp"].Controls[$"MODETHccnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CCounterState[i] == 0)
+                    if (args.CCounterState[i] == FieldStatus.Unblocked)
                     {
                         modEthInputGroup.Controls["tlp"].Controls[$"MODETHccnt{i}"].Text = args.CCounter[i].ToString();
                     }
@@ -390,7 +390,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthInputGroup.Controls["tlp"].Controls[$"MODETHcc{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CaptureState == 0)
+                    if (args.CaptureState == FieldStatus.Unblocked)
                     {
                         (modEthInputGroup.Controls["tlp"].Controls[$"MODETHcc{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Capture & (1 << i));
                     }
@@ -402,7 +402,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 modEthInputGroup.Controls["tlp"].Controls[$"MODETHcs{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.StatusState == 0)
+                    if (args.StatusState == FieldStatus.Unblocked)
                     {
                         (modEthInputGroup.Controls["tlp"].Controls[$"MODETHcs{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Status & (1 << i));
                     }
@@ -415,7 +415,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             for (int i = 0; i < 4; i++)
             {
-                if (args.CounterCfgState[i] == 0)
+                if (args.CounterCfgState[i] == FieldStatus.Unblocked)
                 {
                     MODETH.Data.CounterCfg[i] = args.CounterCfg[i];
                 }
@@ -426,7 +426,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             modEthOutputGroup.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(
                 new Action(() =>
             {
-                if (args.WatchdogState == 0)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                 {
                     modEthOutputGroup.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
                 }
@@ -457,7 +457,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox3.Controls["tlpOutputs"].Controls[$"MOD8DI8DOcbDOdef{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.DefaultOutputsState == 0)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                     {
                         (groupBox3.Controls["tlpOutputs"].Controls[$"MOD8DI8DOcbDOdef{i}"] as CheckBox).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i));
                     }
@@ -473,7 +473,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox1.Controls["tlpi"].Controls[$"MOD8DI8DOcbDI{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsState == 0)
+                    if (args.InputsState == FieldStatus.Unblocked)
                     {
                         (groupBox1.Controls["tlpi"].Controls[$"MOD8DI8DOcbDI{i}"] as LED.LED).Active = Convert.ToBoolean(args.Inputs & (1 << i));
                     }
@@ -485,7 +485,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox1.Controls["tlpi"].Controls[$"MOD8DI8DOif{i:X}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.InputsFilterState == 0)
+                    if (args.InputsFilterState == FieldStatus.Unblocked)
                     {
                         (groupBox1.Controls["tlpi"].Controls[$"MOD8DI8DOif{i:X}"] as CheckBox).Checked = Convert.ToBoolean(args.InputsFilter & (1 << i));
                     }
@@ -497,7 +497,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOcnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CounterState[i] == 0)
+                    if (args.CounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOcnt{i}"].Text = args.Counter[i].ToString();
                     }
@@ -509,7 +509,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOccnt{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CCounterState[i] == 0)
+                    if (args.CCounterState[i] == FieldStatus.Unblocked)
                     {
                         groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOccnt{i}"].Text = args.CCounter[i].ToString();
                     }
@@ -521,7 +521,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOcc{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.CaptureState == 0)
+                    if (args.CaptureState == FieldStatus.Unblocked)
                     {
                         (groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOcc{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Capture & (1 << i));
                     }
@@ -533,7 +533,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOcs{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.StatusState == 0)
+                    if (args.StatusState == FieldStatus.Unblocked)
                     {
                         (groupBox1.Controls["tlp"].Controls[$"MOD8DI8DOcs{i}"] as CheckBox).Checked = Convert.ToBoolean(args.Status & (1 << i));
                     }
@@ -546,7 +546,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             for (int i = 0; i < 8; i++)
             {
-                if (args.CounterCfgState[i] == 0)
+                if (args.CounterCfgState[i] == FieldStatus.Unblocked)
                 {
                     MOD8DI8DO.Data.CounterCfg[i] = args.CounterCfg[i];
                 }
@@ -557,7 +557,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             groupBox3.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(
                 new Action(() =>
             {
-                if (args.WatchdogState == 0)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                 {
                     groupBox3.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
                 }
@@ -588,7 +588,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox8TO.Controls["tlpOutputs"].Controls[$"MOD8TOcbDOdef{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.DefaultOutputsState == 0)
+                    if (args.DefaultOutputsState == FieldStatus.Unblocked)
                     {
                         (groupBox8TO.Controls["tlpOutputs"].Controls[$"MOD8TOcbDOdef{i}"] as CheckBox).Checked = Convert.ToBoolean(args.DefaultOutputs & (1 << i));
                     }
@@ -604,7 +604,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             groupBox8TO.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(
                 new Action(() =>
             {
-                if (args.WatchdogState == 0)
+                if (args.WatchdogState == FieldStatus.Unblocked)
                 {
                     groupBox8TO.Controls["tlpOutputs"].Controls["watchdogTxt"].Text = args.Watchdog.ToString();
                 }
@@ -622,7 +622,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWM{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.OutputsConfigState == 0)
+                    if (args.OutputsConfigState == FieldStatus.Unblocked)
                     {
                         (groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWM{i}"] as CheckBox).Checked = Convert.ToBoolean(args.OutputsConfig & (1 << i));
                     }
@@ -636,7 +636,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     // A nonzero PwmPeriodState[i] leaves only channel i's text unchanged. The
                     // other channels still update.
-                    if (args.PwmPeriodState[i] == 0)
+                    if (args.PwmPeriodState[i] == FieldStatus.Unblocked)
                     {
                         groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWMPeriod{i}"].Text = args.PwmPeriod[i].ToString();
                     }
@@ -648,7 +648,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWMDuty{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.PwmDutyState[i] == 0)
+                    if (args.PwmDutyState[i] == FieldStatus.Unblocked)
                     {
                         groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWMDuty{i}"].Text = args.PwmDuty[i].ToString();
                     }
@@ -660,7 +660,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWMDefaultDuty{i}"].Invoke(
                     new Action(() =>
                 {
-                    if (args.PwmDefaultDutyState[i] == 0)
+                    if (args.PwmDefaultDutyState[i] == FieldStatus.Unblocked)
                     {
                         groupBox8TO.Controls["tlpOutputsPWM"].Controls[$"MOD8TOcbPWMDefaultDuty{i}"].Text = args.PwmDefaultDuty[i].ToString();
                     }

@@ -136,7 +136,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             }
             for (int i = 0; i < 16; i++)
             {
-                // Default-output checkboxes are overwritten only while their state is Unchanged,
+                // Default-output checkboxes are overwritten only while their state is Unblocked,
                 // so an edit the technician has not yet sent survives a refresh from the device.
                 groupBox16RO.Controls["tlpOutputs"].Controls[String.Format("MOD16ROcbDOdef{0:X}", i)].Invoke(new Action(() =>
                 {
@@ -144,7 +144,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                         (groupBox16RO.Controls["tlpOutputs"].Controls[String.Format("MOD16ROcbDOdef{0:X}", i)] as CheckBox).Checked = Convert.ToBoolean((args.DefaultOutputs & (1 << i)));
                 }));
             }
-            // The watchdog box follows the same rule: a pending edit (state not Unchanged) is left
+            // The watchdog box follows the same rule: a pending edit (state not Unblocked) is left
             // as typed.
             groupBox16RO.Controls["tlpOutputs"].Controls["watchdogTxt"].Invoke(new Action(() =>
             {
@@ -163,7 +163,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             }
             for (int i = 0; i < 16; i++)
             {
-                // Default outputs are refreshed only when DefaultOutputsState is Unchanged, so
+                // Default outputs are refreshed only when DefaultOutputsState is Unblocked, so
                 // pending user edits are not replaced by device values.
                 groupBox16DO.Controls["tlpOutputs"].Controls[String.Format("MOD16DOcbDOdef{0:X}", i)].Invoke(new Action(() =>
                 {
