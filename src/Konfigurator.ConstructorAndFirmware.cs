@@ -30,10 +30,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
 
 
-        private void ComboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void LangComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string[] res = Assembly.GetExecutingAssembly().GetManifestResourceNames();
-
             switch (LangComboBox.SelectedIndex)
             {
                 case 0:
@@ -333,7 +331,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 
             LoadLocalFirmwares();
 
-            firmwares = string.Empty;
             remoteFirmwares.Clear();
             XmlTextReader reader = new XmlTextReader(Branding.FirmwareXMLLocation);
             // An unreachable or malformed list throws here, so it is not taken for an empty one.
@@ -437,7 +434,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 }
                 xdoc.Save(Branding.LocalFirmwareLocation + "/firmwares.xml");
 
-                reader = new XmlTextReader((Branding.LocalFirmwareLocation + "/firmwares.xml"));
+                reader = new XmlTextReader(Branding.LocalFirmwareLocation + "/firmwares.xml");
                 ParseFirmwares(reader, localFirmwares);
                 reader.Close();
             }

@@ -288,7 +288,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             this.LangComboBox.Name = "LangComboBox";
             this.LangComboBox.Size = new System.Drawing.Size(100, 21);
             this.LangComboBox.TabIndex = 6;
-            this.LangComboBox.SelectedIndexChanged += new System.EventHandler(this.ComboBox1_SelectedIndexChanged);
+            this.LangComboBox.SelectedIndexChanged += new System.EventHandler(this.LangComboBox_SelectedIndexChanged);
             // 
             // label1
             // 

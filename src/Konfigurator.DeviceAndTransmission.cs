@@ -2,7 +2,6 @@ using EVMEMEX.ModulyModbus.Konfigurator.Modules;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static EVMEMEX.ModulyModbus.Konfigurator.Konfigurator;
 
 namespace EVMEMEX.ModulyModbus.Konfigurator
 {
@@ -11,8 +10,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         /// <summary>
         /// Runs whenever the module reports its header, not only on first connect. Every control
         /// update here goes through Invoke, and each field is refreshed only while its state is
-        /// Unblocked. That way a value the user is editing (Blocked) or has edited but not yet written
-        /// (Changed) is not overwritten.
+        /// Unblocked. That way a value the user is editing (Blocked) or has edited but not yet
+        /// written (Changed) is not overwritten.
         /// </summary>
         private void Module_OnModbusModuleRecognizedType(object sender, ModbusHeader args)
         {
@@ -331,7 +330,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     baudrateCmb.Invoke(new Action(() =>
                     {
-                        baudrateCmb.SelectedIndex = (int)args.BAUD_RATE;
+                        baudrateCmb.SelectedIndex = args.BAUD_RATE;
                     }));
                 }
                 catch
@@ -353,7 +352,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     parityCmb.Invoke(new Action(() =>
                     {
-                        parityCmb.SelectedIndex = (int)args.PARITY_BITS;
+                        parityCmb.SelectedIndex = args.PARITY_BITS;
                     }));
                 }
                 catch
@@ -377,7 +376,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     {
                         // Data bits 7 and 8 map to combo indexes 0 and 1. Any other count throws
                         // and falls back to 8 bits (index 1), marked Changed.
-                        dataBitsCmb.SelectedIndex = (int)args.DATA_BITS - 7;
+                        dataBitsCmb.SelectedIndex = args.DATA_BITS - 7;
                     }));
                 }
                 catch
@@ -400,7 +399,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     {
                         // Stop bits 1 and 2 map to indexes 0 and 1. Any other count falls back to
                         // 1 stop bit (index 0), marked Changed.
-                        stopBitsCmb.SelectedIndex = (int)args.STOP_BITS - 1;
+                        stopBitsCmb.SelectedIndex = args.STOP_BITS - 1;
                     }));
                 }
                 catch
@@ -420,7 +419,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     // An out-of-range MODBUS_CFG leaves the current selection unchanged. Unlike
                     // the other fields, nothing is marked Changed here.
-                    try { modbusTypeCmb.SelectedIndex = (int)args.MODBUS_CFG; } catch { }
+                    try { modbusTypeCmb.SelectedIndex = args.MODBUS_CFG; } catch { }
                 }));
             }
 
@@ -596,7 +595,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     // Bit 15 is added back from radioButton2. For example, "17" with radioButton2
                     // checked stores 32785.
                     if (radioButton2.Checked)
-                        ModbusModule.modbusHeader.ADDR_DIP_SWITCH |= (ushort)32768;
+                        ModbusModule.modbusHeader.ADDR_DIP_SWITCH |= 32768;
 
                     ModbusModule.modbusHeader.ADDR_DIP_SWITCHState = FieldStatus.Changed;
                 }

@@ -280,8 +280,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                         {
                             // The value is a signed short, so negative alarm levels appear with a
                             // minus sign.
-                            short temp = e.ALARM_LEVEL_MAX[i];
-                            groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MAX" + i.ToString()].Text = temp.ToString();
+                            groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MAX" + i.ToString()].Text = e.ALARM_LEVEL_MAX[i].ToString();
                         }
                     }));
                 }
@@ -291,8 +290,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     {
                         if (e.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unblocked)
                         {
-                            short temp = e.ALARM_LEVEL_MIN[i];
-                            groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MIN" + i.ToString()].Text = temp.ToString();
+                            groupBox6TI.Controls["tlp"].Controls["MOD6TI_ALARM_LEVEL_MIN" + i.ToString()].Text = e.ALARM_LEVEL_MIN[i].ToString();
                         }
                     }));
                 }
@@ -304,24 +302,21 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     {
                         if (e.ALARMOUT_AIN_State[i] == FieldStatus.Unblocked)
                         {
-                            short temp = e.ALARMOUT_AIN[i];
-                            groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_AIN" + i.ToString()].Text = temp.ToString();
+                            groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_AIN" + i.ToString()].Text = e.ALARMOUT_AIN[i].ToString();
                         }
                     }));
                     groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_LEVEL" + i.ToString()].Invoke(new System.Action(() =>
                     {
                         if (e.ALARMOUT_LEVEL_State[i] == FieldStatus.Unblocked)
                         {
-                            short temp = e.ALARMOUT_LEVEL[i];
-                            groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_LEVEL" + i.ToString()].Text = temp.ToString();
+                            groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_LEVEL" + i.ToString()].Text = e.ALARMOUT_LEVEL[i].ToString();
                         }
                     }));
                     groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_HYSTERESIS" + i.ToString()].Invoke(new System.Action(() =>
                     {
                         if (e.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Unblocked)
                         {
-                            ushort temp = e.ALARMOUT_HYSTERESIS[i];
-                            groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_HYSTERESIS" + i.ToString()].Text = temp.ToString();
+                            groupBox6TI.Controls["tlp"].Controls["gb"].Controls["MOD6TI_ALARM_TABLE"].Controls["MOD6TI_ALARMOUT_HYSTERESIS" + i.ToString()].Text = e.ALARMOUT_HYSTERESIS[i].ToString();
                         }
                     }));
                 }
@@ -329,8 +324,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     if (e.FILTER_State == FieldStatus.Unblocked)
                     {
-                        ushort temp = e.FILTER;
-                        groupBox6TI.Controls["tlp"].Controls["MOD6TI_FILTER"].Text = temp.ToString();
+                        groupBox6TI.Controls["tlp"].Controls["MOD6TI_FILTER"].Text = e.FILTER.ToString();
                     }
                 }));
             }
@@ -406,15 +400,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                     {
                         // Types 0 to 7 map directly to combo box indexes. 0xF is left as it is, so
                         // the combo box keeps whatever it shows.
-                        ushort temp = (ushort)(e.INPUT_CFG[i] & 0xF);
-                        if (temp <= 7)
-                            (groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcfg" + i.ToString()] as ComboBox).SelectedIndex = temp;
-                        else if (temp != 0xF)
+                        ushort inputType = (ushort)(e.INPUT_CFG[i] & 0xF);
+                        if (inputType <= 7)
+                            (groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcfg" + i.ToString()] as ComboBox).SelectedIndex = inputType;
+                        else if (inputType != 0xF)
                         {
                             (groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DOcfg" + i.ToString()] as ComboBox).SelectedIndex = 0;
                             // Any other code (8 to 14) shows index 0 and marks the field as
-                            // Changed. Because every read updates only Unblocked fields, later reads
-                            // stop touching this combo box until the state is reset elsewhere.
+                            // Changed. Because every read updates only Unblocked fields, later
+                            // reads stop touching this combo box until the state is reset
+                            // elsewhere.
                             MOD8AI2DO.Data.INPUT_CFG[i] = 0;
                             MOD8AI2DO.Data.INPUT_CFG_State[i] = FieldStatus.Changed;
                         }
@@ -427,8 +422,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     if (e.ALARM_LEVEL_MAX_State[i] == FieldStatus.Unblocked)
                     {
-                        short temp = e.ALARM_LEVEL_MAX[i];
-                        groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MAX" + i.ToString()].Text = temp.ToString();
+                        groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MAX" + i.ToString()].Text = e.ALARM_LEVEL_MAX[i].ToString();
                     }
                 }));
             }
@@ -438,8 +432,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     if (e.ALARM_LEVEL_MIN_State[i] == FieldStatus.Unblocked)
                     {
-                        short temp = e.ALARM_LEVEL_MIN[i];
-                        groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MIN" + i.ToString()].Text = temp.ToString();
+                        groupBox8AI2DO.Controls["tlp"].Controls["MOD8AI2DO_ALARM_LEVEL_MIN" + i.ToString()].Text = e.ALARM_LEVEL_MIN[i].ToString();
                     }
                 }));
             }
@@ -504,16 +497,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     if (e.ALARMOUT_LEVEL_State[i] == FieldStatus.Unblocked)
                     {
-                        short temp = e.ALARMOUT_LEVEL[i];
-                        groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_LEVEL" + i.ToString()].Text = temp.ToString();
+                        groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_LEVEL" + i.ToString()].Text = e.ALARMOUT_LEVEL[i].ToString();
                     }
                 }));
                 groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_HYSTERESIS" + i.ToString()].Invoke(new System.Action(() =>
                 {
                     if (e.ALARMOUT_HYSTERESIS_State[i] == FieldStatus.Unblocked)
                     {
-                        ushort temp = e.ALARMOUT_HYSTERESIS[i];
-                        groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_HYSTERESIS" + i.ToString()].Text = temp.ToString();
+                        groupBox8AI2DO.Controls["tlpm"].Controls["gb"].Controls["MOD8AI2DO_ALARM_TABLE"].Controls["MOD8AI2DO_ALARMOUT_HYSTERESIS" + i.ToString()].Text = e.ALARMOUT_HYSTERESIS[i].ToString();
                     }
                 }));
             }
@@ -523,8 +514,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             {
                 if (e.FILTER_State == FieldStatus.Unblocked)
                 {
-                    ushort temp = e.FILTER;
-                    groupBox8AI2DO.Controls["tlpm"].Controls["tlp2"].Controls["MOD8AI2DO_FILTER"].Text = temp.ToString();
+                    groupBox8AI2DO.Controls["tlpm"].Controls["tlp2"].Controls["MOD8AI2DO_FILTER"].Text = e.FILTER.ToString();
                 }
             }));
         }
@@ -617,9 +607,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                         {
                             // After masking with 3, the value is always an index from 0 to 3 and
                             // maps directly to the combo box.
-                            ushort temp = (ushort)(e.AOUTCfg[i] & 3);
-                            if (temp <= 3)
-                                (groupBox8AO.Controls["tlp"].Controls["MOD8AOcfg" + i.ToString()] as ComboBox).SelectedIndex = temp;
+                            ushort outputType = (ushort)(e.AOUTCfg[i] & 3);
+                            if (outputType <= 3)
+                                (groupBox8AO.Controls["tlp"].Controls["MOD8AOcfg" + i.ToString()] as ComboBox).SelectedIndex = outputType;
                             else
                             {
                                 (groupBox8AO.Controls["tlp"].Controls["MOD8AOcfg" + i.ToString()] as ComboBox).SelectedIndex = 0;

@@ -9,10 +9,7 @@ using System.Xml;
 
 
 using static EVMEMEX.ModulyModbus.Konfigurator.Modules.ModbusModule;
-using EVMEMEX.ModulyModbus.Konfigurator;
 using EVMEMEX.ModulyModbus.Konfigurator.Modules;
-
-using Moule = EVMEMEX.ModulyModbus.Konfigurator.Modules;
 
 namespace EVMEMEX.ModulyModbus.Konfigurator
 {
@@ -650,7 +647,6 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             modbusHeader.ADDR_DIP_SWITCHState = FieldStatus.Changed;
             modbusHeader.BAUD_RATEState = FieldStatus.Changed;
             modbusHeader.DATA_BITSState = FieldStatus.Changed;
-            modbusHeader.DATA_BITSState = FieldStatus.Changed;
             modbusHeader.STOP_BITSState = FieldStatus.Changed;
             modbusHeader.PARITY_BITSState = FieldStatus.Changed;
             modbusHeader.REPLY_DELAYState = FieldStatus.Changed;
@@ -708,9 +704,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 reader.ReadStartElement("Transmission");
                 reader.ReadToFollowing("AddressSource");
                 // Any AddressSource other than 0 selects the address from the text box.
-                bool flag = reader.ReadElementContentAsInt() == 0;
-                this.radioButton1.Checked = flag;
-                this.radioButton2.Checked = flag == false;
+                bool fromDipSwitch = reader.ReadElementContentAsInt() == 0;
+                this.radioButton1.Checked = fromDipSwitch;
+                this.radioButton2.Checked = fromDipSwitch == false;
                 reader.ReadToFollowing("Address");
                 modbusAddressTxt.Text = reader.ReadElementContentAsString();
                 reader.ReadToFollowing("Baudrate");
