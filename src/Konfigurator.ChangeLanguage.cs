@@ -67,14 +67,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
 			// re-added in the same order and count as before; reordering them changes the selected
 			// parity silently. If nothing was selected, -1 is restored, which leaves the box
 			// empty.
-			int indexx = parityCmb.SelectedIndex;
+			int parityIndex = parityCmb.SelectedIndex;
 			parityCmb.Items.Clear();
 			parityCmb.Items.Add(_("PARITY_NONE"));
 			parityCmb.Items.Add(_("PARITY_ODD"));
 			parityCmb.Items.Add(_("PARITY_EVEN"));
 			parityCmb.Items.Add(_("PARITY_ALWAYS1"));
 			parityCmb.Items.Add(_("PARITY_ALWAYS0"));
-			parityCmb.SelectedIndex = indexx;
+			parityCmb.SelectedIndex = parityIndex;
 			// Re-centres the panel in its parent after the labels change, since translated text
 			// can change the panel's size. Integer division rounds toward zero, e.g. parent width
 			// 600 and panel 455 gives Left 72. A panel wider than its parent gets a negative
