@@ -661,13 +661,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 						BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(data, 0);
 						// Per channel, the max limit is at 108 + 4*i and the min at 110 + 4*i.
 						// Channel 0 uses 108 and 110, and channel 1 uses 112 and 114.
-						mm.WriteDevice((ushort)(108 + i * 4), data);
+						mm.WriteDevice(108 + i * 4, data);
 					}
 					if (Data.ALARM_LEVEL_MIN_State[i] == FieldStatus.Changed)
 					{
 						Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(data, 0);
-						mm.WriteDevice((ushort)(110 + i * 4), data);
+						mm.WriteDevice(110 + i * 4, data);
 					}
 				}
 				for (uint i = 0; i < 2; ++i)
@@ -677,7 +677,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 						Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(data, 0);
 						// Latch flags are at 116 and 118. Input ranges follow at 120 and 122.
-						mm.WriteDevice((ushort)(116 + i * 2), data);
+						mm.WriteDevice(116 + i * 2, data);
 					}
 				}
 				for (uint i = 0; i < 2; ++i)
@@ -686,33 +686,33 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					{
 						Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
 						BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(data, 0);
-						mm.WriteDevice((ushort)(120 + i * 2), data);
+						mm.WriteDevice(120 + i * 2, data);
 					}
 				}
 				if (Data.ALARMOUT_CFG_State == FieldStatus.Changed)
 				{
 					Data.ALARMOUT_CFG_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.ALARMOUT_CFG).CopyTo(data, 0);
-					mm.WriteDevice((ushort)(124), data);
+					mm.WriteDevice(124, data);
 				}
 				if (Data.ALARMOUT_LEVEL_State == FieldStatus.Changed)
 				{
 					Data.ALARMOUT_LEVEL_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.ALARMOUT_LEVEL).CopyTo(data, 0);
-					mm.WriteDevice((ushort)(126), data);
+					mm.WriteDevice(126, data);
 				}
 				if (Data.ALARMOUT_HYSTERESIS_State == FieldStatus.Changed)
 				{
 					Data.ALARMOUT_HYSTERESIS_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS).CopyTo(data, 0);
-					mm.WriteDevice((ushort)(128), data);
+					mm.WriteDevice(128, data);
 				}
 				if(Data.FILTER_State == FieldStatus.Changed)
 				{
 					Data.FILTER_State = FieldStatus.Unblocked;
 					BitConverter.GetBytes(Data.FILTER).CopyTo(data, 0);
 					// The filter register sits apart from the 100..128 block.
-					mm.WriteDevice((ushort)18, data);
+					mm.WriteDevice(18, data);
 				}
 			} while (Data.OutputAlarm_State == FieldStatus.Changed ||
 					Data.ALARM_LEVEL_MAX_State[0] == FieldStatus.Changed ||
@@ -933,7 +933,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			}
 			// Uses tempAlarmout, so the value loaded from a file or set while paused is what gets
 			// sent.
-			Data.ALARMOUT_CFG = (ushort)(tempAlarmout);
+			Data.ALARMOUT_CFG = tempAlarmout;
 
 			if (short.TryParse((controlPlace.Controls.Find(string.Format("MOD1AI_ALARMOUT_LEVEL0"), true)[0] as TextBox).Text, out short val0))
 			{
