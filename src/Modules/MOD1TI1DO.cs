@@ -1138,7 +1138,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(wrData, 0);
                         // The address is the base register plus 2 per channel. For example,
                         // channel 0 writes register 110.
-                        mm.WriteDevice((UInt16)(110 + (i * 2)), wrData);
+                        mm.WriteDevice(110 + (i * 2), wrData);
                     }
                 }
                 for (uint i = 0; i < 1; i++)
@@ -1147,7 +1147,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(112 + (i * 2)), wrData);
+                        mm.WriteDevice(112 + (i * 2), wrData);
                     }
                 }
 
@@ -1157,7 +1157,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(114 + (i * 2)), wrData);
+                        mm.WriteDevice(114 + (i * 2), wrData);
                     }
                 }
 
@@ -1181,7 +1181,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(120 + (i * 2)), wrData);
+                        mm.WriteDevice(120 + (i * 2), wrData);
                     }
                 }
 
@@ -1191,7 +1191,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_CFG[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(122 + (i * 2)), wrData);
+                        mm.WriteDevice(122 + (i * 2), wrData);
                     }
                 }
 
@@ -1201,7 +1201,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_LEVEL[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(124 + (i * 2)), wrData);
+                        mm.WriteDevice(124 + (i * 2), wrData);
                     }
                 }
 
@@ -1211,7 +1211,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(126 + (i * 2)), wrData);
+                        mm.WriteDevice(126 + (i * 2), wrData);
                     }
                 }
 
@@ -1221,7 +1221,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.INPUT_RESISTANCE_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_RESISTANCE[i]).CopyTo(wrData, 0);
-                        mm.WriteDevice((UInt16)(128 + (i * 2)), wrData);
+                        mm.WriteDevice(128 + (i * 2), wrData);
                     }
                 }
 
