@@ -1120,7 +1120,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0x7C + (i * 2)), value);
+                        mm.WriteDevice(0x7C + (i * 2), value);
                     }
                 }
 
@@ -1130,7 +1130,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0x88 + (i * 2)), value);
+                        mm.WriteDevice(0x88 + (i * 2), value);
                     }
                 }
 
@@ -1140,7 +1140,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0x94 + (i * 2)), value);
+                        mm.WriteDevice(0x94 + (i * 2), value);
                     }
                 }
 
@@ -1164,7 +1164,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0xA4 + (i * 2)), value);
+                        mm.WriteDevice(0xA4 + (i * 2), value);
                     }
                 }
 
@@ -1174,7 +1174,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_CFG[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0xB0 + (i * 2)), value);
+                        mm.WriteDevice(0xB0 + (i * 2), value);
                     }
                 }
 
@@ -1184,7 +1184,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_LEVEL[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0xB4 + (i * 2)), value);
+                        mm.WriteDevice(0xB4 + (i * 2), value);
                     }
                 }
 
@@ -1194,7 +1194,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0xB8 + (i * 2)), value);
+                        mm.WriteDevice(0xB8 + (i * 2), value);
                     }
                 }
 
@@ -1204,7 +1204,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     {
                         Data.INPUT_RESISTANCE_State[i] = FieldStatus.Unblocked;
                         BitConverter.GetBytes(Data.INPUT_RESISTANCE[i]).CopyTo(value, 0);
-                        mm.WriteDevice((uint) (0xBC + (i * 2)), value);
+                        mm.WriteDevice(0xBC + (i * 2), value);
                     }
                 }
 
