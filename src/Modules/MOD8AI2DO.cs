@@ -850,7 +850,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.ALARM_LEVEL_MAX_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARM_LEVEL_MAX[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_ALARM_LEVEL_MAX + (i * 2)), bytes);
+                    mm.WriteDevice(REG_ALARM_LEVEL_MAX + (i * 2), bytes);
                 }
             }
             for (uint i = 0; i < 8; i++)
@@ -859,7 +859,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.ALARM_LEVEL_MIN_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARM_LEVEL_MIN[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_ALARM_LEVEL_MIN + (i * 2)), bytes);
+                    mm.WriteDevice(REG_ALARM_LEVEL_MIN + (i * 2), bytes);
                 }
             }
             for (uint i = 0; i < 8; i++)
@@ -868,7 +868,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.ALARM_CFG_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARM_CFG[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_ALARM_CFG + (i * 2)), bytes);
+                    mm.WriteDevice(REG_ALARM_CFG + (i * 2), bytes);
                 }
             }
             for (uint i = 0; i < 8; i++)
@@ -877,7 +877,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.INPUT_CFG_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.INPUT_CFG[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_INPUT_CFG + (i * 2)), bytes);
+                    mm.WriteDevice(REG_INPUT_CFG + (i * 2), bytes);
                 }
             }
             for (uint i = 0; i < 2; i++)
@@ -886,7 +886,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.ALARMOUT_CFG_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARMOUT_CFG[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_ALARMOUT_CFG + (i * 2)), bytes);
+                    mm.WriteDevice(REG_ALARMOUT_CFG + (i * 2), bytes);
                 }
             }
             for (uint i = 0; i < 2; i++)
@@ -895,7 +895,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.ALARMOUT_LEVEL_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARMOUT_LEVEL[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_ALARMOUT_LEVEL + (i * 2)), bytes);
+                    mm.WriteDevice(REG_ALARMOUT_LEVEL + (i * 2), bytes);
                 }
             }
             for (uint i = 0; i < 2; i++)
@@ -904,14 +904,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 {
                     Data.ALARMOUT_HYSTERESIS_State[i] = FieldStatus.Unblocked;
                     BitConverter.GetBytes(Data.ALARMOUT_HYSTERESIS[i]).CopyTo(bytes, 0);
-                    mm.WriteDevice((uint)(REG_ALARMOUT_HYSTERESIS + (i * 2)), bytes);
+                    mm.WriteDevice(REG_ALARMOUT_HYSTERESIS + (i * 2), bytes);
                 }
             }
             if (Data.FILTER_State == FieldStatus.Changed)
             {
                 Data.FILTER_State = FieldStatus.Unblocked;
                 BitConverter.GetBytes(Data.FILTER).CopyTo(bytes, 0);
-                mm.WriteDevice((uint)(REG_FILTER), bytes);
+                mm.WriteDevice(REG_FILTER, bytes);
             }
         } while (Data.OutputAlarm_State == FieldStatus.Changed || Data.ALARM_LEVEL_MAX_State[0] == FieldStatus.Changed
             || Data.ALARM_LEVEL_MAX_State[1] == FieldStatus.Changed || Data.ALARM_LEVEL_MAX_State[2] == FieldStatus.Changed
