@@ -73,7 +73,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			// One row per channel, in rows 2 and 3, below the two header rows.
 			for (int i = 0; i < 2; ++i)
 			{
-				CheckBox cbIadr = new CheckBox
+				CheckBox cb = new CheckBox
 				{
 					Name = string.Format("MOD1AIcbI{0:X}", i),
 					Anchor = AnchorStyles.Right,
@@ -82,7 +82,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					CheckAlign = ContentAlignment.MiddleRight,
 					FlatStyle = FlatStyle.Flat
 				};
-				tlp.Controls.Add(cbIadr, 0, i + 2);
+				tlp.Controls.Add(cb, 0, i + 2);
 				ComboBox cbConfig;
 				// Channel 1 offers voltage and current ranges, while channel 2 offers current
 				// ranges only. The stored value is the list position, so index 1 means "0V do 10V"
@@ -125,14 +125,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				cbConfig.Enter += Type_Enter;
 				cbConfig.Leave += Type_Leave;
 				tlp.Controls.Add(cbConfig, 1, i + 2);
-				TextBox tbAin5 = new TextBox
+				TextBox tb = new TextBox
 				{
 					Size = new Size(50, 20),
 					Name = string.Format("MOD1AIN{0:X}", i),
 					Anchor = AnchorStyles.None,
 					BorderStyle = BorderStyle.FixedSingle
 				};
-				tlp.Controls.Add(tbAin5, 2, i + 2);
+				tlp.Controls.Add(tb, 2, i + 2);
 				Label lscaled = new Label
 				{
 					AutoSize = true,
@@ -144,7 +144,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
 				// "{0:X}" gives a single hex digit. For channels 0 and 1 this matches the "{0}"
 				// used by the lookups in ReadConfiguration and WriteModuleControls.
-				tbAin5 = new TextBox
+				tb = new TextBox
 				{
 					Size = new Size(50, 30),
 					Name = string.Format("MOD1AI_ALARM_LEVEL_MIN{0:X}", i),
@@ -152,22 +152,22 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					BorderStyle = BorderStyle.FixedSingle,
 					
 				};
-				tbAin5.Enter += Tb_Enter;
-				tbAin5.Leave += Tb_Leave;
-				tlp.Controls.Add(tbAin5, 4, i + 2);
+				tb.Enter += Tb_Enter;
+				tb.Leave += Tb_Leave;
+				tlp.Controls.Add(tb, 4, i + 2);
 
-				tbAin5 = new TextBox
+				tb = new TextBox
 				{
 					Size = new Size(50, 30),
 					Name = string.Format("MOD1AI_ALARM_LEVEL_MAX{0:X}", i),
 					Anchor = AnchorStyles.None,
 					BorderStyle = BorderStyle.FixedSingle
 				};
-				tbAin5.Enter += Tb_Enter;
-				tbAin5.Leave += Tb_Leave;
-				tlp.Controls.Add(tbAin5, 5, i + 2);
+				tb.Enter += Tb_Enter;
+				tb.Leave += Tb_Leave;
+				tlp.Controls.Add(tb, 5, i + 2);
 
-				cbIadr = new CheckBox
+				cb = new CheckBox
 				{
 					Name = string.Format("MOD1AI_ALARM_CFG{0:X}", i),
 					Anchor = AnchorStyles.None,
@@ -175,21 +175,21 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					AutoSize = true,
 					FlatStyle = FlatStyle.Flat
 				};
-				cbIadr.CheckedChanged += Cb_CheckedChanged;
-				tlp.Controls.Add(cbIadr, 6, i + 2);
+				cb.CheckedChanged += Cb_CheckedChanged;
+				tlp.Controls.Add(cb, 6, i + 2);
 
 				// Bit i of Data.OutputAlarm. The alarm-output box further down reuses this prefix
 				// with digit 2.
-				cbIadr = new CheckBox
+				cb = new CheckBox
 				{
 					Name = string.Format("MOD1AI_OUTPUT_ALARM{0:X}", i),
 					Text = string.Empty,
 					AutoSize = true,
 					FlatStyle = FlatStyle.Flat
 				};
-				cbIadr.CheckedChanged += Cb_CheckedChanged;
-				cbIadr.Anchor = AnchorStyles.None;
-				tlp.Controls.Add(cbIadr, 7, i + 2);
+				cb.CheckedChanged += Cb_CheckedChanged;
+				cb.Anchor = AnchorStyles.None;
+				tlp.Controls.Add(cb, 7, i + 2);
 			};
 			{
 				Label lIAlabel = new Label
@@ -394,7 +394,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			tlpm.Controls.Add(tlp, 1, 0);
 
 			{
-				Label lheater = new Label
+				Label lFilter = new Label
 				{
 					Name = string.Format("MOD1AIFilteringLbl"),
 					Text = string.Format("Filtrowanie\r\nod 1 do 10\r\n 1 - brak"),
@@ -402,17 +402,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 					Anchor = AnchorStyles.None,
 					TextAlign = ContentAlignment.MiddleRight
 				};
-				TextBox tbheater = new TextBox
+				TextBox tbFilter = new TextBox
 				{
 					Size = new Size(50, 20),
 					Name = string.Format("MOD1AI_FILTER"),
 					BorderStyle = BorderStyle.FixedSingle
 				};
-				tbheater.Enter += Tb_Enter;
-				tbheater.Leave += Tb_Leave;
-				tbheater.Anchor = AnchorStyles.None;
-				tlp.Controls.Add(lheater, 0, 0);
-				tlp.Controls.Add(tbheater, 1, 0);
+				tbFilter.Enter += Tb_Enter;
+				tbFilter.Leave += Tb_Leave;
+				tbFilter.Anchor = AnchorStyles.None;
+				tlp.Controls.Add(lFilter, 0, 0);
+				tlp.Controls.Add(tbFilter, 1, 0);
 			}
 		}
 
