@@ -780,23 +780,23 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             if (ModbusModule.Paused)
             {
-                using TEConfiguration temperatureGenerator = new TEConfiguration(tempInputCfg[index], tempInputResistance[index]);
-                if(temperatureGenerator.ShowDialog() == DialogResult.OK)
+                using TEConfiguration inputConfiguration = new TEConfiguration(tempInputCfg[index], tempInputResistance[index]);
+                if(inputConfiguration.ShowDialog() == DialogResult.OK)
                 {
-                    tempInputCfg[index] = temperatureGenerator.InputCfg;
-                    tempInputResistance[index] = temperatureGenerator.InputResistance;
+                    tempInputCfg[index] = inputConfiguration.InputCfg;
+                    tempInputResistance[index] = inputConfiguration.InputResistance;
                 }
             }
             else
             {
-                using TEConfiguration temperatureGenerator = new TEConfiguration(Data.INPUT_CFG[index], Data.INPUT_RESISTANCE[index]);
+                using TEConfiguration inputConfiguration = new TEConfiguration(Data.INPUT_CFG[index], Data.INPUT_RESISTANCE[index]);
                 Data.INPUT_CFG_State[index] = FieldStatus.Blocked;
                 Data.INPUT_RESISTANCE_State[index] = FieldStatus.Blocked;
-                if(temperatureGenerator.ShowDialog() == DialogResult.OK)
+                if(inputConfiguration.ShowDialog() == DialogResult.OK)
                 {
-                    Data.INPUT_CFG[index] = temperatureGenerator.InputCfg;
+                    Data.INPUT_CFG[index] = inputConfiguration.InputCfg;
                     Data.INPUT_CFG_State[index] = FieldStatus.Changed;
-                    Data.INPUT_RESISTANCE[index] = temperatureGenerator.InputResistance;
+                    Data.INPUT_RESISTANCE[index] = inputConfiguration.InputResistance;
                     Data.INPUT_RESISTANCE_State[index] = FieldStatus.Changed;
                 }
                 else
@@ -1398,19 +1398,19 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 }
             }
 
-            short outLabel;
-            if(short.TryParse((controlPlace.Controls.Find(string.Format("MOD6TICJC_SET"), true)[0] as TextBox).Text, out outLabel))
+            short cjcValue;
+            if(short.TryParse((controlPlace.Controls.Find(string.Format("MOD6TICJC_SET"), true)[0] as TextBox).Text, out cjcValue))
             {
-                Data.CJC_SET = outLabel;
+                Data.CJC_SET = cjcValue;
             }
             else
             {
                 Data.CJC_SET = 0;
             }
 
-            if(short.TryParse((controlPlace.Controls.Find(string.Format("MOD6TICJC_OFFSET"), true)[0] as TextBox).Text, out outLabel))
+            if(short.TryParse((controlPlace.Controls.Find(string.Format("MOD6TICJC_OFFSET"), true)[0] as TextBox).Text, out cjcValue))
             {
-                Data.CJC_OFFSET = outLabel;
+                Data.CJC_OFFSET = cjcValue;
             }
             else
             {
@@ -1432,20 +1432,20 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             {
                 Data.ALARMOUT_CFG[i] = tempAlarmoutConfig[i];
 
-                short configOutLabel;
-                if(short.TryParse((controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text, out configOutLabel))
+                short levelValue;
+                if(short.TryParse((controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_LEVEL{0}", i), true)[0] as TextBox).Text, out levelValue))
                 {
-                    Data.ALARMOUT_LEVEL[i] = configOutLabel;
+                    Data.ALARMOUT_LEVEL[i] = levelValue;
                 }
                 else
                 {
                     Data.ALARMOUT_LEVEL[i] = 0;
                 }
 
-                ushort hystereseOutLabel;
-                if(ushort.TryParse((controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text, out hystereseOutLabel))
+                ushort hysteresisValue;
+                if(ushort.TryParse((controlPlace.Controls.Find(string.Format("MOD6TI_ALARMOUT_HYSTERESIS{0}", i), true)[0] as TextBox).Text, out hysteresisValue))
                 {
-                    Data.ALARMOUT_HYSTERESIS[i] = hystereseOutLabel;
+                    Data.ALARMOUT_HYSTERESIS[i] = hysteresisValue;
                 }
                 else
                 {
