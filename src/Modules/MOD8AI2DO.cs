@@ -698,10 +698,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             int num = Convert.ToByte((sender as TextBox).Name.Substring(("MOD8AI2DO_ALARMOUT_HYSTERESIS").Length), 16);
             if (oldValue != (sender as TextBox).Text)
             {
-                ushort num2;
+                ushort hysteresis;
                 // Hysteresis is unsigned, so "-5" fails the parse and becomes 0.
-                if (ushort.TryParse((sender as TextBox).Text, out num2))
-                    Data.ALARMOUT_HYSTERESIS[num] = num2;
+                if (ushort.TryParse((sender as TextBox).Text, out hysteresis))
+                    Data.ALARMOUT_HYSTERESIS[num] = hysteresis;
                 else
                     Data.ALARMOUT_HYSTERESIS[num] = 0;
                 Data.ALARMOUT_HYSTERESIS_State[num] = FieldStatus.Changed;
