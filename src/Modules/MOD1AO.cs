@@ -72,13 +72,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			tlp.SetRowSpan(lbDescription, 2);
 			for (int i = 0; i < 2; i++)
 			{
-				Label lbNboard = new Label()
+				Label lbNumber = new Label()
 				{
 					AutoSize = true,
 					Anchor = AnchorStyles.None,
 					Text = $"{i + 1}",
 				};
-				tlp.Controls.Add(lbNboard, i + 1, 0);
+				tlp.Controls.Add(lbNumber, i + 1, 0);
 				LED.LED led = new LED.LED()
 				{
 					Name = $"MOD1AOcbDI{i:X}",
