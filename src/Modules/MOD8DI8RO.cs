@@ -672,7 +672,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			if (tmpBuf != null)
 			{
 				if (Data.DefaultOutputsState == FieldStatus.Unblocked)
-					Data.DefaultOutputs = (byte)tmpBuf[0];
+					Data.DefaultOutputs = tmpBuf[0];
 			}
 			tmpBuf = mm.ReadDevice(34u, 2);
 			if (tmpBuf != null)
@@ -738,7 +738,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				if (Data.CaptureState == FieldStatus.Unblocked)
 					Data.Capture = tmpBuf[0];
 				if (Data.StatusState == FieldStatus.Unblocked)
-					Data.Status = (byte)tmpBuf[2];
+					Data.Status = tmpBuf[2];
 			}
 
 
