@@ -345,16 +345,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         {
             var b = sender as Button;
             ushort ind = Convert.ToUInt16(b.Name.Substring(b.Name.Length - 1, 1), 16);
-            bool bit8 = false;
-            // Only counters 1 and 3 (indices 0 and 2) open the dialog with the bit8 flag set.
+            bool externalClock = false;
+            // Only counters 1 and 3 (indices 0 and 2) open the dialog with the external clock
+            // option.
             if(ind == 0 || ind == 2)
             {
-                bit8 = true;
+                externalClock = true;
             }
 
             if (ModbusModule.Paused == true)
             {
-                using CounterConfiguration cfg = new CounterConfiguration(tempCounterCfg[ind], bit8);
+                using CounterConfiguration cfg = new CounterConfiguration(tempCounterCfg[ind], externalClock);
                 if (cfg.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[ind] = cfg.CounterCfg;
@@ -362,7 +363,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                using CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[ind], bit8);
+                using CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[ind], externalClock);
                 Data.CounterCfgState[ind] = FieldStatus.Blocked;
                 if (cfg.ShowDialog() == DialogResult.OK)
                 {

@@ -339,27 +339,27 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		}
 		/// <summary>
 		/// The button name ends in the counter index, parsed as hex. Indices 0 and 2 open the
-		/// dialog with the filter option enabled.
+		/// dialog with the external clock option.
 		/// </summary>
 		private static void B_Click(object sender, EventArgs e)
 		{
 			Button b = sender as Button;
 			ushort number = Convert.ToUInt16(b.Name.Substring(b.Name.Length - 1, 1), 16);
-			bool filter = false;
+			bool externalClock = false;
 			if(number==0 || number == 2)
 			{
-				filter = true;
+				externalClock = true;
 			}
 			// While paused, the dialog edits only tempCounterCfg. WriteConfiguration saves that
 			// copy, and WriteModuleControls later pushes it into Data.
 			if (ModbusModule.Paused)
 			{
-				using CounterConfiguration counterConfiguration = new CounterConfiguration(tempCounterCfg[number], filter);
+				using CounterConfiguration counterConfiguration = new CounterConfiguration(tempCounterCfg[number], externalClock);
 				if (counterConfiguration.ShowDialog() == DialogResult.OK)
 					tempCounterCfg[number] = counterConfiguration.CounterCfg;
 				return;
 			}
-			using CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[number], filter);
+			using CounterConfiguration cfg = new CounterConfiguration(Data.CounterCfg[number], externalClock);
 			// The field stays Blocked while the dialog is open, so polling cannot replace the
 			// value being edited. Cancel returns it to Unblocked without a write.
 			Data.CounterCfgState[Convert.ToUInt16(b.Name.Substring(b.Name.Length - 1, 1))] = FieldStatus.Blocked;

@@ -381,23 +381,23 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
         /// <summary>
         /// The last character of the button name is the counter index in hex. Counters 0 and 2 open
-        /// the dialog with the flag set to true.
+        /// the dialog with the external clock option.
         /// </summary>
         private static void B_Click(object sender, EventArgs e)
         {
             Button button = sender as Button;
             ushort id = Convert.ToUInt16((button.Name.Substring(button.Name.Length - 1, 1)), 16);
-            bool flag = false;
+            bool externalClock = false;
             if (id == 0 || id == 2)
             {
-                flag = true;
+                externalClock = true;
             }
 
             // In paused mode the result only goes to tempCounterCfg. WriteModuleControls copies it
             // into Data later, and WriteConfiguration saves it from there.
             if (ModbusModule.Paused)
             {
-                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[id], flag);
+                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[id], externalClock);
                 if (cc.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[id] = cc.CounterCfg;
@@ -405,7 +405,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[id], flag);
+                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[id], externalClock);
 
                 // The config stays Blocked while the modal dialog is open, so a poll cannot
                 // overwrite it. Cancel returns it to Unblocked without a write.

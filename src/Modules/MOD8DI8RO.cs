@@ -397,19 +397,19 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		{
 			Button button = sender as Button;
 			// The last character of the button name is parsed as hex. Counters 0 and 2 open the
-			// dialog in count mode. The lines below parse the same character as decimal, which
-			// gives the same index only for digits 0-9. That holds here because there are just
-			// eight buttons.
+			// dialog with the external clock option. The lines below parse the same character as
+			// decimal, which gives the same index only for digits 0-9. That holds here because
+			// there are just eight buttons.
 			ushort tmp = Convert.ToUInt16(button.Name.Substring(button.Name.Length - 1, 1), 16);
-			bool countMode = false;
+			bool externalClock = false;
 			if ((tmp == 0) || (tmp == 2))
-				countMode = true;
+				externalClock = true;
 			// While paused the configuration goes only to the local tempCounterCfg array, and
 			// writeModuleControls later copies it into Data. Otherwise Data is edited live, with
 			// the field Blocked while the dialog is open.
 			if (ModbusModule.Paused)
 			{
-				using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[tmp], countMode);
+				using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[tmp], externalClock);
 				if (cc.ShowDialog() == DialogResult.OK)
 				{
 					tempCounterCfg[tmp] = cc.CounterCfg;
@@ -417,7 +417,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 			}
 			else
 			{
-				using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[tmp], countMode);
+				using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[tmp], externalClock);
 
 				Data.CounterCfgState[Convert.ToUInt16(button.Name.Substring(button.Name.Length - 1, 1))] = FieldStatus.Blocked;
 				if (cc.ShowDialog() == DialogResult.OK)

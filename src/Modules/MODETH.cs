@@ -256,18 +256,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // The later lookups parse it as decimal, which gives the same result for indices 0 to
             // 3.
             ushort cId = Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)), 16);
-            bool deb = false;
-            // Counters 0 and 2 open the dialog with the extra option flag set; counters 1 and 3 do
+            bool externalClock = false;
+            // Counters 0 and 2 open the dialog with the external clock option; counters 1 and 3 do
             // not.
             if (cId == 0 || cId == 2)
             {
-                deb = true;
+                externalClock = true;
             }
             // While paused, the configuration is edited in tempCounterCfg only.
             // WriteModuleControls copies it into Data later.
             if (ModbusModule.Paused)
             {
-                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[cId], deb);
+                using CounterConfiguration cc = new CounterConfiguration(tempCounterCfg[cId], externalClock);
                 if (cc.ShowDialog() == DialogResult.OK)
                 {
                     tempCounterCfg[cId] = cc.CounterCfg;
@@ -275,7 +275,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             else
             {
-                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[cId], deb);
+                using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[cId], externalClock);
                 // Blocked for the whole modal dialog so that polling cannot replace the value
                 // being edited. Cancel unblocks the field without marking it for writing.
                 Data.CounterCfgState[Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)))] = FieldStatus.Blocked;
