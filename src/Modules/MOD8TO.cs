@@ -193,27 +193,27 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             place.Controls.Add(tableLayoutPanel1);
             //=====================
             //add label outputs state
-            Label overCB = new Label()
+            Label label = new Label()
             {
                 Name = $"label37",
                 Text = string.Format($"Stan wyjść"),
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tableLayoutPanel1.Controls.Add(overCB, 0, 1);
+            tableLayoutPanel1.Controls.Add(label, 0, 1);
 
             //add label default outputs state
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label36",
                 Text = string.Format($"Domyślny stan wyjść"),
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tableLayoutPanel1.Controls.Add(overCB, 0, 2);
+            tableLayoutPanel1.Controls.Add(label, 0, 2);
 
             //add label watchdog
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label35",
                 Text = string.Format($"Watchdog"),
@@ -221,13 +221,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 Anchor = AnchorStyles.Right
             };
             // Row 3 is past RowCount. TableLayoutPanel adds rows as needed.
-            tableLayoutPanel1.Controls.Add(overCB, 0, 3);
+            tableLayoutPanel1.Controls.Add(label, 0, 3);
 
             //add outputs labels with state
             for (int i = 0; i < 8; i++)
             {
                 //add label
-                overCB = new Label()
+                label = new Label()
                 {
                     AutoSize = true,
                     Anchor = AnchorStyles.None,
@@ -235,7 +235,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     MinimumSize = new Size(22, 0),
                     Text = $"{i + 1}",
                 };
-                tableLayoutPanel1.Controls.Add(overCB, i + 1, 0);
+                tableLayoutPanel1.Controls.Add(label, i + 1, 0);
                 //add checkbox current state
                 CheckBox _cbo = new CheckBox()
                 {
@@ -278,14 +278,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // starts in.
             tableLayoutPanel1.SetColumnSpan(watchdogTextBox, 4);
 
-            overCB = new Label()
+            label = new Label()
             {
                 Text = string.Format($"[ms]"),
                 AutoSize = true,
                 Anchor = AnchorStyles.Left,
             };
-            tableLayoutPanel1.Controls.Add(overCB, 5, 3);
-            tableLayoutPanel1.SetColumnSpan(overCB, 2);
+            tableLayoutPanel1.Controls.Add(label, 5, 3);
+            tableLayoutPanel1.SetColumnSpan(label, 2);
 
             //add PWM table
             tableLayoutPanel1 = new TableLayoutPanel()
@@ -309,56 +309,56 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             place.Controls.Add(tableLayoutPanel1);
             //=====================
             //add header labels
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label47",
                 Text = string.Format($"Wyjście"),
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tableLayoutPanel1.Controls.Add(overCB, 0, 0);
+            tableLayoutPanel1.Controls.Add(label, 0, 0);
 
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label46",
                 Text = string.Format($"Aktywny"),
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tableLayoutPanel1.Controls.Add(overCB, 1, 0);
+            tableLayoutPanel1.Controls.Add(label, 1, 0);
 
 
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label45",
                 Text = string.Format($"Okres [s]"),
                 AutoSize = true,
                 Anchor = AnchorStyles.None
             };
-            tableLayoutPanel1.Controls.Add(overCB, 2, 0);
+            tableLayoutPanel1.Controls.Add(label, 2, 0);
 
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label44",
                 Text = string.Format($"Wypełnienie [%]"),
                 AutoSize = true,
                 Anchor = AnchorStyles.None
             };
-            tableLayoutPanel1.Controls.Add(overCB, 3, 0);
+            tableLayoutPanel1.Controls.Add(label, 3, 0);
 
-            overCB = new Label()
+            label = new Label()
             {
                 Name = $"label43",
                 Text = string.Format($"Wypełnienie domyślne [%]"),
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tableLayoutPanel1.Controls.Add(overCB, 4, 0);
+            tableLayoutPanel1.Controls.Add(label, 4, 0);
             //add PWM label with state
             for (int i = 0; i < 8; i++)
             {
                 //add label
-                overCB = new Label()
+                label = new Label()
                 {
                     AutoSize = true,
                     Anchor = AnchorStyles.None,
@@ -366,7 +366,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     MinimumSize = new Size(22, 0),
                     Text = $"PWM {i + 1}",
                 };
-                tableLayoutPanel1.Controls.Add(overCB, 0, i + 1);
+                tableLayoutPanel1.Controls.Add(label, 0, i + 1);
                 //add checkbox PWM active
                 CheckBox _cbo = new CheckBox()
                 {
@@ -653,14 +653,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 writer.WriteElementString($"PWMDefaultDuty{i}", ((controlPlace.Controls.Find($"MOD8TOcbPWMDefaultDuty{i:X}", true)[0]) as TextBox).Text);
             }
 
-            UInt16 outCongif = 0, outEnable = 0, outDef = 0;
+            UInt16 outConfig = 0, outEnable = 0, outDef = 0;
             for (int i = 0; i < 8; i++)
             {
                 if (((controlPlace.Controls.Find($"MOD8TOcbPWM{i:X}", true)[0]) as CheckBox).Checked)
                 {
                     // Builds a bit mask from the checkboxes. For example, outputs 1 and 3 checked
                     // give 1 + 4 = 5.
-                    outCongif += Convert.ToUInt16(1 << i);
+                    outConfig += Convert.ToUInt16(1 << i);
                 }
             }
             for (int i = 0; i < 8; i++)
@@ -676,7 +676,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     outDef += Convert.ToUInt16(1 << i);
                 }
             }
-            writer.WriteElementString($"OutputsConfig", outCongif.ToString());
+            writer.WriteElementString($"OutputsConfig", outConfig.ToString());
             writer.WriteElementString($"Outputs", outEnable.ToString());
             writer.WriteElementString($"DefaultOutputs", outDef.ToString());
 
