@@ -556,33 +556,33 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		/// </summary>
 		public static void Read2I2OModule(ModbusModule mm)
 		{
-			byte[] module = mm.ReadDevice(24, 1);
-			if (module != null && Data.DefaultOutputsState == FieldStatus.Unblocked)
+			byte[] data = mm.ReadDevice(24, 1);
+			if (data != null && Data.DefaultOutputsState == FieldStatus.Unblocked)
 			{
-				Data.DefaultOutputs = module[0];
+				Data.DefaultOutputs = data[0];
 			}
-			module = mm.ReadDevice(34, 2);
-			if (module != null && Data.InputsFilterState == FieldStatus.Unblocked)
+			data = mm.ReadDevice(34, 2);
+			if (data != null && Data.InputsFilterState == FieldStatus.Unblocked)
 			{
-				Data.InputsFilter = BitConverter.ToUInt16(module, 0);
+				Data.InputsFilter = BitConverter.ToUInt16(data, 0);
 			}
 			// This reads four bytes: byte 0 holds the input states and byte 2 holds the output
 			// states.
-			module = mm.ReadDevice(100, 4);
-			if (module != null)
+			data = mm.ReadDevice(100, 4);
+			if (data != null)
 			{
 				if (Data.InputsState == FieldStatus.Unblocked)
 				{
-					Data.Inputs = module[0];
+					Data.Inputs = data[0];
 				}
 				if (Data.OutputsState == FieldStatus.Unblocked)
 				{
-					Data.Outputs = module[2];
+					Data.Outputs = data[2];
 				}
 			}
-			module = mm.ReadDevice(104, 8);
+			data = mm.ReadDevice(104, 8);
 
-			if (module != null)
+			if (data != null)
 			{
 				// Each 32-bit counter takes four bytes of the buffer, so counter 1 is decoded from
 				// bytes 4 to 7. BitConverter uses the host byte order, which is little-endian on
@@ -591,41 +591,41 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				{
 					if (Data.CounterState[i] == FieldStatus.Unblocked)
 					{
-						Data.Counter[i] = BitConverter.ToUInt32(module, i * 4);
+						Data.Counter[i] = BitConverter.ToUInt32(data, i * 4);
 					}
 				}
 			}
-			module = mm.ReadDevice(112, 8);
+			data = mm.ReadDevice(112, 8);
 
-			if (module != null)
+			if (data != null)
 				for (int i = 0; i < 2; i++)
 				{
 					if (Data.CCounterState[i] == FieldStatus.Unblocked)
 					{
-						Data.CCounter[i] = BitConverter.ToUInt32(module, i * 4);
+						Data.CCounter[i] = BitConverter.ToUInt32(data, i * 4);
 					}
 				}
-			module = mm.ReadDevice(120, 4);
-			if (module != null)
+			data = mm.ReadDevice(120, 4);
+			if (data != null)
 				for (int i = 0; i < 2; i++)
 				{
 					if (Data.CounterCfgState[i] == FieldStatus.Unblocked)
 					{
-						Data.CounterCfg[i] = BitConverter.ToUInt16(module, i * 2);
+						Data.CounterCfg[i] = BitConverter.ToUInt16(data, i * 2);
 					}
 				}
-			module = mm.ReadDevice(124, 4);
-			if (module != null)
+			data = mm.ReadDevice(124, 4);
+			if (data != null)
 			{
 				if (Data.CaptureState == FieldStatus.Unblocked)
-					Data.Capture = module[0];
+					Data.Capture = data[0];
 				if (Data.StatusState == FieldStatus.Unblocked)
-					Data.Status = module[2];
+					Data.Status = data[2];
 			}
-			module = mm.ReadDevice(16, 2);
-			if (module != null)
+			data = mm.ReadDevice(16, 2);
+			if (data != null)
 				if (Data.WatchdogState == FieldStatus.Unblocked)
-					Data.Watchdog = BitConverter.ToUInt16(module, 0);
+					Data.Watchdog = BitConverter.ToUInt16(data, 0);
 		}
 		/// <summary>
 		/// Sends every field marked Changed and returns it to Unblocked. The loop repeats while any
@@ -774,12 +774,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		{
 			byte outputs;
 			byte defOutputs;
-			ushort counterFilter;
+			ushort inputFilter;
 			string watchdog;
 			try
 			{
 				reader.ReadToFollowing("InputFilter");
-				counterFilter = Convert.ToUInt16(reader.ReadElementContentAsInt());
+				inputFilter = Convert.ToUInt16(reader.ReadElementContentAsInt());
 				for (int i = 0; i < 2; i++)
 				{
 					// The counter comes back as the text it was saved as, as the watchdog below.
@@ -814,7 +814,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				CheckBox filter = inputControlPlace.Controls.Find($"MOD2I2Oif{i:X}", true)[0] as CheckBox;
 				output.Checked = ((outputs >> i) & 1) == 1;
 				defOutput.Checked = ((defOutputs >> i) & 1) == 1;
-				filter.Checked = ((counterFilter >> i) & 1) == 1;
+				filter.Checked = ((inputFilter >> i) & 1) == 1;
 			}
 			outputControlPlace.Controls.Find($"watchdogTxt", true)[0].Text = watchdog;
 		}
