@@ -251,11 +251,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
         private static void B_Click(object sender, EventArgs e)
         {
-            var temp = (Button)sender;
+            var button = (Button)sender;
             // The last character of the button name gives the counter index, parsed as hex here.
             // The later lookups parse it as decimal, which gives the same result for indices 0 to
             // 3.
-            ushort cId = Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)), 16);
+            ushort cId = Convert.ToUInt16((button.Name.Substring(button.Name.Length - 1, 1)), 16);
             bool externalClock = false;
             // Counters 0 and 2 open the dialog with the external clock option; counters 1 and 3 do
             // not.
@@ -278,15 +278,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 using CounterConfiguration cc = new CounterConfiguration(Data.CounterCfg[cId], externalClock);
                 // Blocked for the whole modal dialog so that polling cannot replace the value
                 // being edited. Cancel unblocks the field without marking it for writing.
-                Data.CounterCfgState[Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)))] = FieldStatus.Blocked;
+                Data.CounterCfgState[Convert.ToUInt16((button.Name.Substring(button.Name.Length - 1, 1)))] = FieldStatus.Blocked;
                 if (cc.ShowDialog() == DialogResult.OK)
                 {
-                    Data.CounterCfg[Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)))] = cc.CounterCfg;
-                    Data.CounterCfgState[Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)))] = FieldStatus.Changed;
+                    Data.CounterCfg[Convert.ToUInt16((button.Name.Substring(button.Name.Length - 1, 1)))] = cc.CounterCfg;
+                    Data.CounterCfgState[Convert.ToUInt16((button.Name.Substring(button.Name.Length - 1, 1)))] = FieldStatus.Changed;
                 }
                 else
                 {
-                    Data.CounterCfgState[Convert.ToUInt16((temp.Name.Substring(temp.Name.Length - 1, 1)))] = FieldStatus.Unblocked;
+                    Data.CounterCfgState[Convert.ToUInt16((button.Name.Substring(button.Name.Length - 1, 1)))] = FieldStatus.Unblocked;
                 }
             }
         }
@@ -680,15 +680,15 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         /// </summary>
         public static void ReadConfiguration(XmlReader reader)
         {
-            byte out00;
-            byte out01;
-            ushort input0;
+            byte outputs;
+            byte defOutputs;
+            ushort inputFilter;
             string watchdog;
             try
             {
 
                 reader.ReadToFollowing("InputFilter");
-                input0 = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                inputFilter = Convert.ToUInt16(reader.ReadElementContentAsInt());
                 for (int i = 0; i < 4; i++)
                 {
                     reader.ReadToFollowing($"CounterState{i}");
@@ -700,9 +700,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     tempCounterCfg[i] = Convert.ToUInt16(reader.ReadElementContentAsInt());
                 }
                 reader.ReadToFollowing("Outputs");
-                out00 = Convert.ToByte(reader.ReadElementContentAsInt());
+                outputs = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("DefaultOutputs");
-                out01 = Convert.ToByte(reader.ReadElementContentAsInt());
+                defOutputs = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
                 watchdog = reader.ReadElementContentAsString();
             }
@@ -716,7 +716,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // only touched when the panel is not paused.
             for (int i = 0; i < 4; i++)
             {
-                (inputControlPlace.Controls.Find($"MODETHif{i:X}", true)[0] as CheckBox).Checked = (((input0 >> i) & 1) == 1);
+                (inputControlPlace.Controls.Find($"MODETHif{i:X}", true)[0] as CheckBox).Checked = (((inputFilter >> i) & 1) == 1);
             }
 
             for (int i = 0; i < 3; i++)
@@ -724,8 +724,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 CheckBox tempCB1, tempCB2;
                 tempCB1 = (outputControlPlace.Controls.Find($"MODETHcbDOact{i:X}", true)[0] as CheckBox);
                 tempCB2 = (outputControlPlace.Controls.Find($"MODETHcbDOdef{i:X}", true)[0] as CheckBox);
-                tempCB1.Checked = (((out00 >> i) & 1) == 1);
-                tempCB2.Checked = (((out01 >> i) & 1) == 1);
+                tempCB1.Checked = (((outputs >> i) & 1) == 1);
+                tempCB2.Checked = (((defOutputs >> i) & 1) == 1);
             }
             (outputControlPlace.Controls.Find($"watchdogTxt", true)[0].Text) = watchdog;
         }
