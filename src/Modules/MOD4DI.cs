@@ -54,12 +54,12 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             tlpi.Click += (sender, args) => ((Control)sender).Focus();//Focus out
             place.Controls.Add(tlpi);
 
-            var tlpiLabel1 = new Label { AutoSize = true, Name = "label1", Text = "INPUTS", TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };
-            tlpi.Controls.Add(tlpiLabel1, 0, 0);
-            tlpi.SetRowSpan(tlpiLabel1, 2);
+            var tlpiLabel = new Label { AutoSize = true, Name = "label1", Text = "INPUTS", TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };
+            tlpi.Controls.Add(tlpiLabel, 0, 0);
+            tlpi.SetRowSpan(tlpiLabel, 2);
 
-            tlpiLabel1 = new Label { AutoSize = true, Text = "FILTER", Name = "INPUTFILTER", TextAlign = ContentAlignment.BottomCenter };
-            tlpi.Controls.Add(tlpiLabel1, 0, 2);
+            tlpiLabel = new Label { AutoSize = true, Text = "FILTER", Name = "INPUTFILTER", TextAlign = ContentAlignment.BottomCenter };
+            tlpi.Controls.Add(tlpiLabel, 0, 2);
 
             for (int i = 0; i < 4; i++)
             {
@@ -96,16 +96,16 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             tlp.Click += (sender, args) => ((Control)sender).Focus();//Focus out
             place.Controls.Add(tlp);
 
-            var tlpLabel7 = new Label { AutoSize = true, Name = "label7", Text = string.Format("COUNTER_VALUE"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };//licznik 
-            tlp.Controls.Add(tlpLabel7, 1, 0);
-            tlpLabel7 = new Label { AutoSize = true, Name = "label8", Text = string.Format("CAPTURED_VALUE"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };
-            tlp.Controls.Add(tlpLabel7, 2, 0);
-            tlpLabel7 = new Label { AutoSize = true, Name = "label11", Text = string.Format("CAPTURE"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };
-            tlp.Controls.Add(tlpLabel7, 3, 0);
-            tlpLabel7 = new Label { AutoSize = true, Name = "label23", Text = string.Format("STATUS"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None }; 
-            tlp.Controls.Add(tlpLabel7, 4, 0);
-            tlpLabel7 = new Label { AutoSize = true, Name = "label9", Text = string.Format("COUNTER_CONF"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };// konfiguruj
-            tlp.Controls.Add(tlpLabel7, 5, 0);
+            var tlpLabel = new Label { AutoSize = true, Name = "label7", Text = string.Format("COUNTER_VALUE"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };//licznik 
+            tlp.Controls.Add(tlpLabel, 1, 0);
+            tlpLabel = new Label { AutoSize = true, Name = "label8", Text = string.Format("CAPTURED_VALUE"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };
+            tlp.Controls.Add(tlpLabel, 2, 0);
+            tlpLabel = new Label { AutoSize = true, Name = "label11", Text = string.Format("CAPTURE"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };
+            tlp.Controls.Add(tlpLabel, 3, 0);
+            tlpLabel = new Label { AutoSize = true, Name = "label23", Text = string.Format("STATUS"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None }; 
+            tlp.Controls.Add(tlpLabel, 4, 0);
+            tlpLabel = new Label { AutoSize = true, Name = "label9", Text = string.Format("COUNTER_CONF"), TextAlign = ContentAlignment.MiddleCenter, Anchor = AnchorStyles.None };// konfiguruj
+            tlp.Controls.Add(tlpLabel, 5, 0);
 
 
 
@@ -113,8 +113,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             {
                 // The "MOD4DIcnt" and "MOD4DIccnt" prefixes differ at their eighth character, so
                 // StartsWith never confuses the two kinds of box.
-                tlpLabel7 = new Label { AutoSize = true, Name = string.Format("MOD4DIcl{0:X}", i), Text = string.Format("Licznik {0}", i + 1), TextAlign = ContentAlignment.MiddleRight, Anchor = AnchorStyles.Right };
-                tlp.Controls.Add(tlpLabel7, 0, i + 1);
+                tlpLabel = new Label { AutoSize = true, Name = string.Format("MOD4DIcl{0:X}", i), Text = string.Format("Licznik {0}", i + 1), TextAlign = ContentAlignment.MiddleRight, Anchor = AnchorStyles.Right };
+                tlp.Controls.Add(tlpLabel, 0, i + 1);
                 TextBox tbox = new TextBox { Size = new Size(100, 20), Name = string.Format("MOD4DIcnt{0:X}", i), BorderStyle = BorderStyle.FixedSingle };
                 tbox.Enter += Tb_Enter;
                 tbox.Leave += Tb_Leave;
@@ -380,55 +380,55 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         /// </summary>
         public static void Write4DIModule(ModbusModule mm)
         {
-            byte[] Data1;
+            byte[] data;
             do
             {
-                Data1 = new byte[2];
+                data = new byte[2];
                 if (Data.InputsFilterState == FieldStatus.Changed)
                 {
                     Data.InputsFilterState = FieldStatus.Unblocked;
-                    BitConverter.GetBytes(Data.InputsFilter).CopyTo(Data1, 0);
-                    mm.WriteDevice(0x22, Data1);
+                    BitConverter.GetBytes(Data.InputsFilter).CopyTo(data, 0);
+                    mm.WriteDevice(0x22, data);
                 }
                 // One 4-byte buffer serves both counter groups. Each GetBytes copy fills all four
                 // bytes, so no stale data carries over between writes.
-                Data1 = new byte[4];
+                data = new byte[4];
                 for (UInt16 i = 0; i < 4; i++)
                     if (Data.CounterState[i] == FieldStatus.Changed)
                     {
                         Data.CounterState[i] = FieldStatus.Unblocked;
-                        BitConverter.GetBytes(Data.Counter[i]).CopyTo(Data1, 0);
-                        mm.WriteDevice(0x68 + (uint)i * 4, Data1);
+                        BitConverter.GetBytes(Data.Counter[i]).CopyTo(data, 0);
+                        mm.WriteDevice(0x68 + (uint)i * 4, data);
                     }
                 for (UInt16 i = 0; i < 4; i++)
                     if (Data.CCounterState[i] == FieldStatus.Changed)
                     {
                         Data.CCounterState[i] = FieldStatus.Unblocked;
-                        BitConverter.GetBytes(Data.CCounter[i]).CopyTo(Data1, 0);
-                        mm.WriteDevice(0x78 + (uint)i * 4, Data1);
+                        BitConverter.GetBytes(Data.CCounter[i]).CopyTo(data, 0);
+                        mm.WriteDevice(0x78 + (uint)i * 4, data);
                     }
-                Data1 = new byte[2];
+                data = new byte[2];
                 for (UInt16 i = 0; i < 4; i++)
                     if (Data.CounterCfgState[i] == FieldStatus.Changed)
                     {
                         Data.CounterCfgState[i] = FieldStatus.Unblocked;
-                        BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(Data1, 0);
-                        mm.WriteDevice(0x88 + (uint)i * 2, Data1);
+                        BitConverter.GetBytes(Data.CounterCfg[i]).CopyTo(data, 0);
+                        mm.WriteDevice(0x88 + (uint)i * 2, data);
                     }
                 // The capture and status writes share this 2-byte buffer. Each copy overwrites
                 // both bytes.
-                Data1 = new byte[2];
+                data = new byte[2];
                 if (Data.CaptureState == FieldStatus.Changed)
                 {
                     Data.CaptureState = FieldStatus.Unblocked;
-                    BitConverter.GetBytes(Data.Capture).CopyTo(Data1, 0);
-                    mm.WriteDevice(0x90, Data1);
+                    BitConverter.GetBytes(Data.Capture).CopyTo(data, 0);
+                    mm.WriteDevice(0x90, data);
                 }
                 if (Data.StatusState == FieldStatus.Changed)
                 {
                     Data.StatusState = FieldStatus.Unblocked;
-                    BitConverter.GetBytes(Data.Status).CopyTo(Data1, 0);
-                    mm.WriteDevice(0x92, Data1);
+                    BitConverter.GetBytes(Data.Status).CopyTo(data, 0);
+                    mm.WriteDevice(0x92, data);
                 }
             } while (Data.StatusState == FieldStatus.Changed ||
                      Data.CaptureState == FieldStatus.Changed ||
@@ -489,13 +489,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         {
             // Elements are read in the order WriteConfiguration writes them. ReadToFollowing only
             // moves forward, so a file with a different order fails.
-            UInt16 temp;
+            UInt16 inputFilter;
             try
             {
                 reader.ReadToFollowing("InputFilter");
                 // A value that does not fit a UInt16 throws here, and the error is rethrown after
                 // the console message.
-                temp = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                inputFilter = Convert.ToUInt16(reader.ReadElementContentAsInt());
                 for (int i = 0; i < 4; i++)
                 {
                     reader.ReadToFollowing(String.Format("CounterState{0}", i));
@@ -518,7 +518,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // load leaves the filters as they were.
             for (int i = 0; i < 4; i++)
             {
-                ((CheckBox)controlPlace.Controls.Find(string.Format("MOD4DIif{0:X}", i), true)[0]).Checked = ((temp >> i) & 1) == 1 ? true : false;
+                ((CheckBox)controlPlace.Controls.Find(string.Format("MOD4DIif{0:X}", i), true)[0]).Checked = ((inputFilter >> i) & 1) == 1 ? true : false;
             }
         }
 
