@@ -322,7 +322,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         public static void ReadConfiguration(System.Xml.XmlReader reader)
         {
             byte o1, o2;
-            string u16;
+            string watchdog;
             try
             {
                 reader.ReadToFollowing("Outputs");
@@ -330,7 +330,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 reader.ReadToFollowing("DefaultOutputs");
                 o2 = Convert.ToByte(reader.ReadElementContentAsInt());
                 reader.ReadToFollowing("Watchdog");
-                u16 = reader.ReadElementContentAsString();
+                watchdog = reader.ReadElementContentAsString();
             }
             catch (Exception)
             {
@@ -339,7 +339,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             }
             // Setting the controls raises CheckedChanged, which only updates Data when the module
             // is not paused.
-            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = u16;
+            controlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog;
             for (int i = 0; i < 4; i++)
             {
                 CheckBox cbo = (controlPlace.Controls.Find(String.Format("MOD4DOcbDO{0:X}", i), true)[0] as CheckBox);
