@@ -929,7 +929,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 		public static void readConfiguration(XmlReader reader)
 		{
 
-			byte output=0, defaultOuput=0;
+			byte output=0, defaultOutput=0;
 			ushort input=0;
 			string watchdog;
 			try
@@ -952,7 +952,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				reader.ReadToFollowing("Outputs");
 				output = Convert.ToByte(reader.ReadElementContentAsInt());
 				reader.ReadToFollowing("DefaultOutputs");
-				defaultOuput = Convert.ToByte(reader.ReadElementContentAsInt());
+				defaultOutput = Convert.ToByte(reader.ReadElementContentAsInt());
 				reader.ReadToFollowing("Watchdog");
 				watchdog = reader.ReadElementContentAsString();
 
@@ -971,7 +971,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 				CheckBox cbDefOutput = outputControlPlace.Controls.Find($"MOD8DI8ROcbDOdef{i:X}", true)[0] as CheckBox;
 				CheckBox cbInput = inputControlPlace.Controls.Find($"MOD8DI8ROif{i:X}", true)[0] as CheckBox;
 				cbOutput.Checked = ((output >> i) & 1) == 1 ? true : false;
-				cbDefOutput.Checked = ((defaultOuput >> i) & 1) == 1 ? true : false;
+				cbDefOutput.Checked = ((defaultOutput >> i) & 1) == 1 ? true : false;
 				cbInput.Checked = ((input >> i) & 1) == 1 ? true : false;
 			}
 			outputControlPlace.Controls.Find("watchdogTxt", true)[0].Text = watchdog;
