@@ -72,7 +72,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             place.Controls.Add(tlpi);
 
-            Label label20 = new Label
+            Label label = new Label
             {
                 AutoSize = true,
                 Name = "label20",
@@ -80,18 +80,18 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            tlpi.Controls.Add(label20, 0, 0);
+            tlpi.Controls.Add(label, 0, 0);
             // The heading spans the number row and the LED row. The filter row is row 2.
-            tlpi.SetRowSpan(label20, 2);
+            tlpi.SetRowSpan(label, 2);
 
-            label20 = new Label
+            label = new Label
             {
                 AutoSize = true,
                 Text = "FILTER",
                 Name = "INPUTFILTER",
                 TextAlign = ContentAlignment.BottomCenter
             };
-            tlpi.Controls.Add(label20, 0, 2);
+            tlpi.Controls.Add(label, 0, 2);
 
             for (int i = 0; i < 8; i++)
             {
@@ -151,7 +151,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             place.Controls.Add(tlp);
 
-            label20 = new Label
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label19",
@@ -159,9 +159,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            tlp.Controls.Add(label20, 1, 2);
+            tlp.Controls.Add(label, 1, 2);
 
-            label20 = new Label
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label18",
@@ -169,9 +169,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            tlp.Controls.Add(label20, 2, 2);
+            tlp.Controls.Add(label, 2, 2);
 
-            label20 = new Label
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label15",
@@ -179,9 +179,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            tlp.Controls.Add(label20, 3, 2);
+            tlp.Controls.Add(label, 3, 2);
 
-            label20 = new Label
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label24",
@@ -189,9 +189,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            tlp.Controls.Add(label20, 4, 2);
+            tlp.Controls.Add(label, 4, 2);
 
-            label20 = new Label
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label17",
@@ -199,11 +199,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            tlp.Controls.Add(label20, 5, 2);
+            tlp.Controls.Add(label, 5, 2);
 
             for (byte i = 0; i < 8; i++)
             {
-                label20 = new Label
+                label = new Label
                 {
                     AutoSize = true,
                     Name = "MOD8DI8DOcl" + $"{i:X}",
@@ -212,7 +212,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     Anchor = AnchorStyles.Right
                 };
                 // Rows 0..2 are headers, so counter i goes in row i + 3.
-                tlp.Controls.Add(label20, 0, i + 3);
+                tlp.Controls.Add(label, 0, i + 3);
 
                 TextBox textBox = new TextBox
                 {
@@ -457,36 +457,36 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
             place.Controls.Add(tlp);
 
-            Label label21 = new Label
+            Label label = new Label
             {
                 Name = "label21",
                 Text = $"Stan wyjść",
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tlp.Controls.Add(label21, 0, 1);
+            tlp.Controls.Add(label, 0, 1);
 
-            label21 = new Label
+            label = new Label
             {
                 Name = "label22",
                 Text = $"Domyślny stan wyjść",
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tlp.Controls.Add(label21, 0, 2);
+            tlp.Controls.Add(label, 0, 2);
 
-            label21 = new Label
+            label = new Label
             {
                 Name = "label29",
                 Text = $"Watchdog",
                 AutoSize = true,
                 Anchor = AnchorStyles.Right
             };
-            tlp.Controls.Add(label21, 0, 3);
+            tlp.Controls.Add(label, 0, 3);
 
             for (int i = 0; i < 8; i++)
             {
-                Label label22 = new Label
+                Label numberLabel = new Label
                 {
                     AutoSize = true,
                     Anchor = AnchorStyles.None,
@@ -494,7 +494,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     MinimumSize = new Size(22, 0),
                     Text = $"{i + 1}"
                 };
-                tlp.Controls.Add(label22, i + 1, 0);
+                tlp.Controls.Add(numberLabel, i + 1, 0);
 
                 CheckBox cb1 = new CheckBox()
                 {
@@ -536,14 +536,14 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             tlp.Controls.Add(textBox, 1, 3);
             tlp.SetColumnSpan(textBox, 4);
 
-            label21 = new Label
+            label = new Label
             {
                 Text = $"[ms]",
                 AutoSize = true,
                 Anchor = AnchorStyles.Left
             };
-            tlp.Controls.Add(label21, 5, 3);
-            tlp.SetColumnSpan(label21, 2);
+            tlp.Controls.Add(label, 5, 3);
+            tlp.SetColumnSpan(label, 2);
         }
 
         /// <summary>
@@ -862,17 +862,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         public static void WriteConfiguration(XmlWriter writer)
         {
             writer.WriteStartElement("MOD8DI8DO");
-            ushort u16tmp = 0;
+            ushort inputFilter = 0;
             for (int i = 0; i < 8; i++)
             {
                 if (((inputControlPlace.Controls.Find("MOD8DI8DOif" + $"{i:X}", true)[0]) as CheckBox).Checked)
                 {
                     // Each bit is added only once, so += gives the same result as OR. Checking
                     // filters 0 and 3 saves 1 + 8 = 9.
-                    u16tmp += Convert.ToUInt16(1 << i);
+                    inputFilter += Convert.ToUInt16(1 << i);
                 }
             }
-            writer.WriteElementString("InputFilter", u16tmp.ToString());
+            writer.WriteElementString("InputFilter", inputFilter.ToString());
 
             for (int i = 0; i < 8; i++)
             {
