@@ -143,7 +143,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             };
             place.Controls.Add(panel);
 
-            Label label1 = new Label
+            Label label = new Label
             {
                 AutoSize = true,
                 Name = "label7",
@@ -151,8 +151,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            panel.Controls.Add(label1, 1, 0);
-            label1 = new Label
+            panel.Controls.Add(label, 1, 0);
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label8",
@@ -160,8 +160,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            panel.Controls.Add(label1, 2, 0);
-            label1 = new Label
+            panel.Controls.Add(label, 2, 0);
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label11",
@@ -169,8 +169,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            panel.Controls.Add(label1, 3, 0);
-            label1 = new Label
+            panel.Controls.Add(label, 3, 0);
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label23",
@@ -178,8 +178,8 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            panel.Controls.Add(label1, 4, 0);
-            label1 = new Label
+            panel.Controls.Add(label, 4, 0);
+            label = new Label
             {
                 AutoSize = true,
                 Name = "label9",
@@ -187,11 +187,11 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                 TextAlign = ContentAlignment.MiddleCenter,
                 Anchor = AnchorStyles.None
             };
-            panel.Controls.Add(label1, 5, 0);
+            panel.Controls.Add(label, 5, 0);
 
             for (int i = 0; i < 16; i++)
             {
-                label1 = new Label
+                label = new Label
                 {
                     AutoSize = true,
                     Name = $"MOD16DIcl{i:X}",
@@ -199,7 +199,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
                     TextAlign = ContentAlignment.MiddleRight,
                     Anchor = AnchorStyles.Right
                 };
-                panel.Controls.Add(label1, 0, (i + 1));
+                panel.Controls.Add(label, 0, (i + 1));
                 TextBox txt = new TextBox
                 {
                     Size = new Size(100, 20),
@@ -658,17 +658,17 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         public static void WriteConfiguration(XmlWriter writer)
         {
             writer.WriteStartElement("MOD16DI");
-            ushort sfr = 0;
+            ushort inputFilter = 0;
             for (int i = 0; i < 16; i++)
             {
                 if ((controlPlace.Controls.Find($"MOD16DIif{i:X}", true)[0] as CheckBox).Checked == true)
                 {
                     // Builds the filter mask from the check boxes. For example, inputs 1 and 3
                     // checked gives 1 + 4 = 5.
-                    sfr += Convert.ToUInt16(1 << i);
+                    inputFilter += Convert.ToUInt16(1 << i);
                 }
             }
-            writer.WriteElementString("InputFilter", sfr.ToString());
+            writer.WriteElementString("InputFilter", inputFilter.ToString());
             for (int i = 0; i < 16; i++)
             {
                 // Despite the element name, this stores the counter value text as shown in the
@@ -701,13 +701,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
         /// </summary>
         public static void ReadConfiguration(XmlReader reader)
         {
-            ushort sfr;
+            ushort inputFilter;
             try
             {
                 // ReadToFollowing only moves forward, so the elements must appear in the order
                 // WriteConfiguration writes them.
                 reader.ReadToFollowing("InputFilter");
-                sfr = Convert.ToUInt16(reader.ReadElementContentAsInt());
+                inputFilter = Convert.ToUInt16(reader.ReadElementContentAsInt());
                 for (int i = 0; i < 16; i++)
                 {
                     reader.ReadToFollowing($"CounterState{i}");
@@ -730,7 +730,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
             // The filter boxes are set only after every element has been read without error.
             for (int i = 0; i < 16; i++)
             {
-                (controlPlace.Controls.Find($"MOD16DIif{i:X}", true)[0] as CheckBox).Checked = (sfr >> i & 1) == 1;
+                (controlPlace.Controls.Find($"MOD16DIif{i:X}", true)[0] as CheckBox).Checked = (inputFilter >> i & 1) == 1;
             }
         }
 
