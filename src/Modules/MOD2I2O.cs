@@ -76,13 +76,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules
 
 			for (int i = 0; i < 2; i++)
 			{
-				Label label4 = new Label()
+				Label numberLabel = new Label()
 				{
 					AutoSize = true,
 					Anchor = AnchorStyles.None,
 					Text = $"{i + 1}"
 				};
-				tlpInput.Controls.Add(label4, i + 1, 0);
+				tlpInput.Controls.Add(numberLabel, i + 1, 0);
 				// The LED index in its name is written in hex, which matches the decimal digit for
 				// 0 and 1.
 				LED.LED led = new LED.LED()
