@@ -591,7 +591,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 				int length = System.IO.File.ReadAllBytes (path).Length;
 				// Rounds the image size up to a multiple of 256 and fills the padding with zeros.
 				// Example: 1000 bytes becomes a 1024-byte buffer; 1024 stays 1024.
-				newModuleVersion = new byte [((length % 256) == 0) ? length : (((int) (length / 256)) * 256) + 256];
+				newModuleVersion = new byte [((length % 256) == 0) ? length : ((length / 256) * 256) + 256];
 				Array.Copy (System.IO.File.ReadAllBytes (path), newModuleVersion, System.IO.File.ReadAllBytes (path).Length);
 				int i = 0;
 				for (i = 0; i < newModuleVersion.Length; i += 32) {
@@ -605,7 +605,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 						BitConverter.GetBytes ((short) i).CopyTo (data, 3);
 						Array.Copy (newModuleVersion, i, data, 5, 32);
 					} else {
-						BitConverter.GetBytes ((int) i).CopyTo (data, 3);
+						BitConverter.GetBytes (i).CopyTo (data, 3);
 						Array.Copy (newModuleVersion, i, data, 7, 32);
 					}
 					try {
@@ -647,7 +647,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 		private void ParseModbusHeader (byte[] data) {
 			modbusHeader.type = (ModbusModuleType) data [0];
 			// The version is stored in tenths. Example: byte 23 gives 2.3.
-			modbusHeader.firmwareVersion = (double) ((double) data [1] / 10);
+			modbusHeader.firmwareVersion = (double) data [1] / 10;
 			if(modbusHeader.ADDR_DIP_SWITCHState == FieldStatus.Unblocked)
 				modbusHeader.ADDR_DIP_SWITCH = BitConverter.ToUInt16 (data, 2);
 			if(modbusHeader.BAUD_RATEState == FieldStatus.Unblocked)
