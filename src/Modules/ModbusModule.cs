@@ -593,8 +593,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator.Modules {
 				// Example: 1000 bytes becomes a 1024-byte buffer; 1024 stays 1024.
 				newModuleVersion = new byte [((length % 256) == 0) ? length : ((length / 256) * 256) + 256];
 				Array.Copy (System.IO.File.ReadAllBytes (path), newModuleVersion, System.IO.File.ReadAllBytes (path).Length);
-				int i = 0;
-				for (i = 0; i < newModuleVersion.Length; i += 32) {
+				for (int i = 0; i < newModuleVersion.Length; i += 32) {
 					data [1] = 4;
 					data [2] = 32;
 					// Non-Ethernet loaders take a 16-bit offset at bytes 3–4 with data from byte
