@@ -34,7 +34,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             tlp.Controls.Add(cb, 1, 0);
             // Attached before ChangeLanguage sets SelectedIndex, so that first selection already
             // sets the warning label's visibility.
-            cb.SelectedIndexChanged += Cb_CheckedChanged;
+            cb.SelectedIndexChanged += Cb_SelectedIndexChanged;
 
             lbl = new Label() { AutoSize = true, Name = "7k5resistor", Text = Konfigurator._("CONNECT_7k5"), ForeColor = Color.Red, TextAlign = ContentAlignment.TopCenter, Anchor = AnchorStyles.None };
             tlp.SetColumnSpan(lbl, 2);
@@ -76,7 +76,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             this.ChangeLanguage();
         }
 
-        private void Cb_CheckedChanged(object sender, EventArgs e)
+        private void Cb_SelectedIndexChanged(object sender, EventArgs e)
         {
             int index = (sender as ComboBox).SelectedIndex;
 
