@@ -35,7 +35,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
         {
             using XmlTextReader xr = new XmlTextReader(remoteSoftwareUrl);
             xr.DtdProcessing = DtdProcessing.Ignore;
-            string temp = "";
+            string elementName = "";
             try
             {
                 // An unreachable or malformed remote file throws here, and the check silently ends
@@ -50,9 +50,9 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 {
                     // Text counts only while the latest element seen is "version"; if several are
                     // present, the last one wins.
-                    temp = xr.Name;
+                    elementName = xr.Name;
                 }
-                else if (xr.NodeType == XmlNodeType.Text && xr.HasValue && temp == "version")
+                else if (xr.NodeType == XmlNodeType.Text && xr.HasValue && elementName == "version")
                 {
                     newestVersion = new Version(xr.Value);
                 }
