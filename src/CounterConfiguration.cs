@@ -7,10 +7,10 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
     public partial class CounterConfiguration : Form
     {
         /// <summary>
-        /// counterCfg is the counter's 16-bit configuration word. bit8 is set only for the counters
-        /// that have the external clock, which is bit 8 of the word.
+        /// counterCfg is the counter's 16-bit configuration word. externalClock is set only for the
+        /// counters that have the external clock, which is bit 8 of the word.
         /// </summary>
-        public CounterConfiguration(UInt16 counterCfg, bool bit8)
+        public CounterConfiguration(UInt16 counterCfg, bool externalClock)
         {
             InitializeComponent();
             this.StartPosition = FormStartPosition.CenterParent;
@@ -35,7 +35,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
             TextBox tb = new TextBox { Name = "CounterCfg", Text = counterCfg.ToString() };
             tlp.Controls.Add(tb, 1, 0);
 
-            if (bit8)
+            if (externalClock)
             {
                 CheckBox cbx = new CheckBox() { Name = "ExternalClock", AutoSize = true, FlatStyle = FlatStyle.Flat, Checked = (counterCfg & 0x100) == 0x100 };
                 // The check box and the register value show the same bit, so each follows the
