@@ -508,13 +508,13 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                             case (byte)MOD1TI1DOInputType.TC_J:
                                 // For TC_J, one count is 0.1 mV. A raw value of 523 is shown as
                                 // 52.3 mV.
-                                groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAINValue" + i.ToString()].Text = String.Format("{0} mV", args.Temp_AIN[i] / (double)10);
+                                groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAINValue" + i.ToString()].Text = String.Format("{0} mV", args.Temp_AIN[i] / 10.0);
                                 break;
 
                             case (byte)MOD1TI1DOInputType.TC_K:
                                 // For TC_K, one count is 0.01 mV. A raw value of 523 is shown as
                                 // 5.23 mV.
-                                groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAINValue" + i.ToString()].Text = String.Format("{0} mV", args.Temp_AIN[i] / (double)100);
+                                groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAINValue" + i.ToString()].Text = String.Format("{0} mV", args.Temp_AIN[i] / 100.0);
                                 break;
 
                             case (byte)MOD1TI1DOInputType.TERM_OHM:
@@ -526,7 +526,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                                 // Every other type is treated as a temperature in tenths of a
                                 // degree. A raw value of 215 is shown as 21.5 °C, and a raw value
                                 // of -50 as -5 °C.
-                                groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAINValue" + i.ToString()].Text = String.Format("{0} °C", args.Temp_AIN[i] / (double)10);
+                                groupBox1TI1DO.Controls["tlp"].Controls["MOD1TI1DOAINValue" + i.ToString()].Text = String.Format("{0} °C", args.Temp_AIN[i] / 10.0);
                                 break;
                         }
 
@@ -543,7 +543,7 @@ namespace EVMEMEX.ModulyModbus.Konfigurator
                 // it is display only. A raw value of 235 is shown as 23.5 °C.
                 groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_TEMPValue", true)[0].Invoke(new Action(() =>
                 {
-                    groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_TEMPValue", true)[0].Text = String.Format("{0} °C", args.CJC_TEMP / (double)10);
+                    groupBox1TI1DO.Controls.Find("MOD1TI1DOCJC_TEMPValue", true)[0].Text = String.Format("{0} °C", args.CJC_TEMP / 10.0);
                 }));
 
                 groupBox1TI1DO.Controls.Find("MOD1TI1DOCURRENT", true)[0].Invoke(new Action(() =>
